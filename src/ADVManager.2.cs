@@ -8,13 +8,6 @@ using UnityEngine.UI;
 public partial class ADVManager : MonoBehaviour
 {
 	#region charainit
-	public enum CharaPrefabType
-	{
-		Designated,		// charaファイルの.xmlから設定
-		CommonTypeA,	// common_typeA_*.prefabを使用
-		CommonTypeB		// common_typeB_*.prefabを使用
-	}
-
 	/// <summary>
 	/// Builds the character tables from the bundled chara/chara_info resource. Lines are
 	/// tab-separated, blank lines and lines starting with ';' are skipped, a "charaname" line

@@ -6,7 +6,6 @@ using UnityEngine;
 
 public partial class ADVManager : MonoBehaviour {
 
-  [Serializable]
   public partial class StageList {
     public StageList() {
       stagedata = new List<ADVManager.StageData>();

@@ -9,10 +9,7 @@ using LitJson;
 using Amazon.S3;                    // S3アクセスに必要（AWSSDK.Coreのdllを必要とする）
 using Amazon.S3.Transfer;           // S3アップロードに必要
 using Amazon.S3.Model;              // S3アクセスに必要
-using Amazon.CognitoIdentity;       // S3アクセスの認証に必要
-using Amazon;                       // S3アクセスのリージョンに必要
 using Amazon.S3.Util;               // S3アクセスに必要
-using Amazon.Runtime;               // 認証方式を決めるのに必要
 
 public partial class ADVManager : MonoBehaviour
 {

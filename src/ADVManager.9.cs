@@ -11,14 +11,9 @@ using UnityEngine.SceneManagement;
 
 using LitJson;
 
-using Amazon;
 using Amazon.S3;
 using Amazon.S3.Util;
-using Amazon.CognitoIdentity;
-using Amazon.CognitoIdentity.Model;
-using Amazon.SimpleNotificationService.Model;
 
-using UnityEngine.Purchasing;
 
 public partial class ADVManager : MonoBehaviour
 {

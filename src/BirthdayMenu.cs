@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using NBPTData;
-using NBFramework;
 using System;
 
 public class BirthdayMenu : MonoBehaviour {

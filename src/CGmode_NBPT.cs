@@ -5,8 +5,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using PathologicalGames;
 
 /// <summary>
 /// Still gallery: builds per-character thumbnail rows and shows the selected still's variants full

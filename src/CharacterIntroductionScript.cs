@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Concurrent;
-using Cyvotor;
-using CyvotorAsync.NBPT;
 
 public class CharacterIntroductionScript : MonoBehaviour
 {

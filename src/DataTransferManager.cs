@@ -7,8 +7,6 @@ using System.Collections;
 using UnityEngine.SceneManagement;
 using LitJson;
 using UnityEngine.UI;
-using Cyvotor;
-using CyvotorAsync.NBPT;
 
 public class DataTransferManager : MonoBehaviour
 {

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Amazon;
-using Amazon.CognitoIdentity;
 using Amazon.S3;
 using System.IO;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
 using UnityEngine.UI;
-using System.Runtime.Remoting.Contexts;
-using System.Runtime.Remoting.Messaging;
 using UnityEngine.U2D;
 using UnityEngine.Networking;
 

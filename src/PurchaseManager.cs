@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
-using WebAccessPackage;
 
 public class PurchaseManager : MonoBehaviour
 {

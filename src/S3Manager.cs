@@ -1,6 +1,4 @@
 using System.Collections.Concurrent;
-using Cyvotor;
-using CyvotorAsync;
 using UnityEngine;
 using LitJson;
 using System;

@@ -1,5 +1,4 @@
 using LitJson;
-using Manager.LocalDataHandling;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;

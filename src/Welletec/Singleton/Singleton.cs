@@ -4,12 +4,6 @@ using System.Reflection;
 
 namespace Welletec.Singleton
 {
-    //不会Mono的类，需要自己声名为单例代理类类实现 init方法
-    public interface ISingleton
-    {
-        void OnSingletonInit();
-    }
-
     public class SingletonCreator
     {
         /// <summary>

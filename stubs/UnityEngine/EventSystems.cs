@@ -1,0 +1,184 @@
+// Stand-in for the Unity engine (Unity cannot be had here): the event system. The host turns a tap on a
+// named object into the pointer events that object's handlers take (ExecuteEvents).
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
+    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
+    public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
+    public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
+    public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
+
+    public class UIBehaviour : MonoBehaviour
+    {
+        public virtual bool IsActive() => isActiveAndEnabled;
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+    }
+
+    public class AbstractEventData { public bool used { get; private set; } public void Use() { used = true; } public void Reset() { used = false; } }
+
+    public class BaseEventData : AbstractEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { currentInputModule = null; }
+        public BaseInputModule currentInputModule { get; }
+        public GameObject selectedObject { get => EventSystem.current?.currentSelectedGameObject; set => EventSystem.current?.SetSelectedGameObject(value); }
+    }
+
+    public struct RaycastResult { public GameObject gameObject { get; set; } }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left, Right, Middle }
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public Vector2 scrollDelta { get; set; }
+        public GameObject pointerPress { get; set; }
+        public GameObject pointerEnter { get; set; }
+        public GameObject pointerDrag { get; set; }
+        public GameObject rawPointerPress { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; set; }
+        public RaycastResult pointerPressRaycast { get; set; }
+        public int clickCount { get; set; } = 1;
+        public float clickTime { get; set; }
+        public int pointerId { get; set; }
+        public bool dragging { get; set; }
+        public bool eligibleForClick { get; set; } = true;
+        public InputButton button { get; set; }
+    }
+
+    public enum MoveDirection { Left, Up, Right, Down, None }
+
+    public class AxisEventData : BaseEventData
+    {
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 moveVector { get; set; }
+        public MoveDirection moveDir { get; set; }
+    }
+
+    public abstract class BaseInputModule : UIBehaviour { }
+    public class StandaloneInputModule : BaseInputModule { }
+    public abstract class BaseRaycaster : UIBehaviour { }
+    public class PhysicsRaycaster : BaseRaycaster { }
+
+    public class EventSystem : UIBehaviour
+    {
+        static EventSystem currentSystem;
+        GameObject selected;
+        public static EventSystem current
+        {
+            get => currentSystem != null ? currentSystem : (currentSystem = FindObjectOfType<EventSystem>());
+            set => currentSystem = value;
+        }
+        public GameObject firstSelectedGameObject { get; set; }
+        public GameObject currentSelectedGameObject => selected;
+        public bool sendNavigationEvents { get; set; } = true;
+        public int pixelDragThreshold { get; set; } = 10;
+        public bool alreadySelecting { get; private set; }
+        public void SetSelectedGameObject(GameObject go) => SetSelectedGameObject(go, new BaseEventData(this));
+        public void SetSelectedGameObject(GameObject go, BaseEventData data)
+        {
+            if (alreadySelecting || go == selected) return;
+            alreadySelecting = true;
+            GameObject old = selected;
+            ExecuteEvents.Execute(old, data, ExecuteEvents.deselectHandler);
+            selected = go;
+            ExecuteEvents.Execute(go, data, ExecuteEvents.selectHandler);
+            alreadySelecting = false;
+        }
+        public bool IsPointerOverGameObject() => false;
+        public bool IsPointerOverGameObject(int pointerId) => false;
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> results) { }
+        protected override void OnEnable() { if (currentSystem == null || !currentSystem) currentSystem = this; }
+        protected override void OnDisable() { if (currentSystem == this) currentSystem = null; }
+        protected override void Start() { if (firstSelectedGameObject != null) SetSelectedGameObject(firstSelectedGameObject); }
+    }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+        public static EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick((PointerEventData)d);
+        public static EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown((PointerEventData)d);
+        public static EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp((PointerEventData)d);
+        public static EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, d) => h.OnPointerEnter((PointerEventData)d);
+        public static EventFunction<IPointerExitHandler> pointerExitHandler = (h, d) => h.OnPointerExit((PointerEventData)d);
+        public static EventFunction<IBeginDragHandler> beginDragHandler = (h, d) => h.OnBeginDrag((PointerEventData)d);
+        public static EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag((PointerEventData)d);
+        public static EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag((PointerEventData)d);
+        public static EventFunction<ISelectHandler> selectHandler = (h, d) => h.OnSelect(d);
+        public static EventFunction<IDeselectHandler> deselectHandler = (h, d) => h.OnDeselect(d);
+        public static EventFunction<ISubmitHandler> submitHandler = (h, d) => h.OnSubmit(d);
+        public static EventFunction<ICancelHandler> cancelHandler = (h, d) => h.OnCancel(d);
+        public static EventFunction<IMoveHandler> moveHandler = (h, d) => h.OnMove((AxisEventData)d);
+
+        // Calls the handler on each enabled component of the object that takes the event.
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            if (target == null || !target.activeInHierarchy) return false;
+            bool handled = false;
+            foreach (Component c in target.components.ToArray())
+            {
+                if (c is T h && (!(c is Behaviour b) || b.enabled))
+                {
+                    try { functor(h, eventData); }
+                    catch (Exception e) { Debug.LogException(e); }
+                    handled = true;
+                }
+            }
+            return handled;
+        }
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            for (Transform t = root?.transform; t != null; t = t.parent)
+                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
+            return null;
+        }
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (Transform t = root?.transform; t != null; t = t.parent)
+                if (t.gameObject.GetComponent<T>() != null) return t.gameObject;
+            return null;
+        }
+    }
+
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel }
+
+    public class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler, ISubmitHandler, IMoveHandler, IDragHandler, IBeginDragHandler, IEndDragHandler
+    {
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+        public class Entry { public EventTriggerType eventID = EventTriggerType.PointerClick; public TriggerEvent callback = new TriggerEvent(); }
+        public List<Entry> triggers = new List<Entry>();
+        void Run(EventTriggerType id, BaseEventData d) { foreach (Entry e in triggers.ToArray()) if (e.eventID == id) e.callback.Invoke(d); }
+        public virtual void OnPointerClick(PointerEventData d) => Run(EventTriggerType.PointerClick, d);
+        public virtual void OnPointerDown(PointerEventData d) => Run(EventTriggerType.PointerDown, d);
+        public virtual void OnPointerUp(PointerEventData d) => Run(EventTriggerType.PointerUp, d);
+        public virtual void OnPointerEnter(PointerEventData d) => Run(EventTriggerType.PointerEnter, d);
+        public virtual void OnPointerExit(PointerEventData d) => Run(EventTriggerType.PointerExit, d);
+        public virtual void OnSelect(BaseEventData d) => Run(EventTriggerType.Select, d);
+        public virtual void OnDeselect(BaseEventData d) => Run(EventTriggerType.Deselect, d);
+        public virtual void OnSubmit(BaseEventData d) => Run(EventTriggerType.Submit, d);
+        public virtual void OnMove(AxisEventData d) => Run(EventTriggerType.Move, d);
+        public virtual void OnDrag(PointerEventData d) => Run(EventTriggerType.Drag, d);
+        public virtual void OnBeginDrag(PointerEventData d) => Run(EventTriggerType.BeginDrag, d);
+        public virtual void OnEndDrag(PointerEventData d) => Run(EventTriggerType.EndDrag, d);
+    }
+}
