@@ -105,7 +105,7 @@ namespace UnityEngine
         public static ScreenOrientation orientation { get; set; }
         public static int sleepTimeout { get; set; }
         public static Rect safeArea => new Rect(0, 0, width, height);
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
     }
     public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3, AutoRotation = 5 }
     public static class SleepTimeout { public const int NeverSleep = -1; }
@@ -128,7 +128,7 @@ namespace UnityEngine
         public int fingerId { get; set; }
     }
 
-    /// <summary>Keys, buttons and axes held or pressed this frame; the host feeds them.</summary>
+    /// <summary>Keys, buttons and axes pressed for one frame; the host feeds them.</summary>
     public static class Input
     {
         static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
@@ -139,7 +139,7 @@ namespace UnityEngine
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int i) => touches[i];
         public static bool anyKeyDown => down.Count > 0 && pressFrame == Time.frameCount;
-        public static bool anyKey => held.Count > 0;
+        public static bool anyKey => Now && held.Count > 0;
 
         /// <summary>Presses a key, button ("Circle", "Start", …) or mouse button ("mouse0") for the next frame.</summary>
         public static void Press(string name) { Clear(); held.Add(name); down.Add(name); pressFrame = Time.frameCount; }
@@ -150,16 +150,16 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => Now && down.Contains(key.ToString());
         public static bool GetKeyDown(string key) => Now && down.Contains(key);
-        public static bool GetKey(KeyCode key) => held.Contains(key.ToString());
-        public static bool GetKey(string key) => held.Contains(key);
+        public static bool GetKey(KeyCode key) => Now && held.Contains(key.ToString());
+        public static bool GetKey(string key) => Now && held.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key.ToString());
         public static bool GetButtonDown(string button) => Now && down.Contains(button);
-        public static bool GetButton(string button) => held.Contains(button);
+        public static bool GetButton(string button) => Now && held.Contains(button);
         public static bool GetButtonUp(string button) => up.Contains(button);
         public static float GetAxis(string axis) => Now && axes.TryGetValue(axis, out float v) ? v : 0f;
         public static float GetAxisRaw(string axis) => GetAxis(axis);
         public static bool GetMouseButtonDown(int b) => Now && down.Contains("mouse" + b);
-        public static bool GetMouseButton(int b) => held.Contains("mouse" + b);
+        public static bool GetMouseButton(int b) => Now && held.Contains("mouse" + b);
         public static bool GetMouseButtonUp(int b) => up.Contains("mouse" + b);
     }
 

@@ -65,6 +65,12 @@ namespace UnityEngine.UI
         public bool preserveAspect { get; set; }
         public float alphaHitTestMinimumThreshold { get; set; }
         public Texture mainTexture => sprite?.texture;
+        public float minWidth => 0f;
+        public float minHeight => 0f;
+        public float preferredWidth => sprite == null ? 0f : sprite.rect.width;
+        public float preferredHeight => sprite == null ? 0f : sprite.rect.height;
+        public float flexibleWidth => -1f;
+        public float flexibleHeight => -1f;
         public override void SetNativeSize()
         {
             if (sprite != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);

@@ -1,0 +1,144 @@
+// The host: the engine's part of a run. It starts the server stand-ins on loopback, points the
+// game's settings at them, boots the stand-in player loop, builds each scene the game loads (Scenes)
+// and feeds the user's input, reporting what the screen shows.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public sealed class GameHost : IDisposable
+    {
+        public GameServer.GameServer Server { get; }
+        public string DataFolder { get; }
+
+        /// <param name="dataFolder">The device's data folder (PlayerPrefs, cache); kept between runs when given.</param>
+        public GameHost(string dataFolder = null)
+        {
+            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataFolder);
+            EngineLoop.Reset();
+            Application.persistentDataPath = DataFolder;
+            PlayerPrefs.Reload();
+            Server = new GameServer.GameServer(Path.Combine(Repo.Root, "stubs", "GameServer", "assets"), Path.Combine(DataFolder, "php"));
+            Server.Start();
+            SceneManager.SceneBuilder = Scenes.Build;
+            SceneManager.BuildScenes = Scenes.BuildOrder;
+        }
+
+        /// <summary>Starts the game as the device does: the first scene of the build.</summary>
+        public void Start() => Open(Scenes.BuildOrder[0]);
+
+        /// <summary>Loads a scene by name, as the game does, and runs it until it settles.</summary>
+        public void Open(string scene)
+        {
+            SceneManager.LoadScene(scene);
+            Settle();
+        }
+
+        public string SceneName => SceneManager.GetActiveScene().name;
+
+        /// <summary>Runs frames until no request or load is pending.</summary>
+        public void Settle(int maxFrames = 3000) => EngineLoop.RunUntilIdle(maxFrames);
+
+        /// <summary>Runs the player loop for the given seconds of the stand-in clock.</summary>
+        public void Wait(float seconds)
+        {
+            int frames = Math.Max(1, (int)Math.Ceiling(seconds / Time.deltaTime));
+            for (int i = 0; i < frames; i++) EngineLoop.Frame();
+            Settle();
+        }
+
+        /// <summary>An active object by name or path (a/b/c), as the user sees it.</summary>
+        public GameObject Find(string name)
+        {
+            GameObject go = GameObject.Find(name);
+            if (go != null) return go;
+            foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects().Concat(Roots()))
+            {
+                Transform t = name.Contains("/") ? root.transform.Find(name) : Deep(root.transform, name);
+                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+            }
+            return null;
+        }
+
+        static IEnumerable<GameObject> Roots()
+        {
+            for (int i = 0; i < SceneManager.sceneCount; i++)
+                foreach (GameObject g in SceneManager.GetSceneAt(i).GetRootGameObjects()) yield return g;
+        }
+
+        static Transform Deep(Transform t, string name)
+        {
+            foreach (Transform c in t)
+            {
+                if (c.name == name && c.gameObject.activeInHierarchy) return c;
+                Transform found = Deep(c, name);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        /// <summary>Taps an object: pointer down, up and click, as a finger on the screen does.</summary>
+        public void Tap(string name)
+        {
+            GameObject go = Find(name) ?? throw new InvalidOperationException($"nothing named '{name}' is on screen");
+            var data = new PointerEventData(EventSystem.current) { pointerPress = go, pointerEnter = go };
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+            Settle();
+        }
+
+        /// <summary>Presses a key, pad button or axis ("Circle", "Return", "Horizontal=-1") for one frame.</summary>
+        public void Press(string key)
+        {
+            string[] kv = key.Split('=');
+            if (kv.Length == 2) Input.SetAxis(kv[0], float.Parse(kv[1], System.Globalization.CultureInfo.InvariantCulture));
+            else Input.Press(key);
+            EngineLoop.Frame();
+            Input.Clear();
+            Settle();
+        }
+
+        /// <summary>Types text into an input field and leaves it.</summary>
+        public void Type(string field, string text)
+        {
+            GameObject go = Find(field) ?? throw new InvalidOperationException($"nothing named '{field}' is on screen");
+            (go.GetComponent<InputField>() ?? throw new InvalidOperationException($"'{field}' is not an input field")).Type(text);
+            Settle();
+        }
+
+        /// <summary>The loaded scene and the texts now on screen, one a line.</summary>
+        public string Screen()
+        {
+            var lines = new List<string> { "[" + string.Join(" + ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)) + "]" };
+            foreach (GameObject root in Roots())
+                foreach (Text t in root.GetComponentsInChildren<Text>())
+                    if (t.enabled && !string.IsNullOrWhiteSpace(t.text)) lines.Add($"  {t.name}: {t.text.Replace("\n", " / ")}");
+            return string.Join(Environment.NewLine, lines);
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+            Server.Dispose();
+        }
+    }
+
+    static class Repo
+    {
+        public static readonly string Root = Find();
+        static string Find()
+        {
+            for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+                if (File.Exists(Path.Combine(d.FullName, "Game.sln"))) return d.FullName;
+            return Directory.GetCurrentDirectory();
+        }
+    }
+}
