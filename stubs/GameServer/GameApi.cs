@@ -19,7 +19,7 @@ public sealed class ApiException : Exception
 /// <summary>One parsed request: form fields (last value wins), uploaded files, raw body and JSON body.</summary>
 public sealed class Req
 {
-    public string Path, Method, Token;
+    public string Path, Token;
     public Dictionary<string, string> Form = new();
     public Dictionary<string, (string FileName, byte[] Data)> Files = new();
     public byte[] Body = new byte[0];
@@ -62,7 +62,6 @@ internal sealed class GameApi
             ["user/loginbonus/get"] = (true, LoginBonusGet), ["user/loginbonus/add"] = (true, LoginBonusAdd),
             ["user/story/get"] = (true, (r, p) => new { stories = S.Stories.Select(s => new { storyID = s.ID, characterID = s.CharacterID, firstScenarioID = s.First }).ToArray() }),
             ["user/storystatus/get"] = (true, (r, p) => new { scenarioData = S.Stories.Select(s => new { storyID = s.ID, stages = Stages(p, s) }).ToArray() }),
-            ["user/stage/get"] = (true, (r, p) => new { stages = S.Stories.Where(s => r["storyID"] == null || s.ID == r["storyID"]).SelectMany(s => Stages(p, s)).ToArray() }),
             ["user/scenario/start"] = (true, ScenarioStart), ["user/scenario/finish"] = (true, ScenarioFinish),
             ["user/sidestory/get"] = (true, (r, p) => new { sideStories = S.SideStories.Select(s => new { sideStoryID = s.ID, characterID = s.CharacterID, have = Has(p, s), read = p.SideRead.Contains(s.ID) }).ToArray() }),
             ["user/sidestory/start"] = (true, SideStoryStart), ["user/sidestory/finish"] = (true, SideStoryFinish),
@@ -86,7 +85,6 @@ internal sealed class GameApi
             ["event/scenario/start"] = (true, EventScenarioStart), ["event/scenario/end"] = (true, EventScenarioEnd),
             ["event/end"] = (true, (r, p) => { var (e, _) = Joined(r, p, false); p.EventsPlayed.Add(e.ID); p.Event = null; return new { eventID = e.ID, status = 0 }; }),
             ["event/end/get"] = (true, EventEndGet), ["event/reward/status"] = (true, EventRewardStatus),
-            ["event/read/get"] = (true, (r, p) => { var (e, ep) = Joined(r, p, false); return new { reads = e.Stories.SelectMany(s => s.Scenarios).Select(s => new { eventScenarioID = s.ID, read = ep.Read.Contains(s.ID) }).ToArray() }; }),
             ["event/storypoint/add"] = (true, (r, p) => EventPointAdd(r, p, true)), ["event/missionpoint/add"] = (true, (r, p) => EventPointAdd(r, p, false)),
         };
     }
@@ -116,7 +114,7 @@ internal sealed class GameApi
         coinFragments = p.CoinFragments, userCreatedAt = Fmt(p.CreatedAt), scenarioStatus = S.Stories.Select(s => p.Stories[s.ID]).Select(sp => new { storyID = sp.StoryID,
         currentScenarioID = sp.CurrentScenarioID, currentStoryPoint = sp.StoryPoint, currentMissionPoint = sp.MissionPoint, nextScenarios = Nexts(sp, false) }).ToArray() };
 
-    /// <summary>Main story: {scenarioID, stage, route1RequiredStoryPoint, route1RequiredMissionPoint}; event (null when the route is over): eventScenarioID instead.</summary>
+    // event ones say eventScenarioID and are null when the route is over
     object[] Nexts(StoryProgress sp, bool ev) => ev && sp.Next.Count == 0 ? null : sp.Next.Select(S.FindScenario).Select(s => ev
         ? (object)new { eventScenarioID = s.ID, stage = s.Stage, route1RequiredStoryPoint = s.R1SP, route1RequiredMissionPoint = s.R1MP }
         : new { scenarioID = s.ID, stage = s.Stage, route1RequiredStoryPoint = s.R1SP, route1RequiredMissionPoint = s.R1MP }).ToArray();
@@ -145,8 +143,7 @@ internal sealed class GameApi
         return new { transferCode = p.TransferCode, result = "ok" };
     }
 
-    /// <summary>Wrong code or password: "transfer failed" (hour null); the 5th wrong password locks the account for 24 h and a
-    /// transferred account cannot move again for 24 h: both answer with hour = hours left. Success issues a new token (the old one gets "auth error").</summary>
+    // 5 wrong passwords lock for 24 h, a moved account waits 24 h: both answer hour = hours left. The old token gets "auth error".
     object TransferDo(Req r, Player _)
     {
         var p = S.Players.FirstOrDefault(x => x.TransferCode == (r["transferCode"] ?? "").Trim().ToUpperInvariant()) ?? throw Err("transfer failed");
@@ -166,7 +163,7 @@ internal sealed class GameApi
     object AssetGet(Req r, Player p)
     {
         var all = S.Assets.Concat(assetFiles()).ToList();
-        DateTime.TryParse(r["timestamp"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out var since);
+        DateTime.TryParse(r["timestamp"], CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var since);
         return new { timestamp = Fmt(all.Count == 0 ? new DateTime(2020, 1, 1) : all.Max(a => a.UpdatedAt)),
             assets = all.Where(a => a.UpdatedAt >= since.AddSeconds(1)).Select(a => new { assetID = a.AssetID, fileURL = a.FileURL }).ToList() };
     }
@@ -186,7 +183,7 @@ internal sealed class GameApi
         return new { voiceID = v.ID, listened = true };
     }
 
-    // ---- presents (mailbox IDs are numbers sent as strings; loginbonus/add sends it as a number) ----
+    // ---- presents (mailbox IDs: numbers sent as strings, but as a number by loginbonus/add) ----
     object PresentJson(Present x)
     {
         var t = S.PresentTemplates[x.TemplateID];
@@ -215,7 +212,7 @@ internal sealed class GameApi
             }
     }
 
-    /// <summary>presentID is a template ID or a store product ID (the purchase flow); paid ones need GameState.AllowPurchase.</summary>
+    // presentID: a template ID or a store product ID (purchase flow; paid ones need GameState.AllowPurchase)
     object PresentAdd(Req r, Player p)
     {
         string id = r.Need("presentID");
@@ -246,7 +243,7 @@ internal sealed class GameApi
         return new { currentDay = p.LoginDay, receivedToday = p.LastLoginBonusAt?.Date == S.Now.Date, loginBonus = S.LoginBonus.Select(Row).ToArray(), loginLoop = S.LoginLoop.Select(Row).ToArray() };
     }
 
-    /// <summary>One claim per server (UTC) day; day must be currentDay + 1. Puts the day's present in the mailbox.</summary>
+    // one claim per server (UTC) day, day = currentDay + 1
     object LoginBonusAdd(Req r, Player p)
     {
         int day = r.Int("day");
@@ -284,7 +281,7 @@ internal sealed class GameApi
         return (s, sp, S.Stories.First(x => x.ID == s.StoryID));
     }
 
-    /// <summary>Only a next or already-read scenario starts. Starting the first scenario of a finished story starts it over with affection reset.</summary>
+    // a next or read scenario; the first one of a finished story starts it over (affection reset)
     object ScenarioStart(Req r, Player p)
     {
         var (s, sp, story) = Main(r, p);
@@ -293,8 +290,7 @@ internal sealed class GameApi
         return StartJson(s, "scenarioID");
     }
 
-    /// <summary>Finishing a next scenario checks its point requirements, spends its mission points, adds story points (base + choice), marks it read
-    /// (with its route) and moves the story on; re-finishing a read one changes nothing.</summary>
+    // checks requirements, spends mission points, adds story points (1 + choice), marks read (with route), moves on; a read one changes nothing
     object ScenarioFinish(Req r, Player p)
     {
         var (s, sp, story) = Main(r, p);
@@ -367,8 +363,7 @@ internal sealed class GameApi
         return new { minigameID = q.ID, question = q.Text, selections = q.Selections.Select(x => new { selection = x }).ToArray() };
     }
 
-    /// <summary>Answer (minigameID, selection 1-3): 3 mission points if right, else 1; skipCount n (1-10): 2n; skipCount 999: the last reward again, once.
-    /// Added to storyID's story and, when an event is joined and running, to eventStoryID's event story.</summary>
+    // mission points: right answer 3, wrong 1; skipCount n (1-10) 2n; skipCount 999 the last reward again, once. To storyID and a running eventStoryID.
     object MiniGamePlay(Req r, Player p)
     {
         int skip = r.IntOrNull("skipCount") ?? 0, gain; string tips = "";
@@ -393,12 +388,11 @@ internal sealed class GameApi
     object GachaDetail(Req r, Player p)
     {
         var g = FindGacha(r);
-        return new { gachas = new { gachaID = g.ID, items = g.Presents.Select(id => S.PresentTemplates[id]).Select(t => new { presentID = t.ID, have = p.GachaOwned.Contains(t.ID),
+        return new { gachas = new { gachaID = g.ID, items = g.Presents.Select(id => S.PresentTemplates[id]).Select(t => new { have = p.GachaOwned.Contains(t.ID),
             imagePath = t.Image, presentTitle = t.Title, presentDescription = t.Description, items = t.Items.Select(i => new { itemSideStoryID = i.SideStoryID }).ToArray() }).ToArray() } };
     }
 
-    /// <summary>Draws (seeded) without repeats from the items not yet owned: one, or all of them when all=true; costs usePaidPoint gems each.
-    /// Each drawn item is owned at once and put in the mailbox (using it unlocks its side story).</summary>
+    // draws unowned items (one, or all when all=true) at usePaidPoint gems each; each is owned at once and mailed (using it unlocks its side story)
     object GachaPlay(Req r, Player p)
     {
         var g = FindGacha(r);
@@ -422,7 +416,6 @@ internal sealed class GameApi
         purchaseLimit = s.Limit, purchasedCount = p.ShopBought.GetValueOrDefault(s.ID), characterIDs = s.Charas, isExtraItem = false,
         items = S.PresentTemplates[s.Present].Items.Select(i => new { sideStoryID = i.SideStoryID }).ToArray() }).ToArray() };
 
-    /// <summary>Pays pointPrice x amount hearts (purchaseType "point"), within purchaseLimit; the item applies at once.</summary>
     object ShopItemBuy(Req r, Player p)
     {
         var s = S.ShopItems.FirstOrDefault(x => x.ID == r["shopItemID"]) ?? throw Err("shop item not found", 404);
@@ -461,7 +454,7 @@ internal sealed class GameApi
         return d;
     }
 
-    /// <summary>Body (JSON or form): answerA..D arrays of 1-4 for the started category. First play of a category in a month adds 5 hearts (addPoint).</summary>
+    // answerA..D (JSON body or form) for the started category; a category's first play in a month adds 5 hearts
     object CheckFinish(Req r, Player p)
     {
         var cat = p.PendingCheck ?? throw Err("check not started");
@@ -532,7 +525,7 @@ internal sealed class GameApi
             progress = ep == null ? 0 : ep.EndsCleared.Count > 0 ? 100 : 100 * main.Count(s => ep.Read.Contains(s.ID)) / main.Count };
     }).ToArray() };
 
-    /// <summary>Joins (ending any joined event). Re-joining a played event costs needCoin gems; short of them answers accept "short coin".</summary>
+    // re-joining a played event costs needCoin gems, else accept = "short coin"
     object EventStart(Req r, Player p)
     {
         var e = S.Events.FirstOrDefault(x => x.ID == r["eventID"]) ?? throw Err("event not found", 404);
@@ -579,8 +572,7 @@ internal sealed class GameApi
         return d;
     }
 
-    /// <summary>Like user/scenario/finish, with points x50/x10. The first end of the run mails the clear present (clearPresentID); the first happy end
-    /// also the special one (specialPresentIDs); an end lists the read ends of its route (clearReadScenarios).</summary>
+    // the run's first end mails the clear present, its first happy end the special one
     object EventScenarioEnd(Req r, Player p)
     {
         var (e, ep, s, sp) = EventScenario(r, p);

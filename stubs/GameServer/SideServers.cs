@@ -1,5 +1,5 @@
-// Stand-ins for the game's other servers that cannot be had: the asset file server
-// (Welletec8Sever.url), the authoring tools' PHP registration stores, and the cake/ JSON API.
+// Stand-ins for the game's other servers that cannot be had: the asset file server (Welletec8Sever.url),
+// the authoring tools' PHP registration stores, and the cake/ JSON API.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,8 +11,8 @@ using System.Text.RegularExpressions;
 
 namespace GameServer;
 
-/// <summary>Serves files from a folder. "amazonaws.com/&lt;bucket&gt;/" prefixes (as in asset/get's fileURL) are
-/// skipped; with a decoder, a request for an encoded cache name (the game's /android/&lt;name&gt;) is mapped back.</summary>
+/// <summary>Serves files from a folder. An "amazonaws.com/&lt;bucket&gt;/" prefix (asset/get's fileURL) is skipped; with a decoder,
+/// the encoded cache name the game requests (&lt;url&gt;/android/&lt;name&gt;) is mapped back to the plain file name.</summary>
 internal sealed class AssetServer
 {
     readonly string root; readonly Func<string, string> decoder; readonly Func<string> baseUrl;
@@ -20,27 +20,18 @@ internal sealed class AssetServer
 
     public (int, string, byte[]) Serve(string rel)
     {
-        if (root == null) return (404, "text/plain", Encoding.UTF8.GetBytes("no asset folder"));
         var segs = rel.Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToList();
         if (segs.Count > 2 && segs[0] == "amazonaws.com") segs.RemoveRange(0, 2);
         var tries = new List<string> { string.Join("/", segs) };
-        if (decoder != null && segs.Count > 0)
-        {
-            string plain = null;
-            try { plain = decoder(segs[^1]); } catch { }
-            if (!string.IsNullOrEmpty(plain))
-                tries.AddRange(new[] { string.Join("/", segs.Take(segs.Count - 1).Append(plain)), "android/" + plain, plain });
-        }
-        var full = Path.GetFullPath(root);
-        foreach (var t in tries)
-        {
-            var f = Path.GetFullPath(Path.Combine(full, t));
-            if (f.StartsWith(full, StringComparison.Ordinal) && File.Exists(f)) return (200, "application/octet-stream", File.ReadAllBytes(f));
-        }
-        return (404, "text/plain", Encoding.UTF8.GetBytes("not found"));
+        string plain = null;
+        if (decoder != null && segs.Count > 0) try { plain = decoder(segs[^1]); } catch { }
+        if (!string.IsNullOrEmpty(plain)) tries.AddRange(new[] { string.Join("/", segs.SkipLast(1).Append(plain)), "android/" + plain, plain });
+        var full = root == null ? null : Path.GetFullPath(root);
+        var hit = full == null ? null : tries.Select(t => Path.GetFullPath(Path.Combine(full, t))).FirstOrDefault(f => f.StartsWith(full, StringComparison.Ordinal) && File.Exists(f));
+        return hit == null ? (404, "text/plain", Encoding.UTF8.GetBytes("not found")) : (200, "application/octet-stream", File.ReadAllBytes(hit));
     }
 
-    /// <summary>The files under &lt;root&gt;/android (or &lt;root&gt;) as asset/get entries: assetID "&lt;name&gt;_android".</summary>
+    /// <summary>Files under &lt;root&gt;/android (or &lt;root&gt;) as asset/get entries, assetID "&lt;name&gt;_android".</summary>
     public List<Asset> List()
     {
         if (root == null || !Directory.Exists(root)) return new List<Asset>();
@@ -48,33 +39,23 @@ internal sealed class AssetServer
         return Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal).Select(f =>
         {
             var t = File.GetLastWriteTimeUtc(f);
-            return new Asset(Path.GetFileName(f) + "_android", baseUrl() + "assets/amazonaws.com/nbpt/android/" + Uri.EscapeDataString(Path.GetFileName(f)),
-                new DateTime(t.Year, t.Month, t.Day, t.Hour, t.Minute, t.Second, DateTimeKind.Utc));
+            return new Asset(Path.GetFileName(f) + "_android", baseUrl() + "assets/amazonaws.com/nbpt/android/" + Uri.EscapeDataString(Path.GetFileName(f)), t.AddTicks(-(t.Ticks % TimeSpan.TicksPerSecond)));
         }).ToList();
     }
 }
 
-/// <summary>The authoring tools' php/&lt;Name&gt;.php endpoints: a folder per kind (Item, Shop, Event, EventRoute,
-/// EventRoute_Scenario, Scenario, Still, Image, Resources), with dirname/dirname1/dirname2 as subfolders.
-/// New*Count answers the next free number, UpLoad* stores the "file" part, Get*List a JSON array of names,
-/// Get*Data / GetImageData / DownloadResources the file named by "filename", Delete* removes it.</summary>
+/// <summary>The authoring tools' php/&lt;Name&gt;.php: one folder per kind (Item, Shop, Event, EventRoute, EventRoute_Scenario, Scenario, Still,
+/// Image, Resources), with the dirname/dirname1/dirname2 fields as subfolders. New*Count answers the next free number, UpLoad* stores the
+/// "file" part, Get*List answers a JSON array of names, Get*Data/GetImageData/DownloadResources the file named by "filename", Delete* removes it.</summary>
 internal sealed class PhpStore
 {
     public readonly string Root;
     public PhpStore(string root) { Root = root; Directory.CreateDirectory(root); }
 
-    static string Kind(string n)
-    {
-        if (n == "upload") return "Scenario";
-        if (n == "UpLoadPNG" || n == "GetImageData") return "Image";
-        if (n == "UpLoadFile" || n.Contains("Resources")) return "Resources";
-        var k = Regex.Replace(n, "^(New|UpLoad|Upload|Get|Delete|Download)", "");
-        k = Regex.Replace(k, "(Count|List|Data|FileName|Date|CreateTime)$", "").Replace("Registration", "");
-        return Regex.Replace(k, "Data$", "").Trim('_');
-    }
-
+    static string Kind(string n) => n == "upload" ? "Scenario" : n is "UpLoadPNG" or "GetImageData" ? "Image" : n == "UpLoadFile" || n.Contains("Resources") ? "Resources"
+        : Regex.Replace(Regex.Replace(Regex.Replace(n, "^(New|UpLoad|Get|Delete)", ""), "(Count|List|Data)$", "").Replace("Registration", ""), "Data$", "").Trim('_');
     static (int, string, byte[]) Text(string s, int status = 200) => (status, "text/plain; charset=utf-8", Encoding.UTF8.GetBytes(s));
-    static (int, string, byte[]) Json(object o) => (200, "application/json; charset=utf-8", JsonSerializer.SerializeToUtf8Bytes(o, GameServer.JsonOpts));
+    static (int, string, byte[]) Json(object o) => (200, "application/json; charset=utf-8", GameServer.Json(o));
     static string Safe(string s) => string.IsNullOrEmpty(s) ? null : Path.GetFileName(s.Replace('\\', '/'));
 
     public (int, string, byte[]) Handle(string name, Req r)
@@ -84,36 +65,29 @@ internal sealed class PhpStore
         var dir = new[] { r["dirname"], r["dirname1"], r["dirname2"] }.Select(Safe).Where(x => x != null).Aggregate(Path.Combine(Root, kind), Path.Combine);
         Directory.CreateDirectory(dir);
         var files = Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+        DateTime Time(string f) => File.GetLastWriteTimeUtc(Path.Combine(dir, f));
         string target = Safe(r["filename"]) ?? Safe(r["fileName"]);
         if (name.StartsWith("New") && name.EndsWith("Count"))
-            return Text((files.Select(f => Regex.Match(f, @"(\d+)(\.\w+)?$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture))
-                .DefaultIfEmpty(0).Max() + 1).ToString(CultureInfo.InvariantCulture));
+            return Text((files.Select(f => Regex.Match(f, @"(\d+)(\.\w+)?$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).DefaultIfEmpty(0).Max() + 1).ToString(CultureInfo.InvariantCulture));
         if (name.StartsWith("UpLoad") || name == "upload")
         {
             if (r.Files.Count == 0) return Text("no file", 400);
-            foreach (var (_, (fn, data)) in r.Files) File.WriteAllBytes(Path.Combine(dir, (r.Files.Count == 1 ? target : null) ?? Safe(fn) ?? "upload.bin"), data);
+            foreach (var (fn, data) in r.Files.Values) File.WriteAllBytes(Path.Combine(dir, (r.Files.Count == 1 ? target : null) ?? Safe(fn) ?? "upload.bin"), data);
             return Text("success");
         }
-        if (name == "GetResourcesDate")
-            return Json(files.ToDictionary(f => f, f => GameState.Fmt(File.GetLastWriteTimeUtc(Path.Combine(dir, f)))));
-        if (name == "GetResourcesCreateTime")
-            return Text(files.Length == 0 ? "0" : GameState.Fmt(files.Max(f => File.GetLastWriteTimeUtc(Path.Combine(dir, f)))));
+        if (name == "GetResourcesDate") return Json(files.ToDictionary(f => f, f => GameState.Fmt(Time(f))));
+        if (name == "GetResourcesCreateTime") return Text(files.Length == 0 ? "0" : GameState.Fmt(files.Max(Time)));
         if (name.EndsWith("List") || name == "GetResourcesFileName") return Json(files);
         if (target == null) return Text("invalid parameter: filename", 400);
         var path = Path.Combine(dir, target);
-        if (name.StartsWith("Delete"))
-        {
-            if (!File.Exists(path)) return Text("not found", 404);
-            File.Delete(path); return Text("deleted");
-        }
-        if (name.StartsWith("Get") || name.StartsWith("Download"))
-            return File.Exists(path) ? (200, target.EndsWith(".json") ? "application/json; charset=utf-8" : "application/octet-stream", File.ReadAllBytes(path)) : (404, "text/plain", new byte[0]);
-        return Text("unknown php: " + name, 404);
+        if (!File.Exists(path)) return (404, "text/plain", new byte[0]);
+        if (name.StartsWith("Delete")) { File.Delete(path); return Text("deleted"); }
+        return (200, target.EndsWith(".json") ? "application/json; charset=utf-8" : "application/octet-stream", File.ReadAllBytes(path));
     }
 }
 
-/// <summary>The cake/&lt;command&gt; JSON API (JsonRequestController): answers {returnCode, errorMessage, errorDetail, data}
-/// where data is a JSON string. Only "Gacha" exists: {gacha_id, times} -> {"output":[{"chara_card_id":n}]}.</summary>
+/// <summary>The cake/&lt;command&gt; JSON API (JsonRequestController): {returnCode, errorMessage, errorDetail, data} with data a JSON string.
+/// Only "Gacha" exists: {gacha_id, times 1-10} -> {"output":[{"chara_card_id":n}]}, n &lt; 2000 normal, &lt; 3000 rare, else SSR.</summary>
 internal sealed class CakeApi
 {
     readonly Random random;
@@ -121,16 +95,16 @@ internal sealed class CakeApi
 
     public (int, string, byte[]) Handle(string command, Req r)
     {
-        object Reply(int code, int err, string data) => new { returnCode = code, errorMessage = err, errorDetail = 0, data };
-        (int, string, byte[]) Send(int status, object o) => (status, "application/json; charset=utf-8", JsonSerializer.SerializeToUtf8Bytes(o, GameServer.JsonOpts));
-        if (command != "Gacha") return Send(404, Reply(404, 404, null));
+        (int, string, byte[]) Send(int status, int err, string data) => (status, "application/json; charset=utf-8",
+            GameServer.Json(new { returnCode = status == 200 ? 0 : status, errorMessage = err, errorDetail = 0, data }));
+        if (command != "Gacha") return Send(404, 404, null);
         int gacha = r.IntOrNull("gacha_id") ?? 1, times = r.IntOrNull("times") ?? 1;
-        if (gacha < 1 || gacha > 9 || times < 1 || times > 10) return Send(400, Reply(400, 1, null));
+        if (gacha < 1 || gacha > 9 || times < 1 || times > 10) return Send(400, 1, null);
         var cards = Enumerable.Range(0, times).Select(_ =>
         {
             int roll = random.Next(100), tier = roll < 3 ? 3000 : roll < 15 ? 2000 : 1000;
             return new { chara_card_id = tier + gacha * 100 + 1 + random.Next(tier == 1000 ? 20 : 5) };
         }).ToArray();
-        return Send(200, Reply(0, 0, JsonSerializer.Serialize(new { output = cards }, GameServer.JsonOpts)));
+        return Send(200, 0, JsonSerializer.Serialize(new { output = cards }, GameServer.JsonOpts));
     }
 }

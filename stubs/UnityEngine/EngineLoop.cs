@@ -29,7 +29,7 @@ namespace UnityEngine
         public static void Post(Action action) { lock (mainThread) mainThread.Enqueue(action); }
 
         /// <summary>True while a coroutine waits on something other than the clock or a frame (a request, a load).</summary>
-        public static bool Busy => behaviours.Any(b => b.coroutines.Any(c => !c.finished && c.WaitsOnWork));
+        public static bool Busy => Networking.UnityWebRequest.InFlight > 0 || behaviours.Any(b => b.coroutines.Any(c => !c.finished && c.WaitsOnWork));
 
         public static void Frame()
         {
@@ -56,11 +56,11 @@ namespace UnityEngine
         /// <summary>Runs frames until nothing waits on a request or load, or the frame limit is reached.</summary>
         public static void RunUntilIdle(int maxFrames = 2000)
         {
-            for (int i = 0; i < maxFrames; i++)
+            for (int i = 0, quiet = 0; i < maxFrames && quiet < 10; i++)
             {
                 Frame();
-                if (Busy) System.Threading.Thread.Sleep(1);
-                else if (i > 2 && !SceneManagement.SceneManager.HasPending) return;
+                if (Busy || SceneManagement.SceneManager.HasPending) { quiet = 0; System.Threading.Thread.Sleep(1); }
+                else quiet++;
             }
         }
 

@@ -73,6 +73,9 @@ namespace UnityEngine.Networking
     {
         public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbDELETE = "DELETE";
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        static int inFlight;
+        /// <summary>Requests sent and not yet handed back to the player loop.</summary>
+        public static int InFlight => inFlight;
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         UnityWebRequestAsyncOperation operation;
 
@@ -131,6 +134,7 @@ namespace UnityEngine.Networking
             if (operation != null) return operation;
             operation = new UnityWebRequestAsyncOperation { webRequest = this };
             if (downloadHandler == null) downloadHandler = new DownloadHandlerBuffer();
+            System.Threading.Interlocked.Increment(ref inFlight);
             Task.Run(Run);
             return operation;
         }
@@ -174,6 +178,7 @@ namespace UnityEngine.Networking
                 downloadHandler.Received(body ?? new byte[0]);
                 isDone = true;
                 operation.Complete();
+                System.Threading.Interlocked.Decrement(ref inFlight);
             });
         }
 
