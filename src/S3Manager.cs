@@ -31,7 +31,7 @@ public class S3Manager : MonoBehaviour {
 				mInstance = gameObject.AddComponent<S3Manager>();
 				DontDestroyOnLoad(gameObject);
 			}
-			Cyvotor.Assert.NonNull(mInstance);
+			Assert.NonNull(mInstance);
 			return mInstance;
 		}
 	}

@@ -214,6 +214,8 @@ namespace UnityEngine
         public static void Label(Rect r, string text, GUIStyle style) { }
         public static bool Button(Rect r, string text) => false;
         public static void Box(Rect r, string text) { }
+        public static string TextArea(Rect r, string text) => text;
+        public static void DrawTexture(Rect r, Texture image) { }
         public static Color color { get; set; }
     }
 }
