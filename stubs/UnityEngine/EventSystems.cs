@@ -164,8 +164,8 @@ namespace UnityEngine.EventSystems
 
     public class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler, ISubmitHandler, IMoveHandler, IDragHandler, IBeginDragHandler, IEndDragHandler
     {
-        public class TriggerEvent : UnityEvent<BaseEventData> { }
-        public class Entry { public EventTriggerType eventID = EventTriggerType.PointerClick; public TriggerEvent callback = new TriggerEvent(); }
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+        [Serializable] public class Entry { public EventTriggerType eventID = EventTriggerType.PointerClick; public TriggerEvent callback = new TriggerEvent(); }
         public List<Entry> triggers = new List<Entry>();
         void Run(EventTriggerType id, BaseEventData d) { foreach (Entry e in triggers.ToArray()) if (e.eventID == id) e.callback.Invoke(d); }
         public virtual void OnPointerClick(PointerEventData d) => Run(EventTriggerType.PointerClick, d);

@@ -86,37 +86,57 @@ namespace UnityEngine
             GameObject clone = srcGo.CloneTree(parent, map);
             clone.name = srcGo.name + "(Clone)";
             foreach (var kv in map)
-                if (kv.Value is Component c && !(c is Transform)) RemapFields(c, map);
+                if (kv.Value is Component c && !(c is Transform)) CopySerialized(kv.Key, c, map);
             clone.ActivateTree();
             return original is GameObject ? clone : map[original];
         }
 
-        static void RemapFields(object target, Dictionary<Object, Object> map)
+        // Unity makes a clone's components anew and copies their serialized data deeply, pointing
+        // references inside the copied hierarchy at the copies; references outside it stay. The
+        // engine's own components are copied whole; a game class copies its public and
+        // [SerializeField] fields, and its other fields keep their initial values.
+        static void CopySerialized(object source, object target, Dictionary<Object, Object> map, int depth = 0)
         {
-            for (Type t = target.GetType(); t != null && t != typeof(Component); t = t.BaseType)
-            {
+            for (Type t = target.GetType(); t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    object v = f.GetValue(target);
-                    if (v is Object o && map.TryGetValue(o, out Object mapped)) f.SetValue(target, mapped);
-                    else if (v is Array arr && !f.FieldType.GetElementType().IsPrimitive)
-                    {
-                        Array copy = (Array)arr.Clone();
-                        for (int i = 0; i < copy.Length; i++)
-                            if (copy.GetValue(i) is Object e && map.TryGetValue(e, out Object m)) copy.SetValue(m, i);
-                        f.SetValue(target, copy);
-                    }
-                    else if (v is IList list && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
-                    {
-                        IList copy = (IList)Activator.CreateInstance(f.FieldType);
-                        foreach (object e in list) copy.Add(e is Object eo && map.TryGetValue(eo, out Object m) ? m : e);
-                        f.SetValue(target, copy);
-                    }
+                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    bool engine = t.Assembly == typeof(Object).Assembly;
+                    if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+                    f.SetValue(target, RemapValue(f.GetValue(source), map, depth));
                 }
-            }
         }
 
-        internal Object ShallowCopy() => (Object)MemberwiseClone();
+        static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        static object RemapValue(object v, Dictionary<Object, Object> map, int depth)
+        {
+            if (v == null || depth > 8) return v;
+            if (v is Object o) return map.TryGetValue(o, out Object mapped) ? mapped : v;
+            Type type = v.GetType();
+            if (v is Array arr)
+            {
+                if (type.GetElementType().IsPrimitive || type.GetElementType() == typeof(string)) return v;
+                Array copy = (Array)arr.Clone();
+                for (int i = 0; i < copy.Length; i++) copy.SetValue(RemapValue(copy.GetValue(i), map, depth + 1), i);
+                return copy;
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                IList copy = (IList)Activator.CreateInstance(type);
+                foreach (object e in (IList)v) copy.Add(RemapValue(e, map, depth + 1));
+                return copy;
+            }
+            if (type.IsClass && type.IsSerializable && !(v is Delegate) && type.Namespace?.StartsWith("System") != true)
+            {
+                object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true) : memberwiseClone.Invoke(v, null);
+                CopySerialized(v, copy, map, depth + 1);
+                return copy;
+            }
+            return v;
+        }
+
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
@@ -216,8 +236,8 @@ namespace UnityEngine
             foreach (Component c in components)
             {
                 if (c is Transform) continue;
-                Component copy = (Component)c.ShallowCopy();
-                copy.ResetForClone(go);
+                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                copy.attach(go);
                 go.components.Add(copy);
                 map[c] = copy;
             }
@@ -348,7 +368,6 @@ namespace UnityEngine
     {
         GameObject owner;
         internal void attach(GameObject go) { owner = go; }
-        internal virtual void ResetForClone(GameObject go) { owner = go; destroyed = false; }
 
         public GameObject gameObject => owner;
         public Transform transform => owner?.transform;
@@ -393,16 +412,8 @@ namespace UnityEngine
 
     public partial class MonoBehaviour : Behaviour
     {
-        internal bool awoken, started, onEnableCalled;
+        [NonSerialized] internal bool awoken, started, onEnableCalled;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-        List<Coroutine> running => coroutines;
-
-        internal override void ResetForClone(GameObject go)
-        {
-            base.ResetForClone(go);
-            awoken = started = onEnableCalled = false;
-            typeof(MonoBehaviour).GetField("coroutines", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, new List<Coroutine>());
-        }
 
         internal void BecameActive()
         {

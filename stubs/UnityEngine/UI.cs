@@ -193,7 +193,7 @@ namespace UnityEngine.UI
 
     public partial class Button : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public class ButtonClickedEvent : UnityEvent { }
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
         void Press() { if (IsActive() && IsInteractable()) onClick.Invoke(); }
         public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) Press(); }
@@ -211,7 +211,7 @@ namespace UnityEngine.UI
 
     public partial class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public class ToggleEvent : UnityEvent<bool> { }
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         bool on;
         ToggleGroup toggleGroup;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
@@ -240,7 +240,7 @@ namespace UnityEngine.UI
     public partial class Slider : Selectable
     {
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-        public class SliderEvent : UnityEvent<float> { }
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
         float current;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
         public float minValue { get; set; }
@@ -268,7 +268,7 @@ namespace UnityEngine.UI
     public partial class Scrollbar : Selectable
     {
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-        public class ScrollEvent : UnityEvent<float> { }
+        [Serializable] public class ScrollEvent : UnityEvent<float> { }
         float current;
         public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
         public float size { get; set; } = 0.2f;
@@ -282,7 +282,7 @@ namespace UnityEngine.UI
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
         public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
+        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         Vector2 normalized = new Vector2(0, 1);
         public RectTransform content { get; set; }
         public RectTransform viewport { get; set; }
@@ -312,8 +312,8 @@ namespace UnityEngine.UI
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         public enum InputType { Standard, AutoCorrect, Password }
-        public class OnChangeEvent : UnityEvent<string> { }
-        public class SubmitEvent : UnityEvent<string> { }
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
         string value = "";
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
@@ -377,7 +377,7 @@ namespace UnityEngine.UI
             public string text { get; set; }
             public Sprite image { get; set; }
         }
-        public class DropdownEvent : UnityEvent<int> { }
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
         int selected;
         public List<OptionData> options { get; set; } = new List<OptionData>();
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
