@@ -19,8 +19,11 @@ public class MyWebRequest : MonoBehaviour
     /// last value yielded is a bool: true when the call ended without a handled error, false
     /// otherwise. Callers read it from the enumerator's Current after the coroutine finishes.
     /// </summary>
-    public static IEnumerator Post(string url, ErrorDialogType errorDialogType, WWWForm form = null, bool eventSystemActiveChange = true, string dialogText = null, string postJson = null)
+    public static IEnumerator Post(string url, ErrorDialogType errorDialogType, WWWForm form = null, bool eventSystemActiveChange = true, string dialogText = null, string postJson = null, bool isMustGet = false, bool allowNoTokenPost = false)
     {
+        // isMustGet: the reply is needed to go on, so a server error is shown and retried, never given up.
+        if (isMustGet && errorDialogType != ErrorDialogType.NONE_RETRY)
+            errorDialogType = ErrorDialogType.OK_RETRY;
         // Cleared on every call so an error from an earlier request is not mistaken for this one.
         // It is set again only when an HTTP error body parses.
         NBPTMainSystem.apiError = null;
@@ -46,7 +49,9 @@ public class MyWebRequest : MonoBehaviour
             
             UnityWebRequest request = UnityWebRequest.Post(
                 NBPTMainSystem.apiURL + url, form);
-            request.SetRequestHeader("X-USER-TOKEN", NBPTMainSystem.userToken);
+            // allowNoTokenPost: with no token yet, the request goes out without the header.
+            if (!allowNoTokenPost || !string.IsNullOrEmpty(NBPTMainSystem.userToken))
+                request.SetRequestHeader("X-USER-TOKEN", NBPTMainSystem.userToken);
             // A JSON body replaces the form as the upload. The download buffer is set again so
             // downloadHandler.text can still be read by the handlers and error parsing.
             if(postJson != null)
@@ -59,6 +64,7 @@ public class MyWebRequest : MonoBehaviour
             // Execution continues after the request completes. isNetworkError and isHttpError are
             // read only after this point.
             yield return request.Send();
+            responseCode = request.responseCode;
             
             // A network error always leads to another attempt, whatever errorDialogType is. The
             // dialog only decides whether the user sees a message before that retry. With NONE the
@@ -151,6 +157,8 @@ public class MyWebRequest : MonoBehaviour
                     // Ends immediately with false and shows no dialog. Input that was turned off
                     // above is not turned back on here.
                     case ErrorDialogType.NONE:
+                        responseCode = 0;
+                        WebRequestManager.ret = false;
                         yield return false;
                         yield break;
                     // Retries silently until the request succeeds.
@@ -162,9 +170,22 @@ public class MyWebRequest : MonoBehaviour
             break;
         }
         
+        if (!result)
+            responseCode = 0;
+        WebRequestManager.ret = result;
         yield return result;
         yield break;
     } 
+    
+    private static long responseCode;
+
+    /// <summary>
+    /// HTTP status of the last Post; 0 when that Post ended without success.
+    /// </summary>
+    public static long getResponseCode()
+    {
+        return responseCode;
+    }
     
     /// <summary>
     /// Returns true only for an HTTP error whose body parses as APIError and that is not excepted
@@ -614,7 +635,7 @@ public class MyWebRequest : MonoBehaviour
         NBPTMainSystem.userStatus.userID = v.userID.Value;
         
         //１つだけ保護
-        string langType = PlayerPrefs.GetString("nbpt_language_type", "_ja");
+        int langType = PlayerPrefs.GetInt("nbpt_language_type", 3);
         //１つだけ保護
         int firstStartUp = PlayerPrefs.GetInt("nbpt_first_startup", 0);
         int firstPrivacyPolicy = PlayerPrefs.GetInt("nbpt_first_privacy_policy", 0);
@@ -638,7 +659,7 @@ public class MyWebRequest : MonoBehaviour
         NBPTMainSystem.miniGameGauge = NBPTMainSystem.miniGameGaugeMax;
         
         //初期化して消えてしまったら困る保護
-        PlayerPrefs.SetString("nbpt_language_type", langType);
+        PlayerPrefs.SetInt("nbpt_language_type", langType);
         //１つだけ保護
         PlayerPrefs.SetInt("nbpt_first_startup", firstStartUp);
         PlayerPrefs.SetInt("nbpt_first_privacy_policy", firstPrivacyPolicy);

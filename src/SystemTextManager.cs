@@ -238,6 +238,13 @@ public class SystemText{
     }
 
     /// <summary>
+    /// 置き換える文字列が1つのとき用。
+    /// </summary>
+    public static string TextReplace( string text , string target , string str ){
+        return TextReplace( text , target , new string[] { str } );
+    }
+
+    /// <summary>
     /// Picks the text for the language returned by Config.GetLanguage. Any code other than "_en",
     /// "_fr" or "_de", including null, falls through to Japanese. Tabs are stripped from the
     /// result. A missing language entry or null text in the JSON throws NullReferenceException

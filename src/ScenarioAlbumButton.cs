@@ -1,0 +1,28 @@
+using UnityEngine;
+
+/// <summary>
+/// シナリオアルバムのサイドストーリー1話分のボタン。既読なら NEW アイコンを消す。
+/// </summary>
+public class ScenarioAlbumButton : MonoBehaviour
+{
+    public string sideStoryID;
+    public bool isReaded;
+    public GameObject newIcon;
+
+    void Start()
+    {
+        NBPTMainSystem.SideStoryData data = NBPTMainSystem.GetSideStoryData(sideStoryID);
+        if (data != null)
+        {
+            isReaded = data.read;
+        }
+    }
+
+    void Update()
+    {
+        if (newIcon != null)
+        {
+            newIcon.SetActive(!isReaded);
+        }
+    }
+}
