@@ -17,6 +17,12 @@ public class AlphaMotion : MonoBehaviour
 
     public byte motiontype;// 0:None 1:Show 2:Hide 3:Loop
 
+    /// <summary>Names of the motiontype values.</summary>
+    public static class MOTION_TYPE
+    {
+        public const byte FADE_OUT = 2;
+    }
+
     public bool _canvasgroup;
     public bool _image;
 

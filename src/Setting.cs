@@ -1,13 +1,17 @@
 /// <summary>
-/// ビルドの種類。Dev ではデバッグトップ（ScriptWorkTitle）を出さない。
+/// ビルドの種類と接続先。Dev ではデバッグトップ（ScriptWorkTitle）を出さない。接続先は起動側（host）が
+/// このマシン上のサーバーに向ける。
 /// </summary>
 public static class Setting
 {
     public enum buildTypeEnum
     {
         Dev,
-        Release
+        Debug
     }
 
-    public static buildTypeEnum BuildType = buildTypeEnum.Release;
+    public static buildTypeEnum BuildType = buildTypeEnum.Dev;
+
+    /// <summary>The game's API base, ending in "/".</summary>
+    public static string apiURL = "http://127.0.0.1/";
 }

@@ -75,7 +75,7 @@ public class SystemMenu : MonoBehaviour {
 	void OnEnable() {
 		// Any voice playing when the menu opens is stopped, and the menu restarts from its initial
 		// position.
-		audiomanager.StopVoice(0f);
+		audiomanager.StopVoice(0);
 		InitShow();
 	}
 
@@ -139,9 +139,9 @@ public class SystemMenu : MonoBehaviour {
 
 			if (loadasync != null) {
 				if (loadasync.progress >= 0.9f) {
-					StartCoroutine(audiomanager.StopBGM(0f));
-					StartCoroutine(audiomanager.StopSEAll(0f));
-					audiomanager.StopVoice(0f);
+					StartCoroutine(audiomanager.StopBGM(0));
+					StartCoroutine(audiomanager.StopSEAll(0));
+					audiomanager.StopVoice(0);
 					loadasync.allowSceneActivation = true;
 					EventSystem.current.SetSelectedGameObject(null);
 				}
@@ -427,10 +427,10 @@ public class SystemMenu : MonoBehaviour {
 		}
 
 		if (FileManager.myDialog.GetReturnYESNO()) {
-			audiomanager.StopVoice(0f);
-			StartCoroutine(audiomanager.StopBGM(0f));
-			StartCoroutine(audiomanager.StopSEAll(0f));
-			StartCoroutine(audiomanager.StopLSE(0f, 0f));
+			audiomanager.StopVoice(0);
+			StartCoroutine(audiomanager.StopBGM(0));
+			StartCoroutine(audiomanager.StopSEAll(0));
+			StartCoroutine(audiomanager.StopLSE(0, 0));
 			filemanager.InitSpriteDic();
 			FileManager.objlist.Clear();
 			ADVManager.initbacklog = true;
@@ -487,10 +487,10 @@ public class SystemMenu : MonoBehaviour {
 				scene = "CGmode";
 			}
 
-			audiomanager.StopVoice(0f);
-			StartCoroutine(audiomanager.StopBGM(0f));
-			StartCoroutine(audiomanager.StopSEAll(0f));
-			StartCoroutine(audiomanager.StopLSE(0f, 0f));
+			audiomanager.StopVoice(0);
+			StartCoroutine(audiomanager.StopBGM(0));
+			StartCoroutine(audiomanager.StopSEAll(0));
+			StartCoroutine(audiomanager.StopLSE(0, 0));
 			filemanager.InitSpriteDic();
 			FileManager.objlist.Clear();
 			ADVManager.initbacklog = true;

@@ -116,6 +116,7 @@ namespace UnityEngine
         public Object[] LoadAllAssets() => entries.Keys.Select(k => LoadAsset(k)).ToArray();
         public T[] LoadAllAssets<T>() where T : Object => entries.Keys.Select(k => LoadAsset(k, typeof(T)) as T).Where(x => x != null).ToArray();
         public void Unload(bool unloadAllLoadedObjects) { open.Remove(this); destroyed = true; }
+        public AsyncOperation UnloadAsync(bool unloadAllLoadedObjects) { Unload(unloadAllLoadedObjects); var op = new AsyncOperation(); op.Complete(); return op; }
         public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (AssetBundle b in open.ToArray()) b.Unload(unloadAllObjects); }
     }
 

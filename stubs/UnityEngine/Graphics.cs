@@ -145,6 +145,43 @@ namespace UnityEngine
         public void SetInt(string name, int v) => props[name] = (float)v;
     }
 
+    public static class ColorUtility
+    {
+        // "#RGB", "#RRGGBB", "#RRGGBBAA" or a colour name.
+        public static bool TryParseHtmlString(string s, out Color color)
+        {
+            color = Color.white;
+            if (string.IsNullOrEmpty(s)) return false;
+            switch (s.ToLowerInvariant())
+            {
+                case "white": color = Color.white; return true;
+                case "black": color = Color.black; return true;
+                case "red": color = Color.red; return true;
+                case "green": color = Color.green; return true;
+                case "blue": color = Color.blue; return true;
+                case "yellow": color = Color.yellow; return true;
+                case "grey": case "gray": color = Color.gray; return true;
+                case "clear": color = Color.clear; return true;
+            }
+            if (s[0] != '#') return false;
+            string h = s.Substring(1);
+            if (h.Length == 3 || h.Length == 4) h = string.Concat(System.Linq.Enumerable.Select(h, c => new string(c, 2)));
+            if (h.Length == 6) h += "FF";
+            if (h.Length != 8 || !uint.TryParse(h, System.Globalization.NumberStyles.HexNumber, null, out uint v)) return false;
+            color = new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
+            return true;
+        }
+    }
+
+    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
+
+    public static class Handheld
+    {
+        /// <summary>Every movie the game asked to play full screen, newest last.</summary>
+        public static readonly List<string> PlayedMovies = new List<string>();
+        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode mode) { PlayedMovies.Add(path); return true; }
+    }
+
     public static class Graphics
     {
         public static void Blit(Texture source, RenderTexture dest) { }

@@ -305,6 +305,8 @@ namespace UnityEngine.UI
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }
         public virtual void OnScroll(PointerEventData data) { }
+        public virtual void SetLayoutHorizontal() { }
+        public virtual void SetLayoutVertical() { }
     }
 
     public partial class InputField : Selectable, IPointerClickHandler, ISubmitHandler
@@ -346,7 +348,8 @@ namespace UnityEngine.UI
         public void SetTextWithoutNotify(string v) { value = v ?? ""; if (textComponent != null) textComponent.text = value; }
         public void ActivateInputField() { isFocused = true; }
         public void DeactivateInputField() { isFocused = false; }
-        public void ForceLabelUpdate() { }
+        public void ForceLabelUpdate() => UpdateLabel();
+        protected void UpdateLabel() { if (textComponent != null) textComponent.text = value; }
         /// <summary>The user types into the field and leaves it (the host's "type" step).</summary>
         public void Type(string typed)
         {
