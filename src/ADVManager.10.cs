@@ -8,6 +8,52 @@ using LitJson;
 
 public partial class ADVManager : MonoBehaviour
 {
+	/// <summary>
+	/// シナリオを読み込んで再生する。変更可能フォルダ、Resources の順に探し、どちらにもなければ
+	/// エディタのプレビュー文か、サーバーから受け取ったシナリオデータを使う
+	/// </summary>
+	IEnumerator ReadScript (string name)
+	{
+		ADVManager.scenario = name;
+		string scenarioText = null;
+		if (filemanager.FileExists (name)) {
+			scenarioText = File.ReadAllText (filemanager.ScenarioFilePath (name), System.Text.Encoding.UTF8);
+		} else {
+			TextAsset textAsset = Resources.Load<TextAsset> ("scenario/" + Path.GetFileNameWithoutExtension (name));
+			if (textAsset != null) {
+				scenarioText = textAsset.text;
+			}
+		}
+		if (scenarioText == null) {
+			bool preview = false;
+			if (ADVManager.BoolDic.TryGetValue ("StoryManager", out preview) && preview) {
+				scenarioText = CreateStoryManager.scenarioText;
+			} else if (ADVManager.BoolDic.TryGetValue ("EventRoot_Scenario_Manager", out preview) && preview) {
+				scenarioText = CreateEventRoot_Scenario_Manager.scenarioText;
+			} else if (NBPTMainSystem.isSideStoryPlay) {
+				scenarioText = ConvertJsonScenarioText (NBPTMainSystem.sideStoryStart);
+			} else if (NBPTMainSystem.isEventStoryPlay) {
+				scenarioText = ConvertJsonScenarioText (NBPTMainSystem.eventScenarioStart);
+			} else {
+				scenarioText = ConvertJsonScenarioText (NBPTMainSystem.scenarioStart);
+			}
+			// The read marks are keyed by scenario ID, so a scenario that is not among the
+			// resources takes 9999, the ID the editors give their preview scenario.
+			if (!ADVManager.ScenarioID.ContainsKey (Path.GetFileNameWithoutExtension (name))) {
+				ADVManager.ScenarioID [Path.GetFileNameWithoutExtension (name)] = 9999;
+			}
+		}
+
+		//行ジャンプ：指定行までを読み飛ばして状態を作ってから、その行から再生する
+		if (ADVManager.skipToPointLineFlag) {
+			yield return MultiReadScript (ReadScriptMode.SkipLine, new StringReader (scenarioText), true);
+			ADVManager.skipToPoint = false;
+			ADVManager.advReturn = true;
+			ADVManager.advReturnLine = ADVManager.skipToPointLine;
+		}
+		yield return MultiReadScript (ReadScriptMode.Normal, new StringReader (scenarioText), true);
+	}
+
 	public IEnumerator MultiReadScript (ReadScriptMode readScriptMode, StringReader sr, bool main, string scenariofilename = null)
 	{
 		string scenarioStr = sr.ReadToEnd ();
@@ -713,7 +759,7 @@ public partial class ADVManager : MonoBehaviour
 						}
 
 						if (readLine.IndexOf ("[aicatch]") != -1) {
-							yield return AiCatch ();
+							yield return AiCatchCoroutine ();
 						}
 						if (readLine.IndexOf ("[messageoff]") != -1) {
 							messagescript.MessageHide ();

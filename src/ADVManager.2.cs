@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -438,7 +439,7 @@ public partial class ADVManager : MonoBehaviour
 		switch (tmpprefabtype)
 		{
 			case CharaPrefabType.Designated:
-				if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.Server)
+				if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.AllServer)
 				{
 					// 本体
 					string name = tmpObj.transform.Find("base").GetComponent<Image>().sprite.name;
@@ -497,7 +498,7 @@ public partial class ADVManager : MonoBehaviour
 						k++;
 					}
 
-					if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.Server)
+					if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.AllServer)
 					{
 						tmpText = GetText.TextFromWebRequest(WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_CharaCSV + "common_typeA_" + CharaList[no] + tmpfilename + ".csv");
 					}
@@ -553,7 +554,7 @@ public partial class ADVManager : MonoBehaviour
 								// sprite and face parts are left as they are in the prefab.
 								if (csvline.Split(',')[0] != string.Empty)
 								{
-									if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.Server)
+									if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.AllServer)
 									{
 										tmpSprite = GetTexture2DorSprite.SpriteFromWebRequestAutoExtention(WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_CharaImage + csvline.Split(',')[0]);
 										tmpObj.transform.Find("base").GetComponent<Image>().sprite = tmpSprite;
@@ -634,7 +635,7 @@ public partial class ADVManager : MonoBehaviour
 						k++;
 					}
 
-					if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.Server)
+					if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.AllServer)
 					{
 						tmpText = GetText.TextFromWebRequest(WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_CharaCSV + "common_typeB_" + CharaList[no] + tmpfilename + ".csv");
 					}
@@ -690,7 +691,7 @@ public partial class ADVManager : MonoBehaviour
 								// 本体
 								if (csvline.Split(',')[0] != string.Empty)
 								{
-									if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.Server)
+									if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.AllServer)
 									{
 										tmpSprite = GetTexture2DorSprite.SpriteFromWebRequestAutoExtention(WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_CharaImage + csvline.Split(',')[0]);
 										tmpObj.transform.Find("base").GetComponent<Image>().sprite = tmpSprite;
@@ -790,6 +791,166 @@ public partial class ADVManager : MonoBehaviour
 
 		return  new GameObject[] { tmpObj, faceObj };
     }
+
+	/// <summary>
+	/// キャラ立ち絵の表示処理
+	/// Builds the body and face with BustUpShowCreateObjectFunc and fades the body in. Normal moves
+	/// it by movex/movey a frame from the start position, stopping at the end position. Rising and
+	/// SquatDown instead run through the three Y targets, each over its number of frames with
+	/// smoothstep easing, while the fade goes on. Enter, skip or the config screen finish at once.
+	/// </summary>
+	private IEnumerator BustUpShow(int no, int startposx, int endposx, float movex, int startposy, int endposy, float movey, float alpha, bool islayer, int layer, bool frontlayer, bool backlayer, int face, int cheek, BustUpShowHideMoveType movetype, float[] targets, float[] frames)
+	{
+		// 同じ位置にいる他のキャラの立ち絵を消す
+		DestroySamePositionChara(no, endposx);
+
+		GameObject bodyPrefab = null;
+		GameObject facePrefab = null;
+		BodyObjDic.TryGetValue(CharaList[no], out bodyPrefab);
+		FaceObjDic.TryGetValue(CharaList[no], out facePrefab);
+		// Skipping runs no look-ahead preload, so the prefabs are loaded by the file names of the
+		// current state, as CharaFunc does when it swaps a portrait while skipping.
+		if (skip || bodyPrefab == null)
+		{
+			string bodyFile = GetBustUpFileName(no);
+			if (bodyFile == null)
+			{
+				yield break;
+			}
+			string faceFile = GetBustUpFaceFileName(no);
+			if (faceFile == null || faceFile == string.Empty)
+			{
+				faceFile = Path.GetFileNameWithoutExtension(bodyFile) + "_face" + Path.GetExtension(bodyFile);
+			}
+			bodyPrefab = Resources.Load<GameObject>("chara/" + Path.GetFileNameWithoutExtension(bodyFile));
+			facePrefab = Resources.Load<GameObject>("chara/" + Path.GetFileNameWithoutExtension(faceFile));
+		}
+		if (bodyPrefab == null && PreLoadCharaObjectList[no].Count == 0)
+		{
+			yield break;
+		}
+
+		GameObject[] objs = BustUpShowCreateObjectFunc(no, startposx, startposy, face, cheek, islayer, layer, frontlayer, backlayer, bodyPrefab, facePrefab);
+		GameObject obj = objs[0];
+		if (obj == null)
+		{
+			yield break;
+		}
+		// A face with ChangeFace on its root is drawn as a child of the body's base; the other
+		// kind stays under the character renderer.
+		if (objs[1] != null && objs[1].GetComponent<ChangeFace>() != null)
+		{
+			objs[1].transform.SetParent(obj.transform.Find("base").transform, false);
+		}
+		CharaObjects[no] = obj;
+		CharaFaceObjects[no] = objs[1];
+
+		CanvasGroup canvasgroup = obj.GetComponent<CanvasGroup>();
+		if (movetype == BustUpShowHideMoveType.Normal)
+		{
+			float posx = startposx;
+			float posy = startposy;
+			while (canvasgroup.alpha < 1f && alpha > 0f)
+			{
+				if (obj == null)
+				{
+					yield break;
+				}
+				if (enterkey || skip || _config)
+				{
+					break;
+				}
+				canvasgroup.alpha += alpha;
+				posx += movex;
+				posy += movey;
+				if ((movex > 0f && posx > endposx) || (movex < 0f && posx < endposx))
+				{
+					posx = endposx;
+				}
+				if ((movey > 0f && posy > endposy) || (movey < 0f && posy < endposy))
+				{
+					posy = endposy;
+				}
+				obj.transform.localPosition = new Vector3((int)posx, (int)posy, 0);
+				yield return null;
+			}
+		}
+		else
+		{
+			for (int phase = 0; phase < targets.Length; phase++)
+			{
+				Vector3 frompos = obj.transform.localPosition;
+				Vector3 topos = new Vector3(endposx, targets[phase], 0);
+				float progress = 0f;
+				// A phase of zero frames snaps to its target in one update.
+				while (progress < 1f)
+				{
+					if (obj == null)
+					{
+						yield break;
+					}
+					if (enterkey || skip || _config)
+					{
+						phase = targets.Length;
+						break;
+					}
+					progress = (frames[phase] > 0f) ? progress + 1f / frames[phase] : 1f;
+					float rate = Mathf.Min(progress, 1f);
+					float smooth = rate * rate * (3f - 2f * rate);
+					Vector3 pos = (1f - smooth) * frompos + topos * smooth;
+					obj.transform.localPosition = new Vector3((int)pos.x, (int)pos.y, (int)pos.z);
+					canvasgroup.alpha = Mathf.Min(canvasgroup.alpha + alpha, 1f);
+					yield return null;
+				}
+			}
+		}
+		if (obj != null)
+		{
+			canvasgroup.alpha = 1f;
+			obj.transform.localPosition = new Vector3(endposx, endposy, 0);
+		}
+	}
+
+	/// <summary>
+	/// キャラ立ち絵の消去処理
+	/// Fades the body out from where it stands, moving it by movex/movey a frame, then destroys
+	/// the body and its face and clears both slots, so the next show builds them anew. CharaFunc
+	/// has already applied the expression, and moves the portrait itself when the line gives a
+	/// position, so face, cheek, posx and posy only keep the call in step with BustUpShow.
+	/// </summary>
+	private IEnumerator BustUpHide(GameObject obj, int posx, float movex, int posy, float movey, float alpha, bool islayer, int layer, bool frontlayer, bool backlayer, int face, int cheek)
+	{
+		int no = System.Array.IndexOf(CharaObjects, obj);
+		SetBustUpLayer(obj, islayer, layer, frontlayer, backlayer);
+
+		CanvasGroup canvasgroup = obj.GetComponent<CanvasGroup>();
+		Vector3 pos = obj.transform.localPosition;
+		while (canvasgroup.alpha > 0f && alpha > 0f)
+		{
+			if (obj == null)
+			{
+				yield break;
+			}
+			if (enterkey || skip || _config)
+			{
+				break;
+			}
+			canvasgroup.alpha -= alpha;
+			pos.x += movex;
+			pos.y += movey;
+			obj.transform.localPosition = new Vector3((int)pos.x, (int)pos.y, (int)pos.z);
+			yield return null;
+		}
+
+		// 立ち絵と表情を破棄して登録を外す
+		Destroy(obj);
+		if (no >= 0)
+		{
+			Destroy(CharaFaceObjects[no]);
+			CharaObjects[no] = null;
+			CharaFaceObjects[no] = null;
+		}
+	}
 
 	/// <summary>
 	/// キャラ立ち絵の表情変更処理

@@ -26,7 +26,7 @@ public partial class ADVManager : MonoBehaviour {
     }
   }
 
-  private IEnumerator ShowEventImage(string tmp) {
+  private IEnumerator EVFunc(string tmp) {
     string filename = string.Empty;
     string[] array = null;
     int frames = 30;
@@ -141,7 +141,7 @@ public partial class ADVManager : MonoBehaviour {
     this.cgimage_prev.enabled = false;
   }
 
-  private IEnumerator ShowEffectImage(string tmp) {
+  private IEnumerator EFFunc(string tmp) {
     string filename = string.Empty;
     string[] array = null;
     int frames = 30;

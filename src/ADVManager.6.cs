@@ -18,7 +18,7 @@ public partial class ADVManager : MonoBehaviour
 	/// "[name]") or a "[bg ... file=..." tag cross-fades bgimage in over bgimage_prev. A repeat of
 	/// the current background exits at once with no fade.
 	/// </summary>
-	IEnumerator Background(string tmp)
+	IEnumerator BGFunc(string tmp)
 	{
 		string nodestr = string.Empty;
 		string[] nodestrLine = null;
@@ -227,7 +227,7 @@ public partial class ADVManager : MonoBehaviour
 	/// no hide or delete flag is given, but the objects are destroyed only with " hide" or "
 	/// delete".
 	/// </summary>
-	IEnumerator CharaUpdate(string tmp)
+	IEnumerator AllImageDelete(string tmp)
 	{
 		List<GameObject> dellist = new List<GameObject>();
 
@@ -288,10 +288,10 @@ public partial class ADVManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Same reset as CharaUpdate, but only the character CanvasGroups fade, over a time given in ms
+	/// Same reset as AllImageDelete, but only the character CanvasGroups fade, over a time given in ms
 	/// (default 500). Backgrounds and CGs are left alone.
 	/// </summary>
-	IEnumerator CharaUpdateFade(string tmp)
+	IEnumerator CharaImageDelete(string tmp)
 	{
 		List<GameObject> dellist = new List<GameObject>();
 		List<CanvasGroup> charadellist = new List<CanvasGroup>();
@@ -372,7 +372,7 @@ public partial class ADVManager : MonoBehaviour
 	/// Shakes _UITransition or moves CameraLayer depending on action. time is turned from ms into a
 	/// frame count at targetFrameRate: 600 ms at 60 fps gives 36 frames.
 	/// </summary>
-	IEnumerator CameraWork(string tmp, string action)
+	IEnumerator EnvAction(string tmp, string action)
 	{
 		int time = 1000;
 		int x = 0;

@@ -17,7 +17,7 @@ public partial class ADVManager : MonoBehaviour {
       /// appears in tmp; later characters on the same line are never handled because the loop
       /// breaks after the first match.
       /// </summary>
-      IEnumerator CharaLoopFunc (string tmp) {
+      IEnumerator CharaFunc (string tmp) {
       // チャクターの表示
       string str = string.Empty;
       string[] strs = null;

@@ -237,7 +237,7 @@ public partial class ADVManager : MonoBehaviour
             InitBackLog();
 
             StopAllCoroutines();
-            StartCoroutine(LoadScene(scenario));
+            StartCoroutine(quickSave());
         }
         else
         {
@@ -428,7 +428,7 @@ public partial class ADVManager : MonoBehaviour
             sceneback = true;
 
             StopAllCoroutines();
-            StartCoroutine(LoadScene(scenario));
+            StartCoroutine(quickSave());
         }
         else
         {

@@ -468,7 +468,7 @@ public partial class ADVManager : MonoBehaviour
                                     skipend = true;
                                     auto = false;
                                     autoend = true;
-                                    StartCoroutine(QuickSave());
+                                    StartCoroutine(quickSaveFade());
                                 }
                             }
                         }
@@ -488,7 +488,7 @@ public partial class ADVManager : MonoBehaviour
                                     skipend = true;
                                     auto = false;
                                     autoend = true;
-                                    StartCoroutine(QuickLoad());
+                                    StartCoroutine(quickLoadFade());
                                 }
                             }
                         }

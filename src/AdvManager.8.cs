@@ -484,13 +484,13 @@ public partial class ADVManager : MonoBehaviour
                 }
             }
         }
-        // Runs on every exit, nested macro calls included. Vib and MoveCoroutine stop early while
-        // enterkey is set.
+        // Runs on every exit, nested macro calls included. BustUpAction and BustUpMove stop early
+        // while enterkey is set.
         ADVManager.enterkey = false;
     }
 
     // ガタガタ震える
-    IEnumerator Vib(GameObject obj, string tmp, string action)
+    IEnumerator BustUpAction(string tmp, GameObject obj, string action)
     {
         int time = 1000;
         int count = 0;
@@ -573,7 +573,7 @@ public partial class ADVManager : MonoBehaviour
     }
 
     // 移動
-    IEnumerator MoveCoroutine(GameObject obj, float _posx, float _posy, string tmp)
+    IEnumerator BustUpMove(string tmp, GameObject obj, float _posx, float _posy)
     {
         int time = 0;
         int accel = 0;
@@ -596,8 +596,8 @@ public partial class ADVManager : MonoBehaviour
                the=splitlines[0];
             }
             the=the.Replace("]",string.Empty);
-            // Same milliseconds-to-frames rule as in Vib. With no time option, time stays 0, the
-            // loop never runs and the object jumps straight to the target.
+            // Same milliseconds-to-frames rule as in BustUpAction. With no time option, time stays 0,
+            // the loop never runs and the object jumps straight to the target.
             time = (int)(Application.targetFrameRate * (float.Parse(the) / 1000));
         }
         if (tmp.IndexOf(" accel") != -1)

@@ -615,7 +615,7 @@ public class AudioManager : MonoBehaviour
 		AudioClip cliptemp = null;
 		// Clips are looked up in this order, stopping at the first success: preview server, local
 		// file, asset bundle, Resources. Each mode enters this chain at a different point.
-		if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.Server)
+		if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.AllServer)
 		{
 		    request = GetUnityWebRequestMultimediaAudioClip(WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_VOICE + voicedata);
 		    yield return request.Send();
@@ -802,7 +802,7 @@ public class AudioManager : MonoBehaviour
 			bgmstop = false;
 			UnityWebRequest request = null;
 			AudioClip cliptemp = null;
-			if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.Server)
+			if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.AllServer)
 			{
 				request = GetUnityWebRequestMultimediaAudioClip(WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_BGM + sounddata);
 			    yield return request.Send();
@@ -1083,7 +1083,7 @@ public class AudioManager : MonoBehaviour
 	public IEnumerator PlaySE(string sounddata, int channel=0){
 		UnityWebRequest request = null;
 		AudioClip cliptemp = null;
-		if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.Server)
+		if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.AllServer)
 		{
 		    request = GetUnityWebRequestMultimediaAudioClip(WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_SE + sounddata);
 		    yield return request.Send();
@@ -1184,7 +1184,7 @@ public class AudioManager : MonoBehaviour
 	public IEnumerator PlayLSE(string sounddata, int channel=0){
 		UnityWebRequest request = null;
 		AudioClip cliptemp = null;
-		if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.Server)
+		if (WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.AllServer)
 		{
             request = GetUnityWebRequestMultimediaAudioClip(WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_SE + sounddata);
             yield return request.Send();

@@ -66,7 +66,7 @@ public class ChangeEyebrow : MonoBehaviour {
         // check reads it.
         _changeface = transform.parent.gameObject.transform.parent.gameObject.GetComponent<ChangeFace>();
         string str;
-        if (_changeface.type == ChangeFace.Type.BaseParent)
+        if (_changeface.type == ChangeFace.Type.Render)
         {
             // The atlas name comes from the ancestor six levels up. It is used only when that name
             // has exactly three underscore-separated parts, e.g. "a_b_c" loads

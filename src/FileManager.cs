@@ -84,6 +84,12 @@ public class FileManager : MonoBehaviour
     {
         spriteDic.Clear();
     }
+    // キャッシュした画像への参照を外す。実体は呼び出し側の Resources.UnloadUnusedAssets で解放される
+    public void UnloadImage()
+    {
+        spriteDic.Clear();
+        spritelist.Clear();
+    }
 	public IEnumerator StartPreLoadData(string path)
 	{
 		TextAsset ta = Resources.Load(path) as TextAsset ;

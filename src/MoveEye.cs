@@ -58,7 +58,7 @@ public class MoveEye : MonoBehaviour {
 	void InitFunc() {
 		string spriteatlasName = null;
 		_changeface = transform.parent.gameObject.transform.parent.gameObject.GetComponent<ChangeFace>();
-		if (_changeface.type == ChangeFace.Type.Child) {
+		if (_changeface.type == ChangeFace.Type.Render) {
 			spriteatlasName = transform.parent.gameObject.transform.parent.gameObject.transform.parent.gameObject.transform.parent.gameObject.transform.parent.gameObject.name;
 			if (spriteatlasName.Split('_').Length == 3) {
 				spriteatlas = Resources.Load<UnityEngine.U2D.SpriteAtlas>("Atlas/" + spriteatlasName.Split('_')[0] +  "_" + spriteatlasName.Split('_')[1] + "_" + spriteatlasName.Split('_')[2] + "_Atlas");

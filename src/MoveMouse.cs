@@ -62,7 +62,7 @@ public class MoveMouse : MonoBehaviour {
     private void InitFunc () {
         _changeface = this.transform.parent.gameObject.transform.parent.gameObject.GetComponent<ChangeFace>();
         string objname;
-        if(_changeface.type == ChangeFace.Type.Character){
+        if(_changeface.type == ChangeFace.Type.Render){
             // The atlas name is built from the three underscore-separated parts of this ancestor's
             // name plus "_Atlas"; names with any other part count get no per-character atlas and
             // fall back to the shared one.
@@ -100,7 +100,7 @@ public class MoveMouse : MonoBehaviour {
         image.SetNativeSize ();
 
         advmanager = GameObject.Find ("ADVManager").GetComponent<ADVManager> ();
-        if (_changeface.type == ChangeFace.Type.Character) {
+        if (_changeface.type == ChangeFace.Type.Render) {
             parentname = this.transform.parent.gameObject.transform.parent.gameObject.transform.parent.gameObject.transform.parent.gameObject.transform.parent.gameObject.transform.parent.gameObject.name;
 
         }
