@@ -25,9 +25,18 @@ namespace Host
             EngineLoop.Reset();
             Application.persistentDataPath = DataFolder;
             PlayerPrefs.Reload();
-            Server = new GameServer.GameServer(Path.Combine(Repo.Root, "stubs", "GameServer", "assets"), Path.Combine(DataFolder, "php"));
+            Server = new GameServer.GameServer(new GameServer.GameServerOptions
+            {
+                AssetFolder = Path.Combine(Repo.Root, "stubs", "GameServer", "assets"),
+                PhpFolder = Path.Combine(DataFolder, "php"),
+                AssetNameDecoder = Encrypt_Decrypt.DecryptionString,
+            });
             Server.Start();
+            // The settings that point the game at this machine.
+            Setting.apiURL = Server.BaseUrl;
+            Welletec8Sever.url = Server.AssetBaseUrl.TrimEnd('/');
             SceneManager.SceneBuilder = Scenes.Build;
+            Prefabs.Register();
             SceneManager.BuildScenes = Scenes.BuildOrder;
         }
 

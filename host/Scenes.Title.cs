@@ -5,7 +5,7 @@ namespace Host
 {
     public static partial class Scenes
     {
-        static Scenes()
+        static void TitleScenes()
         {
             Scene("Title", () =>
             {

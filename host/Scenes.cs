@@ -15,7 +15,13 @@ namespace Host
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
 
         /// <summary>The build's scene list, in build-index order.</summary>
-        public static readonly string[] BuildOrder = { "StartUp", "LanguageSelect", "DownloadAssets", "Loading", "Top", "Title" };
+        public static readonly string[] BuildOrder = { "StartUp", "LanguageSelect", "DownloadAssets", "Loading", "PrivacyPolicy", "Top", "Title" };
+
+        static Scenes()
+        {
+            StartScenes();
+            TitleScenes();
+        }
 
         public static void Build(string name)
         {

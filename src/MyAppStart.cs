@@ -5,6 +5,8 @@
 */
 
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using Welletec.Singleton;
 
 public class MyAppStart : MonoBehaviour
@@ -14,6 +16,15 @@ public class MyAppStart : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
+        // 起動シーン（StartUp）: 各シーンが前提とする共有状態を整えてから最初のシーンへ
+        NBPTMainSystem.apiURL = Setting.apiURL;
+        NBPTMainSystem.userToken = PlayerPrefs.GetString(PlayerPrefsKey.userToken, string.Empty);
+        NBPTMainSystem.eventSystemObj = EventSystem.current.gameObject;
+        DontDestroyOnLoad(NBPTMainSystem.eventSystemObj);
+        SystemTextManager.InitSystemText();
+        Config.LoadConfig();
+        _ = AudioManager.Instance;
+        SceneManager.LoadScene("LanguageSelect");
     }
 
 

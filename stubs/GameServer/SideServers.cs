@@ -27,8 +27,18 @@ internal sealed class AssetServer
         if (decoder != null && segs.Count > 0) try { plain = decoder(segs[^1]); } catch { }
         if (!string.IsNullOrEmpty(plain)) tries.AddRange(new[] { string.Join("/", segs.SkipLast(1).Append(plain)), "android/" + plain, plain });
         var full = root == null ? null : Path.GetFullPath(root);
-        var hit = full == null ? null : tries.Select(t => Path.GetFullPath(Path.Combine(full, t))).FirstOrDefault(f => f.StartsWith(full, StringComparison.Ordinal) && File.Exists(f));
-        return hit == null ? (404, "text/plain", Encoding.UTF8.GetBytes("not found")) : (200, "application/octet-stream", File.ReadAllBytes(hit));
+        var hit = full == null ? null : tries.Select(t => Path.GetFullPath(Path.Combine(full, t))).FirstOrDefault(f => f.StartsWith(full, StringComparison.Ordinal) && (File.Exists(f) || Directory.Exists(f)));
+        return hit == null ? (404, "text/plain", Encoding.UTF8.GetBytes("not found")) : (200, "application/octet-stream", File.Exists(hit) ? File.ReadAllBytes(hit) : Bundle(hit));
+    }
+
+    // A folder is an asset bundle: served as a zip, one entry a file (the engine stand-in's bundle form).
+    static byte[] Bundle(string dir)
+    {
+        var ms = new MemoryStream();
+        using (var zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Create, true))
+            foreach (var f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
+                using (var e = zip.CreateEntry(Path.GetRelativePath(dir, f).Replace('\\', '/')).Open()) { var b = File.ReadAllBytes(f); e.Write(b, 0, b.Length); }
+        return ms.ToArray();
     }
 
     /// <summary>Files under &lt;root&gt;/android (or &lt;root&gt;) as asset/get entries, assetID "&lt;name&gt;_android".</summary>
@@ -36,7 +46,7 @@ internal sealed class AssetServer
     {
         if (root == null || !Directory.Exists(root)) return new List<Asset>();
         var dir = Directory.Exists(Path.Combine(root, "android")) ? Path.Combine(root, "android") : root;
-        return Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal).Select(f =>
+        return Directory.GetFileSystemEntries(dir).OrderBy(f => f, StringComparer.Ordinal).Select(f =>
         {
             var t = File.GetLastWriteTimeUtc(f);
             return new Asset(Path.GetFileName(f) + "_android", baseUrl() + "assets/amazonaws.com/nbpt/android/" + Uri.EscapeDataString(Path.GetFileName(f)), t.AddTicks(-(t.Ticks % TimeSpan.TicksPerSecond)));

@@ -97,7 +97,9 @@ namespace UnityEngine.Networking
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get; private set; }
+        volatile bool done;
+        // Set from the request's own thread, as Unity's is: a busy wait on it ends.
+        public bool isDone => done;
         public bool isNetworkError { get; private set; }
         public bool isHttpError => responseCode >= 400;
         public Result result => !isDone ? Result.InProgress : isNetworkError ? Result.ConnectionError : isHttpError ? Result.ProtocolError : Result.Success;
@@ -172,11 +174,11 @@ namespace UnityEngine.Networking
             {
                 netError = true; err = "Cannot connect to destination host";
             }
+            responseCode = code; error = err; isNetworkError = netError; responseHeaders = got;
+            downloadHandler.Received(body ?? new byte[0]);
+            done = true;
             EngineLoop.Post(() =>
             {
-                responseCode = code; error = err; isNetworkError = netError; responseHeaders = got;
-                downloadHandler.Received(body ?? new byte[0]);
-                isDone = true;
                 operation.Complete();
                 System.Threading.Interlocked.Decrement(ref inFlight);
             });
