@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 namespace Host
 {
-    public static class Prefabs
+    public static partial class Prefabs
     {
         public static void Register()
         {
@@ -13,6 +13,9 @@ namespace Host
             {
                 Resources.Register("Prefab/Dialog", Dialog());
                 Resources.Register("NewAudioMixer", new UnityEngine.Audio.AudioMixer("NewAudioMixer", "Master", "BGM", "SE", "VOICE", "ETC"));
+                // Each area's file adds its prefabs in a method named *Prefabs.
+                foreach (System.Reflection.MethodInfo m in typeof(Prefabs).GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+                    if (m.Name.EndsWith("Prefabs") && m.GetParameters().Length == 0) m.Invoke(null, null);
             }
             finally { EngineLoop.Suspended = false; }
         }

@@ -17,10 +17,11 @@ namespace Host
         /// <summary>The build's scene list, in build-index order.</summary>
         public static readonly string[] BuildOrder = { "StartUp", "LanguageSelect", "DownloadAssets", "Loading", "PrivacyPolicy", "Top", "Title" };
 
+        // Each area's file adds its scenes in a method named *Scenes.
         static Scenes()
         {
-            StartScenes();
-            TitleScenes();
+            foreach (MethodInfo m in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.NonPublic))
+                if (m.Name.EndsWith("Scenes") && m.GetParameters().Length == 0) m.Invoke(null, null);
         }
 
         public static void Build(string name)

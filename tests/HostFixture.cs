@@ -10,7 +10,12 @@ namespace Tests
     /// <summary>A fresh start of the game for each test: its own data folder and server stand-ins.</summary>
     public abstract class HostTest : IDisposable
     {
-        protected readonly GameHost host = new GameHost();
+        protected readonly GameHost host;
+        protected HostTest()
+        {
+            FreshStatics.Restore();
+            host = new GameHost();
+        }
         public void Dispose() => host.Dispose();
     }
 }

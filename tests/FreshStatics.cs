@@ -1,0 +1,89 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+
+namespace Tests
+{
+    /// <summary>
+    /// Gives each test the static state of a freshly started process: the game keeps much of its
+    /// state in statics, and all tests share one process. A second copy of the game's assemblies,
+    /// loaded apart, shows the initial values; the live statics are set back to them.
+    /// </summary>
+    static class FreshStatics
+    {
+        static readonly string[] assemblies = { "Game", "Stubs" };
+        static List<(FieldInfo live, object initial)> initial;
+
+        public static void Restore()
+        {
+            initial ??= Capture();
+            foreach (var (field, value) in initial)
+            {
+                if (value is Kind k && !k.empty) continue;   // a filled table stays as the live one holds it
+                object fresh = Fresh(field.FieldType, value);
+                if (!field.IsInitOnly) field.SetValue(null, fresh);
+                else if (field.GetValue(null) is IList list && !(list is Array)) list.Clear();
+                else if (field.GetValue(null) is IDictionary dict) dict.Clear();
+            }
+        }
+
+        static List<(FieldInfo, object)> Capture()
+        {
+            string dir = Path.GetDirectoryName(typeof(FreshStatics).Assembly.Location);
+            var context = new AssemblyLoadContext("pristine", true);
+            context.Resolving += (c, name) => File.Exists(Path.Combine(dir, name.Name + ".dll")) ? c.LoadFromAssemblyPath(Path.Combine(dir, name.Name + ".dll")) : null;
+            var found = new List<(FieldInfo, object)>();
+            foreach (string name in assemblies)
+            {
+                Assembly pristine = context.LoadFromAssemblyPath(Path.Combine(dir, name + ".dll"));
+                Assembly live = Assembly.Load(new AssemblyName(name));
+                foreach (Type type in pristine.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+                {
+                    Type liveType = live.GetType(type.FullName);
+                    if (liveType == null) continue;
+                    try { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle); }
+                    catch (TypeInitializationException) { continue; }
+                    foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (f.IsLiteral) continue;
+                        FieldInfo lf = liveType.GetField(f.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                        if (lf != null) found.Add((lf, Snapshot(f.GetValue(null))));
+                    }
+                }
+            }
+            return found;
+        }
+
+        // What can be carried across: plain values as they are; anything else as its kind, made anew.
+        static object Snapshot(object v) => v is UnityEngine.Object ? new Kind(new[] { v }) : v == null || v is string || v.GetType().IsPrimitive || v is DateTime || v is decimal ? v
+            : v.GetType().IsEnum ? Convert.ToInt64(v) : (object)new Kind(v);
+
+        sealed class Kind
+        {
+            public readonly int length;
+            public readonly bool empty;
+            public Kind(object v)
+            {
+                length = v is Array a ? a.Length : 0;
+                empty = !(v is IEnumerable e) || v is string || !e.Cast<object>().Any(x => x != null && !(x.GetType().IsValueType && x.Equals(Activator.CreateInstance(x.GetType()))));
+            }
+        }
+
+        static object Fresh(Type type, object snap)
+        {
+            if (snap is Kind k)
+            {
+                if (type.IsArray) return Array.CreateInstance(type.GetElementType(), k.length);
+                if (type.IsValueType || typeof(UnityEngine.Object).IsAssignableFrom(type)) return type.IsValueType ? Activator.CreateInstance(type) : null;
+                ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                return ctor == null || type.IsAbstract ? null : ctor.Invoke(null);
+            }
+            if (snap is long l && type.IsEnum) return Enum.ToObject(type, l);
+            return snap;
+        }
+    }
+}
