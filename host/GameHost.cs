@@ -32,12 +32,26 @@ namespace Host
                 AssetNameDecoder = Encrypt_Decrypt.DecryptionString,
             });
             Server.Start();
-            // The settings that point the game at this machine.
+            Boot();
+        }
+
+        // The engine's part of a device start: settings pointed at this machine, scenes and prefabs.
+        void Boot()
+        {
             Setting.apiURL = Server.BaseUrl;
             Welletec8Sever.url = Server.AssetBaseUrl.TrimEnd('/');
             SceneManager.SceneBuilder = Scenes.Build;
-            Prefabs.Register();
             SceneManager.BuildScenes = Scenes.BuildOrder;
+            Prefabs.Register();
+        }
+
+        /// <summary>Closes the game and starts it again on the same device and server.</summary>
+        public void Restart()
+        {
+            EngineLoop.Reset();
+            PlayerPrefs.Reload();
+            Boot();
+            Start();
         }
 
         /// <summary>Starts the game as the device does: the first scene of the build.</summary>
@@ -68,7 +82,7 @@ namespace Host
         {
             GameObject go = GameObject.Find(name);
             if (go != null) return go;
-            foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects().Concat(Roots()))
+            foreach (GameObject root in Roots())
             {
                 Transform t = name.Contains("/") ? root.transform.Find(name) : Deep(root.transform, name);
                 if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
@@ -76,11 +90,8 @@ namespace Host
             return null;
         }
 
-        static IEnumerable<GameObject> Roots()
-        {
-            for (int i = 0; i < SceneManager.sceneCount; i++)
-                foreach (GameObject g in SceneManager.GetSceneAt(i).GetRootGameObjects()) yield return g;
-        }
+        // Every active root: the loaded scenes' and the ones kept across loads (dialogs, managers).
+        static IEnumerable<GameObject> Roots() => UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject);
 
         static Transform Deep(Transform t, string name)
         {

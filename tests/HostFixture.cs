@@ -16,6 +16,12 @@ namespace Tests
             FreshStatics.Restore();
             host = new GameHost();
         }
+        /// <summary>Closes the game and starts it again, as a new process on the same device.</summary>
+        protected void Restart()
+        {
+            FreshStatics.Restore();
+            host.Restart();
+        }
         public void Dispose() => host.Dispose();
     }
 }
