@@ -39,6 +39,7 @@ namespace Host
         void Boot()
         {
             Setting.apiURL = Server.BaseUrl;
+            Setting.cakeURL = Server.CakeBaseUrl;
             Welletec8Sever.url = Server.AssetBaseUrl.TrimEnd('/');
             SceneManager.SceneBuilder = Scenes.Build;
             SceneManager.BuildScenes = Scenes.BuildOrder;

@@ -72,7 +72,7 @@ public class JsonRequestController : MonoBehaviour
 
         string recievedJsonString = null;
 
-        string url = "http://203.0.113.10/cake/" + command;
+        string url = Setting.cakeURL + command;
 
         var request = new UnityWebRequest(url);
         request.method = "POST";

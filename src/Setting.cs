@@ -14,4 +14,7 @@ public static class Setting
 
     /// <summary>The game's API base, ending in "/".</summary>
     public static string apiURL = "http://127.0.0.1/";
+
+    /// <summary>The cake/ JSON server's base, ending in "/".</summary>
+    public static string cakeURL = "http://127.0.0.1/cake/";
 }
