@@ -49,6 +49,7 @@ namespace Host
         /// <summary>Closes the game and starts it again on the same device and server.</summary>
         public void Restart()
         {
+            PlayerPrefs.Save();   // Unity writes the prefs out when the app quits
             EngineLoop.Reset();
             PlayerPrefs.Reload();
             Boot();

@@ -1,10 +1,24 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
     public class DeviceTests : HostTest
     {
+        [Fact]
+        public void TopStartsTheChannelSdkWithThePrivacyNoticeOnTheFirstRunOnly()
+        {
+            host.Start();
+            host.Open("Top");
+            Assert.Contains("showPrivacy", AndroidActivity.Calls);
+            Assert.DoesNotContain("prads", AndroidActivity.Calls);
+
+            Restart();
+            host.Open("Top");
+            Assert.Contains("prads", AndroidActivity.Calls);
+        }
+
         [Fact]
         public void CakeGachaDrawsFromTheServerSetting()
         {
