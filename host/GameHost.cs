@@ -35,6 +35,12 @@ namespace Host
             // The settings that point the game at this machine.
             Setting.apiURL = Server.BaseUrl;
             Welletec8Sever.url = Server.AssetBaseUrl.TrimEnd('/');
+            // The app store's price list: the server's gem products, $0.99 a gem.
+            foreach (GameServer.StoreItem s in Server.State.StoreItems)
+            {
+                GameServer.PresentTemplate t = Server.State.PresentTemplates[s.Present];
+                UnityEngine.Purchasing.StandInStore.SetProduct(s.ID, "$" + (t.Items[0].Amount * 0.99m).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), t.Title);
+            }
             SceneManager.SceneBuilder = Scenes.Build;
             Prefabs.Register();
             SceneManager.BuildScenes = Scenes.BuildOrder;

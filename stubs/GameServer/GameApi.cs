@@ -212,16 +212,16 @@ internal sealed class GameApi
             }
     }
 
-    // presentID: a template ID or a store product ID (purchase flow; paid ones need GameState.AllowPurchase)
+    // presentID: a template ID, or a store product ID or its present ID (purchase flow; paid ones need GameState.AllowPurchase of the product)
     object PresentAdd(Req r, Player p)
     {
         string id = r.Need("presentID");
-        var store = S.StoreItems.FirstOrDefault(s => s.ID == id);
+        var store = S.StoreItems.FirstOrDefault(s => s.ID == id) ?? S.StoreItems.FirstOrDefault(s => s.Present == id);
         var t = S.PresentTemplates.GetValueOrDefault(store?.Present ?? id) ?? throw Err("present not found", 404);
         if (!t.ClientAdd) throw Err("present not addable");
         if (t.Once && !p.AddedOnce.Add(t.ID)) throw Err("already added");
         if (t.Paid && store?.Limit is int lim && p.StoreBought.GetValueOrDefault(store.ID) >= lim) throw Err("purchase limit");
-        if (t.Paid && !S.PaidPurchases.Remove(id)) throw Err("purchase not verified");
+        if (t.Paid && !S.PaidPurchases.Remove(store?.ID ?? id)) throw Err("purchase not verified");
         var x = Give(p, t.ID);
         return new { presentID = Id(x.ID), presentTitle = t.Title, presentDescription = t.Description, presentImagePath = t.Image,
             items = t.Items.Select(i => new { itemImagePath = i.Image, amount = i.Amount, itemMID = i.Kind }).ToArray() };
