@@ -41,6 +41,12 @@ namespace Host
             Setting.apiURL = Server.BaseUrl;
             Setting.cakeURL = Server.CakeBaseUrl;
             Welletec8Sever.url = Server.AssetBaseUrl.TrimEnd('/');
+            // The app store's price list: the server's gem products, $0.99 a gem.
+            foreach (GameServer.StoreItem s in Server.State.StoreItems)
+            {
+                GameServer.PresentTemplate t = Server.State.PresentTemplates[s.Present];
+                UnityEngine.Purchasing.StandInStore.SetProduct(s.ID, "$" + (t.Items[0].Amount * 0.99m).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), t.Title);
+            }
             SceneManager.SceneBuilder = Scenes.Build;
             SceneManager.BuildScenes = Scenes.BuildOrder;
             Prefabs.Register();
