@@ -48,7 +48,7 @@ public class EventManager : MonoBehaviour {
       }
     }
     this.tabManager.tabNo = initChara;
-    SetEventList(initChara);
+    SetEventList(initChara + 1);
   }
   // Use this for initialization
   void Start() {

@@ -378,7 +378,7 @@ public static class NBPTMainSystem
     public static string GetEventCurrentBannerPath()
     {
         NBPTEvent joiningEvent = GetJoiningEvent();
-        return joiningEvent != null ? joiningEvent.bannerImagePath : null;
+        return joiningEvent != null ? joiningEvent.bannerPath : null;
     }
 
     /// <summary>
@@ -1190,7 +1190,7 @@ public static class NBPTMainSystem
         public string eventID;
         public string eventTitle;
         public string eventMainImages;
-        public string bannerImagePath;
+        public string bannerPath;
         public string[][] characterIDs;
         public bool inTime;
         public bool played;

@@ -549,7 +549,7 @@ internal sealed class GameApi
         {
             var sp = ep.Stories[s.ID]; var cur = s.Scenarios.FirstOrDefault(c => c.ID == sp.CurrentScenarioID);
             int stage = (cur ?? s.Scenarios[0]).Stage;
-            return new { eventStoryID = s.ID, imagePath = s.Image, bannerPath = e.Banner, characterIDs = new[] { s.CharacterID },
+            return new { eventStoryID = s.ID, imagePath = s.Image, bannerPath = e.Banner, characterIDs = s == e.Stories[0] ? e.Charas.SelectMany(c => c).ToArray() : new[] { s.CharacterID },
                 currentStageTitle = stage >= 100 ? "Ending" : "Chapter " + stage, story = cur == null ? (int?)null : s.Scenarios.Count(c => c.Stage == stage && ep.Read.Contains(c.ID)),
                 currentStageStoryCount = s.Scenarios.Count(c => c.Stage == stage), currentScenarioID = sp.CurrentScenarioID, firstScenarioID = s.First,
                 currentStoryPoint = sp.StoryPoint, currentMissionPoint = sp.MissionPoint, nextScenarios = Nexts(sp, true) };
