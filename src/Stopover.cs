@@ -484,7 +484,7 @@ public class Stopover : MonoBehaviour
                     if (NBPTMainSystem.isSideStoryPlay)
                     {
                         WWWForm data = new WWWForm();
-                        data.AddField("scenarioID", NBPTMainSystem.sideStoryFinish_Post.sideStoryID);
+                        data.AddField("sideStoryID", NBPTMainSystem.sideStoryFinish_Post.sideStoryID);
                         data.AddField("lang", Config.GetLanguage().Split('_')[1]);
                         Debug.Log("lang : " + Config.GetLanguage().Split('_')[1]);
                         ie = MyWebRequest.Post("user/sidestory/finish", MyWebRequest.ErrorDialogType.OK_RETRY, data);

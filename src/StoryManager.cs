@@ -648,11 +648,11 @@ public class StoryManager : MonoBehaviour
 
                     if (route == 1)
                     {
-                        ReplenishManager.limitAffection = (int)NBPTMainSystem.scenarioStart.route1RequiredMissionPoint;
+                        ReplenishManager.limitMission = (int)NBPTMainSystem.scenarioStart.route1RequiredMissionPoint;
                     }
                     if (route == 2)
                     {
-                        ReplenishManager.limitAffection = (int)NBPTMainSystem.scenarioStart.route2RequiredMissionPoint;
+                        ReplenishManager.limitMission = (int)NBPTMainSystem.scenarioStart.route2RequiredMissionPoint;
                     }
                     break;
                 case SceneName.StoryMissionAffection:

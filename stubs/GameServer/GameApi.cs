@@ -326,9 +326,9 @@ internal sealed class GameApi
         return new { sideStoryID = s.ID, title = s.Title, route1ScenarioData = Script(s.Title), route2ScenarioData = (string)null, choice1Item = (string)null, afterChoiceScenarioData = "" };
     }
 
-    object SideStoryFinish(Req r, Player p) // Stopover's "Story" case sends the side story ID as scenarioID
+    object SideStoryFinish(Req r, Player p)
     {
-        var s = Side(r, p, r["sideStoryID"] != null ? "sideStoryID" : "scenarioID");
+        var s = Side(r, p, "sideStoryID");
         p.SideRead.Add(s.ID);
         return new { sideStoryID = s.ID, read = true };
     }

@@ -131,7 +131,8 @@ namespace UnityEngine
     {
         internal bool done;
         public bool isDone => done;
-        public virtual float progress => done ? 1f : 0f;
+        // A scene load held by allowSceneActivation = false stops at 0.9, as in Unity.
+        public virtual float progress => done ? 1f : allowSceneActivation ? 0f : 0.9f;
         public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
         public event Action<AsyncOperation> completed;
