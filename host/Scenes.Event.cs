@@ -116,13 +116,6 @@ namespace Host
                     Btn(name, canvas, label).onClick.AddPersistentListener(data, method);
                 Btn("BackButton", canvas, "Back").onClick.AddPersistentListener(change, "LoadReturnSceneAsync");
             });
-
-            Scene("Stopover", () =>
-            {
-                GameObject canvas = Canvas();
-                Add<Stopover>(canvas, ("NowLoading", Obj("NowLoading", canvas)), ("text", Label("Percent", canvas)),
-                    ("gaugeMaskScript", Add<GaugeMaskScript>(Obj("Gauge", canvas))));
-            });
         }
 
         // EventAffection / EventMission: required and current points, refill with gems, buy gems, play.

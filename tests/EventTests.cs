@@ -144,7 +144,7 @@ namespace Tests
             host.Tap("Use1");
             host.Tap("YesButton");
             Assert.Equal("150", Text("Now"));
-            host.Tap("IncreasedOKButton");
+            host.Tap("CloseButton");
             Assert.Null(host.Find("Replenish"));
             Assert.Equal("150", Text("Current"));
             Assert.Equal(0, P.Coin);
@@ -172,7 +172,7 @@ namespace Tests
             host.Tap("ReplenishButton");
             host.Tap("Use1");
             host.Tap("YesButton");
-            host.Tap("IncreasedOKButton");
+            host.Tap("CloseButton");
             Assert.Null(host.Find("Replenish"));
             Assert.Equal("100", Text("Current"));
             host.Tap("ClearButton");
@@ -203,7 +203,7 @@ namespace Tests
             host.Tap("AddPointButton");
             host.Tap("Use1");
             host.Tap("YesButton");
-            host.Tap("IncreasedOKButton");
+            host.Tap("CloseButton");
             Assert.Equal("100", Text("Point"));
             host.Tap("CloseButton");
             host.Tap("EndButton");
