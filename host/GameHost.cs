@@ -34,6 +34,7 @@ namespace Host
             Server.Start();
             // The settings that point the game at this machine.
             Setting.apiURL = Server.BaseUrl;
+            Setting.phpURL = Server.PhpBaseUrl;
             Welletec8Sever.url = Server.AssetBaseUrl.TrimEnd('/');
             SceneManager.SceneBuilder = Scenes.Build;
             Prefabs.Register();

@@ -18,6 +18,7 @@ namespace Host
             {
                 if (args[i] == "--scene") scene = args[++i];
                 else if (args[i] == "--data") data = args[++i];
+                else if (args[i] == "--debug") Setting.BuildType = Setting.buildTypeEnum.Debug;
                 else if (args[i] == "--input") steps.AddRange(File.ReadAllLines(args[++i]).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")));
                 else steps.Add(args[i]);
             }
@@ -46,6 +47,7 @@ namespace Host
                 case "type": { int eq = arg.IndexOf('='); host.Type(arg.Substring(0, eq), arg.Substring(eq + 1)); break; }
                 case "wait": host.Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "open": host.Open(arg); break;
+                case "pick": FileDialog.Picks.Enqueue(arg); break;
                 default: throw new InvalidOperationException("unknown step " + step);
             }
         }

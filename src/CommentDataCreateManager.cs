@@ -131,7 +131,7 @@ public class CommentDataCreateManager : MonoBehaviour
 
         if (text_id.text == string.Empty)
         {
-            UnityWebRequest req = UnityWebRequest.Get("http://app-server.example/sharefile/user/Test/php/NewShopRegistrationCount.php");
+            UnityWebRequest req = UnityWebRequest.Get(Setting.phpURL + "NewShopRegistrationCount.php");
             yield return req.Send();
 
             if(req.isHttpError == true)
@@ -163,7 +163,7 @@ public class CommentDataCreateManager : MonoBehaviour
         WWWForm wf = new WWWForm();
         wf.AddBinaryData("file", data, fileName, "ShopRegistration/json");
 
-        UnityWebRequest req2 = UnityWebRequest.Post("http://app-server.example/sharefile/user/Test/php/UpLoadShopRegistration.php", wf);
+        UnityWebRequest req2 = UnityWebRequest.Post(Setting.phpURL + "UpLoadShopRegistration.php", wf);
         yield return req2.Send();
 
         if (req2.isHttpError == true)
@@ -201,7 +201,7 @@ public class CommentDataCreateManager : MonoBehaviour
         WWWForm wf = new WWWForm();
         wf.AddField("filename", inputfield_itemImageURL.text );
 
-        UnityWebRequest req = UnityWebRequest.Post("http://app-server.example/sharefile/user/Test/php/GetImageData.php", wf);
+        UnityWebRequest req = UnityWebRequest.Post(Setting.phpURL + "GetImageData.php", wf);
         yield return req.Send();
 
         Debug.Log(req.downloadHandler.text.Length);
@@ -246,7 +246,7 @@ public class CommentDataCreateManager : MonoBehaviour
 
     public void GetShopRegistrationList()
     {
-        UnityWebRequest req = UnityWebRequest.Get("http://app-server.example/sharefile/user/Test/php/GetShopRegistrationList.php");
+        UnityWebRequest req = UnityWebRequest.Get(Setting.phpURL + "GetShopRegistrationList.php");
         req.Send();
         while (!req.isDone) { }
         string[] strArray = LitJson.JsonMapper.ToObject<string[]>(req.downloadHandler.text);
@@ -256,7 +256,7 @@ public class CommentDataCreateManager : MonoBehaviour
 
     public IEnumerator GetShopRegistrationListCoroutine()
     {
-        UnityWebRequest req = UnityWebRequest.Get("http://app-server.example/sharefile/user/Test/php/GetShopRegistrationList.php");
+        UnityWebRequest req = UnityWebRequest.Get(Setting.phpURL + "GetShopRegistrationList.php");
         yield return req.Send();
         string[] strArray = LitJson.JsonMapper.ToObject<string[]>(req.downloadHandler.text);
 

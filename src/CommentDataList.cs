@@ -38,7 +38,7 @@ public class CommentDataList : MonoBehaviour
         // Cleared first so that a reload replaces the list instead of adding to it.
         shop_dataList.data.Clear();
 
-        UnityWebRequest www = UnityWebRequest.Get("http://shop-data.example/sharefile/Test/php/GetShopRegistrationList.php");
+        UnityWebRequest www = UnityWebRequest.Get(Setting.phpURL + "GetShopRegistrationList.php");
         yield return www.Send();
 
         // The response is a JSON array of file names. An empty array produces no rows.
@@ -48,7 +48,7 @@ public class CommentDataList : MonoBehaviour
         for (int i = 0; i < filenames.Length; i++)
         {
             form.AddField("filename", Path.GetFileName(filenames[i]));
-            www = UnityWebRequest.Post("http://shop-data.example/sharefile/Test/php/GetShopRegistrationData.php", form);
+            www = UnityWebRequest.Post(Setting.phpURL + "GetShopRegistrationData.php", form);
             yield return www.Send();
 
             Debug.Log(www.downloadHandler.text);
@@ -83,7 +83,7 @@ public class CommentDataList : MonoBehaviour
         // Cleared first so that a reload replaces the list instead of adding to it.
         shop_dataList.data.Clear();
 
-        UnityWebRequest www = UnityWebRequest.Get("http://shop-data.example/sharefile/Test/php/GetShopRegistrationList.php");
+        UnityWebRequest www = UnityWebRequest.Get(Setting.phpURL + "GetShopRegistrationList.php");
         www.Send();
         // Loops until the request finishes, so the calling frame does not return until the
         // response has arrived.
@@ -98,7 +98,7 @@ public class CommentDataList : MonoBehaviour
         for (int i = 0; i < filenames.Length; i++)
         {
             form.AddField("filename", Path.GetFileName(filenames[i]));
-            www = UnityWebRequest.Post("http://shop-data.example/sharefile/Test/php/GetShopRegistrationData.php", form);
+            www = UnityWebRequest.Post(Setting.phpURL + "GetShopRegistrationData.php", form);
             www.Send();
             do
             {
@@ -152,7 +152,7 @@ public class CommentDataList : MonoBehaviour
         form.AddField("filename", Path.GetFileName(filename));
 
 
-        UnityWebRequest www = UnityWebRequest.Post("http://shop-data.example/sharefile/Test/php/DeleteShopRegistrationData.php", form);
+        UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "DeleteShopRegistrationData.php", form);
         www.Send();
         do
         {
@@ -179,7 +179,7 @@ public class CommentDataList : MonoBehaviour
         form.AddField("filename", Path.GetFileName(filename));
 
 
-        UnityWebRequest www = UnityWebRequest.Post("http://shop-data.example/sharefile/Test/php/DeleteShopRegistrationData.php", form);
+        UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "DeleteShopRegistrationData.php", form);
         yield return www.Send();
         Debug.Log(www.downloadHandler.text);
 

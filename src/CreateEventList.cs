@@ -40,7 +40,7 @@ public class CreateEventList : MonoBehaviour
         UnityWebRequest www;
 
         //php実行
-        www = UnityWebRequest.Get("http://eventserver.example/sharefile/Test/php/GetEventRegistrationList.php");
+        www = UnityWebRequest.Get(Setting.phpURL + "GetEventRegistrationList.php");
         //php実行結果取得
         www.Send();
         // Busy-waits on the main thread, freezing the frame until each response arrives.
@@ -58,7 +58,7 @@ public class CreateEventList : MonoBehaviour
             form.AddField("filename", Path.GetFileName(filenames[i]));
 
             //php実行
-            www = UnityWebRequest.Post("http://eventserver.example/sharefile/Test/php/GetEventRegistrationData.php", form);
+            www = UnityWebRequest.Post(Setting.phpURL + "GetEventRegistrationData.php", form);
             //php実行結果取得
             www.Send();
             while (!www.isDone) { }
@@ -117,7 +117,7 @@ public class CreateEventList : MonoBehaviour
         UnityWebRequest www;
 
         //php実行
-        www = UnityWebRequest.Get("http://eventserver.example/sharefile/Test/php/GetEventRegistrationList.php");
+        www = UnityWebRequest.Get(Setting.phpURL + "GetEventRegistrationList.php");
         //php実行結果取得
         yield return www.Send();
         //jsonから変換
@@ -133,7 +133,7 @@ public class CreateEventList : MonoBehaviour
             form.AddField("filename", Path.GetFileName(filenames[i]));
 
             //php実行
-            www = UnityWebRequest.Post("http://eventserver.example/sharefile/Test/php/GetEventRegistrationData.php", form);
+            www = UnityWebRequest.Post(Setting.phpURL + "GetEventRegistrationData.php", form);
             //php実行結果取得
             yield return www.Send();
             //取得した値(json)を出力
@@ -202,7 +202,7 @@ public class CreateEventList : MonoBehaviour
         UnityWebRequest www;
 
         //php実行
-        www = UnityWebRequest.Post("http://eventserver.example/sharefile/Test/php/DeleteEventRegistrationData.php" , form);
+        www = UnityWebRequest.Post(Setting.phpURL + "DeleteEventRegistrationData.php" , form);
         //php実行結果取得
         www.Send();
         while (!www.isDone) { }
@@ -228,7 +228,7 @@ public class CreateEventList : MonoBehaviour
         UnityWebRequest www;
 
         //php実行
-        www = UnityWebRequest.Post("http://eventserver.example/sharefile/Test/php/DeleteEventRegistrationData.php", form);
+        www = UnityWebRequest.Post(Setting.phpURL + "DeleteEventRegistrationData.php", form);
         //php実行結果取得
         yield return www.Send();
         //取得した値(json)を出力

@@ -110,7 +110,7 @@ public class CreateEventManager : MonoBehaviour
         // used verbatim as the id.
         if (text_id.text == string.Empty)
         {
-            www = UnityWebRequest.Get("http://events-server.example/sharefile/user/Test/php/NewEventRegistrationCount.php");
+            www = UnityWebRequest.Get(Setting.phpURL + "NewEventRegistrationCount.php");
             yield return www.Send();
 
             if (www.isHttpError)
@@ -157,7 +157,7 @@ public class CreateEventManager : MonoBehaviour
         form.AddBinaryData("file", postBytes, filename, "EventRegistration/json");
 
         //WWWにフォームを送ってリクエストを送信。
-        www = UnityWebRequest.Post("http://events-server.example/sharefile/user/Test/php/UpLoadEventRegistration.php", form);
+        www = UnityWebRequest.Post(Setting.phpURL + "UpLoadEventRegistration.php", form);
 
         yield return www.Send();
 
@@ -181,7 +181,7 @@ public class CreateEventManager : MonoBehaviour
     // イベント登録リストを取得する
     public void GetEventRegistrationList()
     {
-        UnityWebRequest www = UnityWebRequest.Get("http://events-server.example/sharefile/user/Test/php/GetEventRegistrationList.php");
+        UnityWebRequest www = UnityWebRequest.Get(Setting.phpURL + "GetEventRegistrationList.php");
 
         www.Send();
 
@@ -196,7 +196,7 @@ public class CreateEventManager : MonoBehaviour
 
     public IEnumerator GetEventRegistrationListCoroutine()
     {
-        UnityWebRequest www = UnityWebRequest.Get("http://events-server.example/sharefile/user/Test/php/GetEventRegistrationList.php");
+        UnityWebRequest www = UnityWebRequest.Get(Setting.phpURL + "GetEventRegistrationList.php");
 
         yield return www.Send();
 

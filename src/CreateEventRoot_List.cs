@@ -42,7 +42,7 @@ public class CreateEventRoot_List : MonoBehaviour
         // Cleared because the list is rebuilt from scratch after every delete.
         eventroot_dataList.data.Clear();
         form.AddField("dirname", Path.GetFileName(static_dirname));
-        UnityWebRequest www = UnityWebRequest.Post("http://events-server.example/sharefile/user/Test/php/GetEventRoute_RegistrationList.php", form);
+        UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "GetEventRoute_RegistrationList.php", form);
         www.Send();
 
         while (!www.isDone) ;
@@ -57,7 +57,7 @@ public class CreateEventRoot_List : MonoBehaviour
             // 指定したイベントIDを送信する
             form.AddField("dirname", Path.GetFileName(static_dirname));
             form.AddField("filename", Path.GetFileName(filenames[i]));
-            www = UnityWebRequest.Post("http://events-server.example/sharefile/user/Test/php/GetEventRoute_RegistrationData.php", form);
+            www = UnityWebRequest.Post(Setting.phpURL + "GetEventRoute_RegistrationData.php", form);
             www.Send();
 
             // 送信待ち
@@ -119,7 +119,7 @@ public class CreateEventRoot_List : MonoBehaviour
         WWWForm form = new WWWForm();
         eventroot_dataList.data.Clear();
         form.AddField("dirname", Path.GetFileName(static_dirname));
-        UnityWebRequest www = UnityWebRequest.Post("http://events-server.example/sharefile/user/Test/php/GetEventRoute_RegistrationList.php", form);
+        UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "GetEventRoute_RegistrationList.php", form);
 
         yield return www.Send();
 
@@ -132,7 +132,7 @@ public class CreateEventRoot_List : MonoBehaviour
             // 指定したイベントIDを送信する
             form.AddField("dirname", Path.GetFileName(static_dirname));
             form.AddField("filename", Path.GetFileName(filenames[i]));
-            www = UnityWebRequest.Post("http://events-server.example/sharefile/user/Test/php/GetEventRoute_RegistrationData.php", form);
+            www = UnityWebRequest.Post(Setting.phpURL + "GetEventRoute_RegistrationData.php", form);
 
             // 送信待ち
             yield return www.Send();
@@ -201,7 +201,7 @@ public class CreateEventRoot_List : MonoBehaviour
         Debug.Log(filename);
         form.AddField("dirname", Path.GetFileName(static_dirname));
         form.AddField("filename", Path.GetFileName(filename));
-        UnityWebRequest www = UnityWebRequest.Post("http://events-server.example/sharefile/user/Test/php/DeleteEventRoute_RegistrationData.php", form);
+        UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "DeleteEventRoute_RegistrationData.php", form);
         // Deletion blocks until the server responds, and the list is reloaded whatever the
         // response says.
         www.Send();
@@ -226,7 +226,7 @@ public class CreateEventRoot_List : MonoBehaviour
         Debug.Log(filename);
         form.AddField("dirname", Path.GetFileName(static_dirname));
         form.AddField("filename", Path.GetFileName(filename));
-        UnityWebRequest www = UnityWebRequest.Post("http://events-server.example/sharefile/user/Test/php/DeleteEventRoute_RegistrationData.php", form);
+        UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "DeleteEventRoute_RegistrationData.php", form);
 
         yield return www.Send();
 

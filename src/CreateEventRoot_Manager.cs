@@ -127,7 +127,7 @@ public class CreateEventRoot_Manager : MonoBehaviour
         if (text_id.text == string.Empty)
         {
             //設定
-            www = UnityWebRequest.Get("http://eventroute.example/sharefile/Test/php/NewEventRoute_RegistrationCount.php");        //同じアドレスに存在する「NewEventRoute_RegistrationCount.php」をダウンロードする
+            www = UnityWebRequest.Get(Setting.phpURL + "NewEventRoute_RegistrationCount.php");        //同じアドレスに存在する「NewEventRoute_RegistrationCount.php」をダウンロードする
             yield return www.Send();
 
             // Only HTTP errors are checked here, so on other failures the response text is still
@@ -171,7 +171,7 @@ public class CreateEventRoot_Manager : MonoBehaviour
         // folder name rather than a full path.
         jsonform.AddField("dirname", Path.GetFileName(CreateEventRoot_List.static_dirname));
 
-        www = UnityWebRequest.Post("http://eventroute.example/sharefile/Test/php/UpLoadEventRoute_Registration.php", jsonform);
+        www = UnityWebRequest.Post(Setting.phpURL + "UpLoadEventRoute_Registration.php", jsonform);
         yield return www.Send();
 
         if (www.isHttpError)                                    //通信エラーが発生したかどうか

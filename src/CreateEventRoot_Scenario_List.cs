@@ -50,7 +50,7 @@ public class CreateEventRoot_Scenario_List : MonoBehaviour
         form.AddField("dirname1", Path.GetFileName(CreateEventRoot_List.static_dirname));
         form.AddField("dirname2", Path.GetFileName(static_dirname));
 
-        UnityWebRequest file = UnityWebRequest.Post("http://eventroute.example/sharefile/Test/php/GetEventRoute_Scenario_RegistrationList.php", form);
+        UnityWebRequest file = UnityWebRequest.Post(Setting.phpURL + "GetEventRoute_Scenario_RegistrationList.php", form);
         file.Send();
         while (!file.isDone) { }
 
@@ -70,7 +70,7 @@ public class CreateEventRoot_Scenario_List : MonoBehaviour
             form.AddField("dirname2", Path.GetFileName(static_dirname));
             form.AddField("filename", Path.GetFileName(filenameList[i]));
 
-            file = UnityWebRequest.Post("http://eventroute.example/sharefile/Test/php/GetEventRoute_Scenario_RegistrationData.php", form);
+            file = UnityWebRequest.Post(Setting.phpURL + "GetEventRoute_Scenario_RegistrationData.php", form);
             file.Send();
             while (!file.isDone) { }
 
@@ -138,7 +138,7 @@ public class CreateEventRoot_Scenario_List : MonoBehaviour
         form.AddField("dirname1", Path.GetFileName(CreateEventRoot_List.static_dirname));
         form.AddField("dirname2", Path.GetFileName(static_dirname));
 
-        UnityWebRequest file = UnityWebRequest.Post("http://eventroute.example/sharefile/Test/php/GetEventRoute_Scenario_RegistrationList.php", form);
+        UnityWebRequest file = UnityWebRequest.Post(Setting.phpURL + "GetEventRoute_Scenario_RegistrationList.php", form);
         yield return file.Send();
 
         string[] filenameList = JsonMapper.ToObject<string[]>(file.downloadHandler.text);
@@ -154,7 +154,7 @@ public class CreateEventRoot_Scenario_List : MonoBehaviour
             form.AddField("dirname2", Path.GetFileName(static_dirname));
             form.AddField("filename", Path.GetFileName(filenameList[i]));
 
-            file = UnityWebRequest.Post("http://eventroute.example/sharefile/Test/php/GetEventRoute_Scenario_RegistrationData.php", form);
+            file = UnityWebRequest.Post(Setting.phpURL + "GetEventRoute_Scenario_RegistrationData.php", form);
             yield return file.Send();
 
             Debug.Log(file.downloadHandler.text);
@@ -229,7 +229,7 @@ public class CreateEventRoot_Scenario_List : MonoBehaviour
         file.AddField("dirname2", Path.GetFileName(static_dirname));
         file.AddField("filename", Path.GetFileName(filename));
 
-        UnityWebRequest postData = UnityWebRequest.Post("http://eventroute.example/sharefile/Test/php/DeleteEventRoute_Scenario_RegistrationData.php", file);
+        UnityWebRequest postData = UnityWebRequest.Post(Setting.phpURL + "DeleteEventRoute_Scenario_RegistrationData.php", file);
         postData.Send();
         while (!postData.isDone);
 
@@ -262,7 +262,7 @@ public class CreateEventRoot_Scenario_List : MonoBehaviour
         file.AddField("dirname2", Path.GetFileName(static_dirname));
         file.AddField("filename", Path.GetFileName(filename));
 
-        UnityWebRequest postData = UnityWebRequest.Post("http://eventroute.example/sharefile/Test/php/DeleteEventRoute_Scenario_RegistrationData.php", file);
+        UnityWebRequest postData = UnityWebRequest.Post(Setting.phpURL + "DeleteEventRoute_Scenario_RegistrationData.php", file);
         yield return postData.Send();
 
         Debug.Log(postData.downloadHandler.text);

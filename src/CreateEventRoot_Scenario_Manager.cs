@@ -300,7 +300,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
             // and that id also names the uploaded file.
             if (text_id.text == string.Empty)
             {
-                request = UnityEngine.Networking.UnityWebRequest.Get("http://scenario-server.example/php/NewEventRoute_Scenario_RegistrationCount.php");
+                request = UnityEngine.Networking.UnityWebRequest.Get(Setting.phpURL + "NewEventRoute_Scenario_RegistrationCount.php");
                 yield return request.Send();
                 // Only isHttpError is checked here. The flag is reset before leaving so the button
                 // works again.
@@ -395,7 +395,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
             form.AddField("dirname1", Path.GetFileName(CreateEventRoot_List.static_dirname));
             form.AddField("dirname2", Path.GetFileName(CreateEventRoot_Scenario_List.static_dirname));
             form.AddBinaryData("file", bytes, filename, "EventRoute_Scenario_Registration/json");
-            request = UnityEngine.Networking.UnityWebRequest.Post("http://scenario-server.example/php/UpLoadEventRoute_Scenario_Registration.php", form);
+            request = UnityEngine.Networking.UnityWebRequest.Post(Setting.phpURL + "UpLoadEventRoute_Scenario_Registration.php", form);
             yield return request.Send();
             if (request.isHttpError)
             {
@@ -423,7 +423,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
         var form = new UnityEngine.WWWForm();
         form.AddField("dirname1", Path.GetFileName(CreateEventRoot_List.static_dirname));
         form.AddField("dirname2", Path.GetFileName(CreateEventRoot_Scenario_List.static_dirname));
-        UnityEngine.Networking.UnityWebRequest request = UnityEngine.Networking.UnityWebRequest.Post("http://scenario-server.example/php/GetEventRoute_Scenario_RegistrationList.php", form);
+        UnityEngine.Networking.UnityWebRequest request = UnityEngine.Networking.UnityWebRequest.Post(Setting.phpURL + "GetEventRoute_Scenario_RegistrationList.php", form);
         request.Send();
 
         // Spins on isDone on the calling thread. Nothing below can run until the response has
@@ -477,7 +477,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
         var form = new UnityEngine.WWWForm();
         form.AddField("dirname1", Path.GetFileName(CreateEventRoot_List.static_dirname));
         form.AddField("dirname2", Path.GetFileName(CreateEventRoot_Scenario_List.static_dirname));
-        UnityEngine.Networking.UnityWebRequest request = UnityEngine.Networking.UnityWebRequest.Post("http://scenario-server.example/php/GetEventRoute_Scenario_RegistrationList.php", form);
+        UnityEngine.Networking.UnityWebRequest request = UnityEngine.Networking.UnityWebRequest.Post(Setting.phpURL + "GetEventRoute_Scenario_RegistrationList.php", form);
         yield return request.Send();
 
         //  jsonデータを配列に代入する
@@ -528,7 +528,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
         {
             var form = new UnityEngine.WWWForm();
             form.AddField("filename", Path.GetFileName(dropdown.captionText.text));
-            UnityEngine.Networking.UnityWebRequest request = UnityEngine.Networking.UnityWebRequest.Post("http://scenario-server.example/php/GetScenarioData.php", form);
+            UnityEngine.Networking.UnityWebRequest request = UnityEngine.Networking.UnityWebRequest.Post(Setting.phpURL + "GetScenarioData.php", form);
             request.Send();
 
             // This blocks the same way as GetScenarioList.
@@ -651,7 +651,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
         {
             var form = new UnityEngine.WWWForm();
             form.AddField("filename", Path.GetFileName(dropdown.captionText.text));
-            UnityEngine.Networking.UnityWebRequest request = UnityEngine.Networking.UnityWebRequest.Post("http://scenario-server.example/php/GetScenarioData.php", form);
+            UnityEngine.Networking.UnityWebRequest request = UnityEngine.Networking.UnityWebRequest.Post(Setting.phpURL + "GetScenarioData.php", form);
             yield return request.Send();
 
             //  jsonデータを配列に代入する

@@ -34,7 +34,7 @@ public class CreateItemList : MonoBehaviour {
         // Rows are not removed here; callers destroy the old rows before reloading.
         ir_dataList.data.Clear();
 
-        UnityWebRequest www = UnityWebRequest.Get("http://item-server.example/sharefile/test/php/GetItemRegistrationList.php");
+        UnityWebRequest www = UnityWebRequest.Get(Setting.phpURL + "GetItemRegistrationList.php");
         www.Send();
         // Busy-waits on the main thread, freezing the game until the response arrives.
         while (!www.isDone) {}
@@ -45,7 +45,7 @@ public class CreateItemList : MonoBehaviour {
         for (int i = 0;i < strArray.Length;i++){
             form.AddField("filename", Path.GetFileName(strArray[i]));
 
-            www = UnityWebRequest.Post("http://item-server.example/sharefile/test/php/GetItemRegistrationData.php",form);
+            www = UnityWebRequest.Post(Setting.phpURL + "GetItemRegistrationData.php",form);
             www.Send();
             while (!www.isDone) {}
 
@@ -94,7 +94,7 @@ public class CreateItemList : MonoBehaviour {
     {
         ir_dataList.data.Clear();
 
-        UnityWebRequest www = UnityWebRequest.Get("http://item-server.example/sharefile/test/php/GetItemRegistrationList.php");
+        UnityWebRequest www = UnityWebRequest.Get(Setting.phpURL + "GetItemRegistrationList.php");
         yield return www.Send();
         string[] strArray = LitJson.JsonMapper.ToObject<string[]>(www.downloadHandler.text);
 
@@ -102,7 +102,7 @@ public class CreateItemList : MonoBehaviour {
         for (int i = 0;i < strArray.Length;i++){
             form.AddField("filename", Path.GetFileName(strArray[i]));
 
-            www = UnityWebRequest.Post("http://item-server.example/sharefile/test/php/GetItemRegistrationData.php",form);
+            www = UnityWebRequest.Post(Setting.phpURL + "GetItemRegistrationData.php",form);
             yield return www.Send();
 
             Debug.Log(www.downloadHandler.text);
@@ -158,7 +158,7 @@ public class CreateItemList : MonoBehaviour {
         Debug.Log(filename);
         form.AddField("filename", Path.GetFileName(filename));
 
-        UnityWebRequest www = UnityWebRequest.Post("http://item-server.example/sharefile/test/php/DeleteItemRegistrationData.php", form);
+        UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "DeleteItemRegistrationData.php", form);
         www.Send();
         while (!www.isDone) {}
 
@@ -182,7 +182,7 @@ public class CreateItemList : MonoBehaviour {
         Debug.Log(filename);
         form.AddField("filename", Path.GetFileName(filename));
 
-        UnityWebRequest www = UnityWebRequest.Post("http://item-server.example/sharefile/test/php/DeleteItemRegistrationData.php", form);
+        UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "DeleteItemRegistrationData.php", form);
         yield return www.Send();
 
         Debug.Log(www.downloadHandler.text);

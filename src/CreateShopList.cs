@@ -43,7 +43,7 @@ public class CreateShopList : MonoBehaviour
     {
         shop_dataList.data.Clear();
 
-        UnityWebRequest request = UnityWebRequest.Get("http://server.example/Test/php/GetShopRegistrationList.php");
+        UnityWebRequest request = UnityWebRequest.Get(Setting.phpURL + "GetShopRegistrationList.php");
 
         yield return request.Send();
 
@@ -61,7 +61,7 @@ public class CreateShopList : MonoBehaviour
             form.AddField("filename", Path.GetFileName(txtNames[i]));
 
             //アップロード処理
-            request = UnityWebRequest.Post("http://server.example/Test/php/GetShopRegistrationData.php", form);
+            request = UnityWebRequest.Post(Setting.phpURL + "GetShopRegistrationData.php", form);
 
             yield return request.Send();
 
@@ -115,7 +115,7 @@ public class CreateShopList : MonoBehaviour
     {
         shop_dataList.data.Clear();
 
-        UnityWebRequest request = UnityWebRequest.Get("http://server.example/Test/php/GetShopRegistrationList.php");
+        UnityWebRequest request = UnityWebRequest.Get(Setting.phpURL + "GetShopRegistrationList.php");
 
         request.Send();
 
@@ -137,7 +137,7 @@ public class CreateShopList : MonoBehaviour
             form.AddField("filename", Path.GetFileName(txtNames[i]));
 
             //アップロード処理
-            request = UnityWebRequest.Post("http://server.example/Test/php/GetShopRegistrationData.php", form);
+            request = UnityWebRequest.Post(Setting.phpURL + "GetShopRegistrationData.php", form);
 
             request.Send();
 
@@ -200,7 +200,7 @@ public class CreateShopList : MonoBehaviour
 		form.AddField("filename", Path.GetFileName(filename));
 
         //アップロード処理
-        UnityWebRequest request = UnityWebRequest.Post("http://server.example/Test/php/DeleteShopRegistrationData.php", form);
+        UnityWebRequest request = UnityWebRequest.Post(Setting.phpURL + "DeleteShopRegistrationData.php", form);
 
         request.Send();
 
@@ -238,7 +238,7 @@ public class CreateShopList : MonoBehaviour
         form.AddField("filename", Path.GetFileName(filename));
 
         //アップロード処理
-        UnityWebRequest request = UnityWebRequest.Post("http://server.example/Test/php/DeleteShopRegistrationData.php", form);
+        UnityWebRequest request = UnityWebRequest.Post(Setting.phpURL + "DeleteShopRegistrationData.php", form);
 
         yield return request.Send();
 

@@ -144,7 +144,7 @@ public class CreateShopManager : MonoBehaviour
 		// the upload replaces that item's file.
 		if (!(text_id.text != string.Empty))
 		{
-			UnityWebRequest www5 = UnityWebRequest.Get("http://app-server.example/sharefile/Test/php/NewShopRegistrationCount.php");
+			UnityWebRequest www5 = UnityWebRequest.Get(Setting.phpURL + "NewShopRegistrationCount.php");
 			yield return www5.Send();
 			if (www5.isHttpError)
 			{
@@ -184,7 +184,7 @@ public class CreateShopManager : MonoBehaviour
 		byte[] bytes = Encoding.UTF8.GetBytes(data);
 		WWWForm form = new WWWForm();
 		form.AddBinaryData("file", bytes, fileName, "ShopRegistration/json");
-		UnityWebRequest www = UnityWebRequest.Post("http://app-server.example/sharefile/Test/php/UpLoadShopRegistration.php", form);
+		UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "UpLoadShopRegistration.php", form);
 		yield return www.Send();
 		if (www.isHttpError)
 		{
@@ -214,7 +214,7 @@ public class CreateShopManager : MonoBehaviour
 		isProcessing = true;
 		WWWForm form = new WWWForm();
 		form.AddField("filename", inputfield_itemImageURL.text);
-		UnityWebRequest www = UnityWebRequest.Post("http://app-server.example/sharefile/Test/php/GetImageData.php", form);
+		UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "GetImageData.php", form);
 		yield return www.Send();
 		Debug.Log(www.downloadHandler.text.Length);
 		// Empty responses and responses 512 characters long are treated as no image, and the
@@ -249,7 +249,7 @@ public class CreateShopManager : MonoBehaviour
 
 	public void GetShopRegistrationList()
 	{
-		UnityWebRequest uwr = UnityWebRequest.Get("http://app-server.example/sharefile/Test/php/GetShopRegistrationList.php");
+		UnityWebRequest uwr = UnityWebRequest.Get(Setting.phpURL + "GetShopRegistrationList.php");
 		uwr.Send();
 		while (!uwr.isDone)
 		{
@@ -265,7 +265,7 @@ public class CreateShopManager : MonoBehaviour
 	/// </summary>
 	public IEnumerator GetShopRegistrationListCoroutine()
 	{
-		UnityWebRequest uwr = UnityWebRequest.Get("http://app-server.example/sharefile/Test/php/GetShopRegistrationList.php");
+		UnityWebRequest uwr = UnityWebRequest.Get(Setting.phpURL + "GetShopRegistrationList.php");
 		yield return uwr.Send();
 		string[] array = JsonMapper.ToObject<string[]>(uwr.downloadHandler.text);
 		text_id.text = (array.Length + 1).ToString();

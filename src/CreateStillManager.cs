@@ -98,7 +98,7 @@ public class CreateStillManager : MonoBehaviour
 		byte[] bytes = Encoding.UTF8.GetBytes(data);
 		WWWForm form = new WWWForm();
 		form.AddBinaryData("file", bytes, fileName, "StillRegistration/json");
-		UnityWebRequest www = UnityWebRequest.Post("http://app-server.example/sharefile/Test/php/UpLoadStillRegistration.php", form);
+		UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "UpLoadStillRegistration.php", form);
 		yield return www.Send();
 		if (www.isHttpError)
 		{
@@ -127,7 +127,7 @@ public class CreateStillManager : MonoBehaviour
 		WWWForm form = new WWWForm();
 		form.AddField("filename", Path.GetFileName("StillRegistration_" + (dropdown_RegistrationFile.value + 1) + ".json"));
 		Debug.Log("StillRegistration_" + (dropdown_RegistrationFile.value + 1) + ".json");
-		UnityWebRequest www = UnityWebRequest.Post("http://app-server.example/sharefile/Test/php/GetStillRegistrationData.php", form);
+		UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "GetStillRegistrationData.php", form);
 		yield return www.Send();
 		// When the response parses to null, the rows are still cleared, leaving an empty editor.
 		StillRegistrationData stillRegistrationData = JsonMapper.ToObject<StillRegistrationData>(www.downloadHandler.text);
@@ -231,10 +231,14 @@ public class CreateStillManager : MonoBehaviour
 
 	public void InitStillRegistration()
 	{
-		foreach (Transform item in Content.transform)
+		// Detached before Destroy, as DeleteThisObject does, so the rows added next in the same frame are not
+		// listed together with the dying ones; backwards, as detaching shortens the child list.
+		for (int i = Content.transform.childCount - 1; i >= 0; i--)
 		{
+			Transform item = Content.transform.GetChild(i);
 			if (item.GetComponent<CreateStillRegistration>() != null)
 			{
+				item.SetParent(null, worldPositionStays: false);
 				UnityEngine.Object.Destroy(item.gameObject);
 			}
 		}

@@ -34,7 +34,7 @@ public class CreateStoryList : MonoBehaviour
     {
         storyDataList.data.Clear();
 
-        var req = UnityWebRequest.Get("http://app-server.example/sharefile/user/Test/php/GetScenarioList.php");
+        var req = UnityWebRequest.Get(Setting.phpURL + "GetScenarioList.php");
         req.Send();
         while (!req.isDone) { }
         string[] strArray = LitJson.JsonMapper.ToObject<string[]>(req.downloadHandler.text);
@@ -44,7 +44,7 @@ public class CreateStoryList : MonoBehaviour
         for (int i = 0; i < strArray.Length; i++)
         {
             wf.AddField("filename", Path.GetFileName(strArray[i]));
-            req = UnityWebRequest.Post("http://app-server.example/sharefile/user/Test/php/GetScenarioData.php", wf);
+            req = UnityWebRequest.Post(Setting.phpURL + "GetScenarioData.php", wf);
             req.Send();
             while (!req.isDone) { }
             Debug.Log(req.downloadHandler.text);
@@ -86,7 +86,7 @@ public class CreateStoryList : MonoBehaviour
     {
         storyDataList.data.Clear();
 
-        var req = UnityWebRequest.Get("http://app-server.example/sharefile/user/Test/php/GetScenarioList.php");
+        var req = UnityWebRequest.Get(Setting.phpURL + "GetScenarioList.php");
         yield return req.Send();
         while (!req.isDone) { }
         string[] strArray = LitJson.JsonMapper.ToObject<string[]>(req.downloadHandler.text);
@@ -96,7 +96,7 @@ public class CreateStoryList : MonoBehaviour
         for (int i = 0; i < strArray.Length; i++)
         {
             wf.AddField("filename", Path.GetFileName(strArray[i]));
-            req = UnityWebRequest.Post("http://app-server.example/sharefile/user/Test/php/GetScenarioData.php", wf);
+            req = UnityWebRequest.Post(Setting.phpURL + "GetScenarioData.php", wf);
             yield return req.Send();
             while (!req.isDone) { }
             Debug.Log(req.downloadHandler.text);
@@ -151,7 +151,7 @@ public class CreateStoryList : MonoBehaviour
         WWWForm wf = new WWWForm();
         Debug.Log(filename);
         wf.AddField("filename", Path.GetFileName(filename));
-        var req = UnityWebRequest.Post("http://app-server.example/sharefile/user/Test/php/DeleteScenarioData.php", wf);
+        var req = UnityWebRequest.Post(Setting.phpURL + "DeleteScenarioData.php", wf);
         req.Send();
         while (!req.isDone) { }
         Debug.Log(req.downloadHandler.text);
@@ -169,7 +169,7 @@ public class CreateStoryList : MonoBehaviour
         WWWForm wf = new WWWForm();
         Debug.Log(filename);
         wf.AddField("filename", Path.GetFileName(filename));
-        var req = UnityWebRequest.Post("http://app-server.example/sharefile/user/Test/php/DeleteScenarioData.php", wf);
+        var req = UnityWebRequest.Post(Setting.phpURL + "DeleteScenarioData.php", wf);
         yield return req.Send();
         while (!req.isDone) { }
         Debug.Log(req.downloadHandler.text);

@@ -263,7 +263,7 @@ public class CreateStoryManager : MonoBehaviour
         isProcessing = true;
         WWWForm form = new WWWForm();
         form.AddField("filename", "test.png");
-        UnityWebRequest www2 = UnityWebRequest.Post("http://story-server.example/scenario/php/GetImageData.php", form);
+        UnityWebRequest www2 = UnityWebRequest.Post(Setting.phpURL + "GetImageData.php", form);
         yield return www2.Send();
         Debug.Log(www2.downloadHandler.text.Length);
         if (www2.downloadHandler.data != null)
@@ -320,7 +320,7 @@ public class CreateStoryManager : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddBinaryData("file", postData, fileName, "image/png");
 
-        UnityWebRequest www = UnityWebRequest.Post("http://story-server.example/scenario/php/UpLoadPNG.php", form);
+        UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "UpLoadPNG.php", form);
         yield return www.Send();
 
         // Only HTTP error codes are caught here. A network failure falls into the else branch and
@@ -352,7 +352,7 @@ public class CreateStoryManager : MonoBehaviour
         if (text_id.text == string.Empty)
         {
             //idを取得。idの数だけカウントしてる。
-            UnityWebRequest www_getID = UnityWebRequest.Get("http://story-server.example/scenario/php/NewScenarioDataRegistrationCount.php");
+            UnityWebRequest www_getID = UnityWebRequest.Get(Setting.phpURL + "NewScenarioDataRegistrationCount.php");
             yield return www_getID.Send();
             if (www_getID.isHttpError)
             {
@@ -433,7 +433,7 @@ public class CreateStoryManager : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddBinaryData("file", postData, fileName, "scenario/json");
 
-        UnityWebRequest www = UnityWebRequest.Post("http://story-server.example/scenario/php/upload.php", form);
+        UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "upload.php", form);
         yield return www.Send();
 
         if (www.isHttpError)
@@ -454,7 +454,7 @@ public class CreateStoryManager : MonoBehaviour
     //シナリオ選択のドロップダウンを更新
     public void GetScenarioList()
     {
-        UnityWebRequest www = UnityWebRequest.Get("http://story-server.example/scenario/php/GetScenarioList.php");
+        UnityWebRequest www = UnityWebRequest.Get(Setting.phpURL + "GetScenarioList.php");
         www.Send();
         while (!www.isDone) { }
         string[] scenarioList = JsonMapper.ToObject<string[]>(www.downloadHandler.text);
@@ -504,7 +504,7 @@ public class CreateStoryManager : MonoBehaviour
     /// </summary>
     public IEnumerator GetScenarioListCoroutine()
     {
-        UnityWebRequest www = UnityWebRequest.Get("http://story-server.example/scenario/php/GetScenarioList.php");
+        UnityWebRequest www = UnityWebRequest.Get(Setting.phpURL + "GetScenarioList.php");
         yield return www.Send();
         string[] scenarioList = JsonMapper.ToObject<string[]>(www.downloadHandler.text);
         //最初に一度ドロップダウンの項目をクリアする
@@ -551,7 +551,7 @@ public class CreateStoryManager : MonoBehaviour
         {
             WWWForm form = new WWWForm();
             form.AddField("filename", Path.GetFileName((dropdown.captionText.text)));
-            UnityWebRequest www = UnityWebRequest.Post("http://story-server.example/scenario/php/GetScenarioData.php", form);
+            UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "GetScenarioData.php", form);
             www.Send();
             while (!www.isDone) { }
             // A server body that is not a StoryData object makes ToObject throw, rather than
@@ -644,7 +644,7 @@ public class CreateStoryManager : MonoBehaviour
         {
             WWWForm form = new WWWForm();
             form.AddField("filename", Path.GetFileName((dropdown.captionText.text)));
-            UnityWebRequest www = UnityWebRequest.Post("http://story-server.example/scenario/php/GetScenarioData.php", form);
+            UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "GetScenarioData.php", form);
             yield return www.Send();
             StoryData storyData = JsonMapper.ToObject<StoryData>(www.downloadHandler.text);
             if (storyData != null)

@@ -121,7 +121,7 @@ public class ItemManager : MonoBehaviour
 		// as-is for the id and the file name.
 		if (text_id.text == string.Empty)
 		{
-			UnityWebRequest request = UnityWebRequest.Get("http://server.example/Test/php/NewItemRegistrationCount.php");
+			UnityWebRequest request = UnityWebRequest.Get(Setting.phpURL + "NewItemRegistrationCount.php");
 
 			yield return request.Send();
 
@@ -177,7 +177,7 @@ public class ItemManager : MonoBehaviour
 
 
 		//サーバーへのアップロード処理
-		UnityWebRequest request2 = UnityWebRequest.Post("http://server.example/Test/php/UpLoadItemRegistration.php", form);
+		UnityWebRequest request2 = UnityWebRequest.Post(Setting.phpURL + "UpLoadItemRegistration.php", form);
 
 		yield return request2.Send();
 
@@ -230,7 +230,7 @@ public class ItemManager : MonoBehaviour
         form.AddField("filename", inputfield_itemImageURL.text);
 
         //アップロード処理
-        UnityWebRequest request = UnityWebRequest.Post("http://server.example/Test/php/GetImageData.php", form);
+        UnityWebRequest request = UnityWebRequest.Post(Setting.phpURL + "GetImageData.php", form);
 
         yield return request.Send();
 
@@ -301,7 +301,7 @@ public class ItemManager : MonoBehaviour
 	//アイテム登録リスト一覧取得
 	public void GetItemRegistrationList()
     {
-        UnityWebRequest request = UnityWebRequest.Get("http://server.example/Test/php/GetItemRegistrationList.php");
+        UnityWebRequest request = UnityWebRequest.Get(Setting.phpURL + "GetItemRegistrationList.php");
 
         request.Send();
 
@@ -324,7 +324,7 @@ public class ItemManager : MonoBehaviour
 	/// <returns></returns>
 	public IEnumerator GetItemRegistrationListCoroutine()
 	{
-		UnityWebRequest request = UnityWebRequest.Get("http://server.example/Test/php/GetItemRegistrationList.php");
+		UnityWebRequest request = UnityWebRequest.Get(Setting.phpURL + "GetItemRegistrationList.php");
 
 		yield return request.Send();
 

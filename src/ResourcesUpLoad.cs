@@ -20,7 +20,7 @@ public class ResourcesUpLoad : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        
+        StartCoroutine(Test());
     }
 
     // Update is called once per frame
@@ -36,7 +36,7 @@ public class ResourcesUpLoad : MonoBehaviour
         isProcessing = true;
         bool is_dateLoad = false;
 
-        UnityWebRequest request = UnityWebRequest.Get("http://resource-server.example/sharefile/test/php/GetResourcesCreateTime.php");
+        UnityWebRequest request = UnityWebRequest.Get(Setting.phpURL + "GetResourcesCreateTime.php");
         yield return request.Send();
 
         if (File.Exists(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesCreateTime.dat")))
@@ -71,13 +71,13 @@ public class ResourcesUpLoad : MonoBehaviour
             List<string> dateUpdateList = new List<string>();
 
 
-            request = UnityWebRequest.Get("http://resource-server.example/sharefile/test/php/GetResourcesFileName.php");
+            request = UnityWebRequest.Get(Setting.phpURL + "GetResourcesFileName.php");
             yield return request.Send();
             string[] filenames = JsonMapper.ToObject<string[]>(request.downloadHandler.text);
             byte[] bytes = request.downloadHandler.data;
 
 
-            request = UnityWebRequest.Get("http://resource-server.example/sharefile/test/php/GetResourcesDate.php");
+            request = UnityWebRequest.Get(Setting.phpURL + "GetResourcesDate.php");
             yield return request.Send();
             byte[] bytes2 = request.downloadHandler.data;
             JsonData ResourcesCreateDateJsonData = JsonMapper.ToObject(request.downloadHandler.text);
@@ -141,7 +141,7 @@ public class ResourcesUpLoad : MonoBehaviour
                 form = new WWWForm();
                 UnityEngine.Debug.Log(dateUpdateList[i]);
                 form.AddField("filename", dateUpdateList[i]);
-                request = UnityWebRequest.Post("http://resource-server.example/sharefile/test/php/DownloadResources.php", form);
+                request = UnityWebRequest.Post(Setting.phpURL + "DownloadResources.php", form);
 
                 num.text = (i + 1) + " / " + dateUpdateList.Count;
                 StartCoroutine(UnityWebRequestDownloadProgressShow(dateUpdateList[i], request));
@@ -165,10 +165,23 @@ public class ResourcesUpLoad : MonoBehaviour
 
     public void Folder_Browser_Dialog()
     {
+        string folder = FileDialog.OpenFolder();
+        if (folder == null) return;
+        List<string> filenames = new List<string>();
+        List<byte[]> dataList = new List<byte[]>();
+        foreach (string path in Directory.GetFiles(folder))
+        {
+            filenames.Add(Path.GetFileName(path));
+            dataList.Add(File.ReadAllBytes(path));
+        }
+        StartCoroutine(PushMultiDataProcessing(filenames, dataList));
     }
 
     public void Open_File_Dialog()
     {
+        string path = FileDialog.OpenFile();
+        if (path == null) return;
+        StartCoroutine(PushDataProcessing(Path.GetFileName(path), File.ReadAllBytes(path)));
     }
 
 
@@ -196,7 +209,7 @@ public class ResourcesUpLoad : MonoBehaviour
                 UnityEngine.Debug.Log(filenames[i]);
                 form.AddBinaryData("file", dataList[i], filenames[i], "file");
                 form.AddField("filename", filenames[i]);
-                UnityWebRequest request = UnityWebRequest.Post("http://resource-server.example/sharefile/test/php/UpLoadFile.php", form);
+                UnityWebRequest request = UnityWebRequest.Post(Setting.phpURL + "UpLoadFile.php", form);
 
                 num.text = (i + 1) + " / " + dataList.Count;
                 StartCoroutine(UnityWebRequestUpLoadProgressShow(filenames[i], request));
@@ -238,7 +251,7 @@ public class ResourcesUpLoad : MonoBehaviour
             UnityEngine.Debug.Log(filename);
             form.AddBinaryData("file", data, filename, "file");
             form.AddField("filename", filename);
-            UnityWebRequest request = UnityWebRequest.Post("http://resource-server.example/sharefile/test/php/UpLoadFile.php", form);
+            UnityWebRequest request = UnityWebRequest.Post(Setting.phpURL + "UpLoadFile.php", form);
 
             StartCoroutine(UnityWebRequestUpLoadProgressShow(filename, request));
             yield return request.Send();

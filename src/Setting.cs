@@ -14,4 +14,7 @@ public static class Setting
 
     /// <summary>The game's API base, ending in "/".</summary>
     public static string apiURL = "http://127.0.0.1/";
+
+    /// <summary>The authoring tools' PHP folder, ending in "/": each tool posts to phpURL + "&lt;Name&gt;.php".</summary>
+    public static string phpURL = "http://127.0.0.1/php/";
 }

@@ -77,8 +77,8 @@ internal sealed class PhpStore
         var files = Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal).ToArray();
         DateTime Time(string f) => File.GetLastWriteTimeUtc(Path.Combine(dir, f));
         string target = Safe(r["filename"]) ?? Safe(r["fileName"]);
-        if (name.StartsWith("New") && name.EndsWith("Count"))
-            return Text((files.Select(f => Regex.Match(f, @"(\d+)(\.\w+)?$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).DefaultIfEmpty(0).Max() + 1).ToString(CultureInfo.InvariantCulture));
+        if (name.StartsWith("New") && name.EndsWith("Count")) // the count calls send no dirname: numbers run across the kind's subfolders
+            return Text((Directory.GetFiles(dir, "*", SearchOption.AllDirectories).Select(f => Regex.Match(f, @"(\d+)(\.\w+)?$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).DefaultIfEmpty(0).Max() + 1).ToString(CultureInfo.InvariantCulture));
         if (name.StartsWith("UpLoad") || name == "upload")
         {
             if (r.Files.Count == 0) return Text("no file", 400);
@@ -88,8 +88,10 @@ internal sealed class PhpStore
         if (name == "GetResourcesDate") return Json(files.ToDictionary(f => f, f => GameState.Fmt(Time(f))));
         if (name == "GetResourcesCreateTime") return Text(files.Length == 0 ? "0" : GameState.Fmt(files.Max(Time)));
         if (name.EndsWith("List") || name == "GetResourcesFileName") return Json(files);
-        if (target == null) return Text("invalid parameter: filename", 400);
+        if (target == null) return (404, "text/plain", new byte[0]);
         var path = Path.Combine(dir, target);
+        if (!File.Exists(path) && name.StartsWith("Get")) // GetScenarioData is also asked for a route scenario, by file name alone
+            path = Directory.GetFiles(Root, target, SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault() ?? path;
         if (!File.Exists(path)) return (404, "text/plain", new byte[0]);
         if (name.StartsWith("Delete")) { File.Delete(path); return Text("deleted"); }
         return (200, target.EndsWith(".json") ? "application/json; charset=utf-8" : "application/octet-stream", File.ReadAllBytes(path));
