@@ -40,6 +40,7 @@ namespace Host
         {
             Setting.apiURL = Server.BaseUrl;
             Setting.cakeURL = Server.CakeBaseUrl;
+            Setting.phpURL = Server.PhpBaseUrl;
             Welletec8Sever.url = Server.AssetBaseUrl.TrimEnd('/');
             // The app store's price list: the server's gem products, $0.99 a gem.
             foreach (GameServer.StoreItem s in Server.State.StoreItems)

@@ -17,4 +17,7 @@ public static class Setting
 
     /// <summary>The cake/ JSON server's base, ending in "/".</summary>
     public static string cakeURL = "http://127.0.0.1/cake/";
+
+    /// <summary>The authoring tools' PHP folder, ending in "/": each tool posts to phpURL + "&lt;Name&gt;.php".</summary>
+    public static string phpURL = "http://127.0.0.1/php/";
 }
