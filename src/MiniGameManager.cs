@@ -94,8 +94,8 @@ public class MiniGameManager : MonoBehaviour {
         iEnumerator = MyWebRequest.Post("minigame/get", MyWebRequest.ErrorDialogType.YESNO, null, allowNoTokenPost: true);
 		yield return StartCoroutine(iEnumerator);
 
-		// The request coroutine's final value is true on error.
-		if((bool)iEnumerator.Current){
+		// The request coroutine's final value is false on error.
+		if(!(bool)iEnumerator.Current){
 			NBPTMainSystem.eventSystemObj.SetActive(true);
 			yield break;
 		}
@@ -153,7 +153,7 @@ public class MiniGameManager : MonoBehaviour {
         iEnumerator = MyWebRequest.Post("user/minigame/play", MyWebRequest.ErrorDialogType.YESNO, wwwForm, allowNoTokenPost: true);
 		yield return StartCoroutine(iEnumerator);
 
-		if((bool)iEnumerator.Current){
+		if(!(bool)iEnumerator.Current){
 			NBPTMainSystem.eventSystemObj.SetActive(true);
 			yield break;
 		}

@@ -49,7 +49,7 @@ public class ScenarioAlbunManager : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("sideStoryID", button.sideStoryID);
         form.AddField("lang", Config.GetLanguage().Split('_')[1]);
-        IEnumerator ie = MyWebRequest.Post("user/sidestory/start", MyWebRequest.ErrorDialogType.YESNO, form, false);
+        IEnumerator ie = MyWebRequest.Post("user/sidestory/start", MyWebRequest.ErrorDialogType.YESNO, form, true);
         yield return StartCoroutine(ie);
 
         if (!(bool)ie.Current)

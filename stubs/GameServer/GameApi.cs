@@ -66,7 +66,7 @@ internal sealed class GameApi
             ["user/sidestory/get"] = (true, (r, p) => new { sideStories = S.SideStories.Select(s => new { sideStoryID = s.ID, characterID = s.CharacterID, have = Has(p, s), read = p.SideRead.Contains(s.ID) }).ToArray() }),
             ["user/sidestory/start"] = (true, SideStoryStart), ["user/sidestory/finish"] = (true, SideStoryFinish),
             ["user/still/get"] = (true, (r, p) => new { stills = S.Stills.Select(s => new { stillID = s.ID, title = s.ID, storyID = s.StoryID, conditionScenarioID = s.ScenarioID,
-                conditionRoute = s.Route, imagePath = s.ID + ".png", enable = p.Read.Contains(s.Route == 0 ? s.ScenarioID : s.ScenarioID + "#" + s.Route), characterIDs = s.Charas }).ToArray() }),
+                conditionRoute = s.Route, imagePath = "c" + s.ID.Substring(5) + ".png", enable = p.Read.Contains(s.Route == 0 ? s.ScenarioID : s.ScenarioID + "#" + s.Route), characterIDs = s.Charas }).ToArray() }),
             ["user/albumvoice/get"] = (true, (r, p) => new { voices = S.Voices.Select(v => new { voiceID = v.ID, charaID = v.CharaID, description = v.ID, voiceFile = v.ID + ".ogg",
                 conditonText = "Read " + v.ScenarioID, have = p.Read.Contains(v.ScenarioID), listened = p.VoicesListened.Contains(v.ID) }).ToArray() }),
             ["user/albumvoice/listen"] = (true, VoiceListen), ["user/homevoice/get"] = (true, HomeVoiceGet),

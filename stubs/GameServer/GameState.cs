@@ -107,7 +107,7 @@ public sealed class GameState
                     new("common_002", "main_story_common", "First talk", 1, 2, 0, A(), TipsID: "tips_001") }) };
             TipsList = new() { new("tips_001", "Breathe out slowly to calm down.") };
             SideStories = new() { new("main_digest_01", "The story so far", "chara_00", true) };
-            Stills = new(); Voices = new(); HomeVoices = new(); Gachas = new(); ShopItems = new(); PresentTemplates = new();
+            Stills = new() { new("still_common_01", "main_story_common", "common_002", 0, A("chara_00")) }; Voices = new(); HomeVoices = new(); Gachas = new(); ShopItems = new(); PresentTemplates = new();
             void P(string id, string title, string desc, Item it, bool add = false, bool once = false, bool paid = false) =>
                 PresentTemplates[id] = new PresentTemplate(id, title, desc, it.Image, new[] { it }, add, once, paid);
             Item Heart(int n) => new("point", n, "item_heart.png");
@@ -134,7 +134,7 @@ public sealed class GameState
                     new(p + "n01", sid, "Normal end", 200, 1, 1, A()) }));
                 TipsList.Add(new("tips_00" + (c + 1), "When tired, take a short walk."));
                 Stills.Add(new("still_" + cid + "_01", sid, p + "102", 2, A(cid)));
-                Stills.Add(new("still_" + cid + "_02", sid, p + "h01", 0, A("chara_00", cid)));
+                Stills.Add(new("still_" + cid + "_02", sid, p + "h01", 0, A(cid)));
                 Voices.Add(new("voice_" + cid + "_01", cid, p + "101"));
                 Voices.Add(new("voice_" + cid + "_02", cid, p + "h01"));
                 foreach (var (f, t, w) in new[] { (5, 11, "Good morning"), (11, 18, "Hello"), (18, 5, "Good night") })
