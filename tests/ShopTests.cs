@@ -168,7 +168,8 @@ namespace Tests
 
             host.Tap("CheckButton");
             Assert.Equal("ScenarioAlbum", host.SceneName);
-            Assert.Equal((3, 1), (ScenarioAlbunManager.retTab1No, ScenarioAlbunManager.retTab2No));
+            var album = UnityEngine.Object.FindObjectOfType<ScenarioAlbunManager>();
+            Assert.Equal((3, 1), (album.TAB1.tabNo, album.TAB2.tabNo));   // opened at the traded item's tabs
         }
 
         // ---- gem shop ----

@@ -293,9 +293,8 @@ namespace UnityEngine
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        // The object itself is searched whether active or not; its children only when active, unless includeInactive.
-        public T GetComponentInChildren<T>(bool includeInactive) => components.OfType<T>().Concat(GetComponentsInChildren<T>(includeInactive)).FirstOrDefault();
-        public Component GetComponentInChildren(Type type) => components.Where(type.IsInstanceOfType).Concat(GetComponentsInChildren(type, false).Cast<Component>()).FirstOrDefault();
+        public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public Component GetComponentInChildren(Type type) => (Component)GetComponentsInChildren(type, false).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         internal List<object> GetComponentsInChildren(Type type, bool includeInactive)
