@@ -265,6 +265,7 @@ public partial class ADVManager : MonoBehaviour
 				for (int i = 0; i < ADVManager.loadline - 1; i++) {
 					sr.ReadLine ();
 				}
+				ADVManager.loadline--;
 			} else {
 				for (int i = 0; i < ADVManager.skipToPointLine; i++) {
 					sr.ReadLine ();
@@ -461,7 +462,7 @@ public partial class ADVManager : MonoBehaviour
 					bgimage.color = new Color (1, 1, 1, 0); 
 				}
 
-				if (loadcg != null || loadcg != string.Empty) {
+				if (loadcg != null && loadcg != string.Empty) {
 					Texture2D tempCG_test = null;
 					Sprite tempCGSp_test = null;
 
@@ -2399,7 +2400,7 @@ public partial class ADVManager : MonoBehaviour
 					StartCoroutine (loadbgm);
 				}
 
-				if (loadcg != null || loadcg != string.Empty) {
+				if (loadcg != null && loadcg != string.Empty) {
 					Texture2D tempCG = null;
 					Sprite tempCGSp = null;
 

@@ -495,6 +495,32 @@ public partial class ADVManager : MonoBehaviour
 
                         if (!inputed)
                         {
+                            if (Input.GetAxisRaw(m_HorizontalAxis) == 0f)
+                            {
+                                axisX = true;
+                            }
+                            else if (axisX && Input.GetAxisRaw(m_HorizontalAxis) > 0f)
+                            {
+                                inputed = true;
+                                axisX = false;
+                                if (skip)
+                                {
+                                    skipend_afterfuncFlag = true;
+                                    skipend_afterfunction = "StartCoroutine(SelectJump())";
+                                }
+                                else
+                                {
+                                    skip = false;
+                                    skipend = true;
+                                    auto = false;
+                                    autoend = true;
+                                    StartCoroutine(selectJumpCoroutine());
+                                }
+                            }
+                        }
+
+                        if (!inputed)
+                        {
                             if (Input.GetKeyDown(KeyCode.B) || Input.GetButtonDown("Cross")) //b キー
                             {
                                 inputed = true;

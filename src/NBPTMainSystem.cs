@@ -126,13 +126,14 @@ public static class NBPTMainSystem
     #region シナリオ状態
 
     /// <summary>
-    /// 選択中キャラのストーリー（characterGet の storyID）の userStatus.scenarioStatus を返す。無ければ null。
+    /// 選択中キャラのストーリー（characterGet の storyID）の userStatus.scenarioStatus を返す。
+    /// キャラ選択前（プロローグ）は再生中のシナリオ（scenarioStart）のストーリー。無ければ null。
     /// </summary>
     public static ScenarioStatus GetCurrentScenarioStatus()
     {
         if (characterGet == null || characterGet.characters == null || selectCharaNumber < 0 || selectCharaNumber >= characterGet.characters.Length)
         {
-            return null;
+            return scenarioStart == null ? null : GetUserStatusScenarioStatus(scenarioStart.storyID);
         }
         return GetUserStatusScenarioStatus(characterGet.characters[selectCharaNumber].storyID);
     }

@@ -258,7 +258,7 @@ internal sealed class GameApi
     static object[] Stages(Player p, Story s) => s.Scenarios.GroupBy(c => c.Stage).Select(g => (object)new { stage = g.Key,
         scenarios = g.Select(c => new { scenarioID = c.ID, story = c.Story, read = p.Read.Contains(c.ID) }).ToArray() }).ToArray();
 
-    static string Script(string title) => "*honbun|\n" + title + "\n[p]\n";
+    static string Script(string title) => "*honbun|\n\n" + title + "\n\n";
 
     static Dictionary<string, object> StartJson(Scenario s, string idKey)
     {

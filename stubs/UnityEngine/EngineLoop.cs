@@ -129,9 +129,10 @@ namespace UnityEngine
 
     public partial class AsyncOperation : YieldInstruction
     {
-        internal bool done;
+        internal bool done, sceneLoad;
         public bool isDone => done;
-        public virtual float progress => done ? 1f : 0f;
+        // A scene load held by allowSceneActivation stops at 0.9, as Unity's does.
+        public virtual float progress => done ? 1f : sceneLoad && !allowSceneActivation ? 0.9f : 0f;
         public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
         public event Action<AsyncOperation> completed;

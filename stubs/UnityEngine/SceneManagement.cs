@@ -55,7 +55,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int index) => LoadSceneAsync(BuildScenes[index]);
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode)
         {
-            var op = new AsyncOperation();
+            var op = new AsyncOperation { sceneLoad = true };
             pending.Add(new Pending { name = name, mode = mode, op = op });
             return op;
         }
@@ -116,6 +116,7 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             pending.Clear(); loaded.Clear(); active = default; loadingScene = default;
+            sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
         }
     }
 }
