@@ -112,10 +112,12 @@ namespace Host
             return null;
         }
 
-        /// <summary>Taps an object: pointer down, up and click, as a finger on the screen does.</summary>
+        /// <summary>Taps an object: pointer down, up and click, as a finger on the screen does (or an OnGUI button, by its label).</summary>
         public void Tap(string name)
         {
-            GameObject go = Find(name) ?? throw new InvalidOperationException($"nothing named '{name}' is on screen");
+            GameObject go = Find(name);
+            if (go == null && GUI.Buttons.Contains(name)) { GUI.Click(name); Settle(); return; }   // an OnGUI button, by its label
+            if (go == null) throw new InvalidOperationException($"nothing named '{name}' is on screen");
             var data = new PointerEventData(EventSystem.current) { pointerPress = go, pointerEnter = go };
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
@@ -149,6 +151,8 @@ namespace Host
             foreach (GameObject root in Roots())
                 foreach (Text t in root.GetComponentsInChildren<Text>())
                     if (t.enabled && !string.IsNullOrWhiteSpace(t.text)) lines.Add($"  {t.name}: {t.text.Replace("\n", " / ")}");
+            foreach (string t in GUI.Texts) lines.Add("  " + t.Replace("\n", " / "));
+            foreach (string b in GUI.Buttons) lines.Add("  [" + b + "]");
             return string.Join(Environment.NewLine, lines);
         }
 

@@ -24,6 +24,8 @@ public class MyAppStart : MonoBehaviour
         SystemTextManager.InitSystemText();
         Config.LoadConfig();
         _ = AudioManager.Instance;
+        _ = TapEffect.Instance;
+        WebPreViewScript.LoadConfigFile();
         SceneManager.LoadScene("LanguageSelect");
     }
 

@@ -179,7 +179,7 @@ public class NetworkManager : MonoBehaviour
             int timeout = 1000000;
 
             // Later matching calls (Start, SelectTarget, Stop, Delete) all use this id.
-            id = PrxAdhocMatchingCreate(mode, maxnum, rxbuflen, helloInterval, keepAliveInterval, initCount, rexmtInterval, timeout);
+            id = PrxAdhocMatchingCreate(mode, maxnum, adhocPort, rxbuflen, helloInterval, keepAliveInterval, initCount, rexmtInterval);
 
             // This value is passed as the thread priority argument of PrxAdhocMatchingStart.
             int istatus = 0x10000100;
@@ -222,7 +222,7 @@ public class NetworkManager : MonoBehaviour
 
             int timeout = 1000000;
 
-            id = PrxAdhocMatchingCreate(mode, maxnum, rxbuflen, helloInterval, keepAliveInterval, initCount, rexmtInterval, timeout);
+            id = PrxAdhocMatchingCreate(mode, maxnum, adhocPort, rxbuflen, helloInterval, keepAliveInterval, initCount, rexmtInterval);
 
             int istatus = 0x10000100;
             int threadStackSize = 16384;

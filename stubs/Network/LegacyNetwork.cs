@@ -1,10 +1,10 @@
 // Stand-in for Unity's legacy networking (Network, MasterServer, HostData, NetworkPlayer and their
-// enums), whose master server and peers cannot be had here. This machine is the whole network: a
-// server started here is registered with an in-memory master server, a host list holds the servers
-// registered here, and a connect reaches only a server registered here. Events reach every script
-// the way Unity's messages do (OnServerInitialized, OnMasterServerEvent, OnConnectedToServer,
-// OnFailedToConnect), on the next frame. (The native "adhoc" plug-in that src/NetworkManager.cs
-// imports with DllImport cannot be stood in for from outside src/.)
+// enums), whose master server and peers cannot be had here. The network is in memory: a server
+// started here is registered with an in-memory master server; servers on other machines are the
+// ones a test lists in MasterServer.OtherServers (listed by the master server when they have a game
+// type). A connect reaches only those. Events reach every script the way Unity's messages do
+// (OnServerInitialized, OnMasterServerEvent, OnConnectedToServer, OnFailedToConnect), on the next
+// frame. (The native "adhoc" plug-in is stubs/adhoc/.)
 using System.Collections.Generic;
 using System.Linq;
 
@@ -73,7 +73,7 @@ namespace UnityEngine
             peerType = NetworkPeerType.Connecting;
             EngineLoop.Post(() =>
             {
-                HostData host = MasterServer.Registered.FirstOrDefault(h => h.port == remotePort && h.ip.Contains(ip));
+                HostData host = MasterServer.Registered.Concat(MasterServer.OtherServers).FirstOrDefault(h => h.port == remotePort && h.ip.Contains(ip));
                 if (host == null || host.connectedPlayers >= host.playerLimit)
                 {
                     peerType = NetworkPeerType.Disconnected;
@@ -106,6 +106,8 @@ namespace UnityEngine
     public static class MasterServer
     {
         internal static readonly List<HostData> Registered = new List<HostData>();
+        /// <summary>Servers running on other machines of the network.</summary>
+        public static readonly List<HostData> OtherServers = new List<HostData>();
         static HostData[] received = new HostData[0];
 
         /// <summary>Registers the server running here; OnMasterServerEvent tells the outcome.</summary>
@@ -128,7 +130,7 @@ namespace UnityEngine
         {
             EngineLoop.Post(() =>
             {
-                received = Registered.Where(h => h.gameType == gameTypeName).ToArray();
+                received = Registered.Concat(OtherServers).Where(h => h.gameType == gameTypeName).ToArray();
                 Network.Broadcast("OnMasterServerEvent", MasterServerEvent.HostListReceived);
             });
         }

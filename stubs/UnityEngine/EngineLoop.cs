@@ -45,6 +45,10 @@ namespace UnityEngine
                     if (!co.finished && !mb.destroyed) co.Step();
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (!mb.destroyed && mb.started && mb.isActiveAndEnabled) mb.Invoke("LateUpdate");
+            GUI.BeginPass();
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+                if (!mb.destroyed && mb.started && mb.isActiveAndEnabled) mb.Invoke("OnGUI");
+            GUI.EndPass();
             foreach (Object o in pendingDestroy.ToArray()) Object.DestroyNow(o);
             pendingDestroy.Clear();
             behaviours.RemoveAll(b => b.destroyed);

@@ -245,13 +245,27 @@ namespace UnityEngine
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
+    /// <summary>IMGUI, drawn in OnGUI each frame. A button answers true once to the host's click on its label.</summary>
     public static class GUI
     {
-        public static void Label(Rect r, string text) { }
-        public static void Label(Rect r, string text, GUIStyle style) { }
-        public static bool Button(Rect r, string text) => false;
+        static string click;
+        /// <summary>The button labels and the texts drawn in the last OnGUI pass.</summary>
+        public static readonly List<string> Buttons = new List<string>(), Texts = new List<string>();
+        /// <summary>Clicks the button with this label in the next OnGUI pass.</summary>
+        public static void Click(string label) { click = label; }
+        internal static void BeginPass() { Buttons.Clear(); Texts.Clear(); }
+        internal static void EndPass() { click = null; }
+        public static void Label(Rect r, string text) { Texts.Add(text); }
+        public static void Label(Rect r, string text, GUIStyle style) { Texts.Add(text); }
+        public static bool Button(Rect r, string text)
+        {
+            Buttons.Add(text);
+            if (click != text) return false;
+            click = null;
+            return true;
+        }
         public static void Box(Rect r, string text) { }
-        public static string TextArea(Rect r, string text) => text;
+        public static string TextArea(Rect r, string text) { Texts.Add(text); return text; }
         public static void DrawTexture(Rect r, Texture image) { }
         public static Color color { get; set; }
     }

@@ -77,7 +77,8 @@ namespace UnityEngine
             get => dataDir ??= Path.Combine(Path.GetTempPath(), "game-data");
             set => dataDir = value;
         }
-        public static string dataPath => persistentDataPath;
+        /// <summary>The app's folder, inside the device's data folder (so "../" paths stay on this device).</summary>
+        public static string dataPath => Path.Combine(persistentDataPath, "Data");
         public static string streamingAssetsPath => Path.Combine(persistentDataPath, "StreamingAssets");
         public static string temporaryCachePath => Path.Combine(persistentDataPath, "Temp");
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
