@@ -38,7 +38,6 @@ public class ScreenCapture : MonoBehaviour {
             {
                 this.ResultHandler();
             }
-            Destroy(this);
         }
     }
 
@@ -60,5 +59,6 @@ public class ScreenCapture : MonoBehaviour {
 		File.WriteAllBytes(Filename, jpg);
 
         saved_screen_capture = true;
+        Destroy(this);
     }
 }

@@ -169,6 +169,7 @@ namespace Tests
             capture.ResultHandler = () => told = true;
             host.Wait(0.3f);
             Assert.True(told);
+            Assert.True(capture == null);   // removed once saved
             var shot = new Texture2D(1, 1);
             shot.LoadImage(File.ReadAllBytes(file));
             Assert.Equal((750, 1334), (shot.width, shot.height));

@@ -16,6 +16,7 @@ namespace UnityEngine
         static readonly List<Scheduled> scheduled = new List<Scheduled>();
         static readonly Queue<Action> mainThread = new Queue<Action>();
         public static int FrameCount { get; private set; }
+        internal static bool EndOfFrame { get; private set; }
         /// <summary>While true (a scene or prefab being built), added behaviours wait to wake.</summary>
         public static bool Suspended { get; set; }
 
@@ -51,6 +52,12 @@ namespace UnityEngine
             GUI.EndPass();
             foreach (Object o in pendingDestroy.ToArray()) Object.DestroyNow(o);
             pendingDestroy.Clear();
+            // The end of the frame (after destroys and drawing): WaitForEndOfFrame resumes here.
+            EndOfFrame = true;
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+                foreach (Coroutine co in mb.coroutines.ToArray())
+                    if (!co.finished && !mb.destroyed && co.WaitsForEndOfFrame) co.Step();
+            EndOfFrame = false;
             behaviours.RemoveAll(b => b.destroyed);
             foreach (MonoBehaviour mb in behaviours) mb.coroutines.RemoveAll(c => c.finished);
             FrameCount++;
@@ -156,6 +163,7 @@ namespace UnityEngine
         {
             this.owner = owner; this.routine = routine; stack.Push(routine);
         }
+        internal bool WaitsForEndOfFrame => waitingOn is WaitForEndOfFrame;
         internal string MethodName => routine.GetType().Name.Split('>')[0].TrimStart('<');
         internal bool WaitsOnWork => waitingOn is AsyncOperation || waitingOn is CustomYieldInstruction c && !(c is WaitForSecondsRealtime) || waitingOn is Coroutine co && co.WaitsOnWork;
 
@@ -165,6 +173,7 @@ namespace UnityEngine
             {
                 case null: return false;
                 case WaitForSeconds _: return Time.time < waitUntil;
+                case WaitForEndOfFrame _: return !EngineLoop.EndOfFrame;
                 case AsyncOperation op: return !op.isDone;
                 case CustomYieldInstruction c: return c.keepWaiting;
                 case Coroutine co: return !co.finished;
