@@ -82,6 +82,7 @@ namespace UnityEngine
             behaviours.Clear(); scheduled.Clear(); pendingDestroy.Clear();
             SceneManagement.SceneManager.Reset();
             Time.Reset();
+            Screen.SetResolution(750, 1334, false);
         }
     }
 
