@@ -70,6 +70,7 @@ namespace Host
                 Btn("DecideButton", transfer, "Transfer").onClick.AddPersistentListener(top, "DecideTransfer");
                 Btn("TransferButton", canvas, "Data transfer").onClick.AddPersistentListener(top, "ShowTransferCanvas");
                 Btn("ContactButton", canvas, "Contact").onClick.AddPersistentListener(top, "ContactButton");
+                Btn("StartButton", canvas, "Tap to start").onClick.AddPersistentListener(top, "TapToMyPage");
             });
         }
 

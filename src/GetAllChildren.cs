@@ -16,8 +16,7 @@ public static class GetAllChildren
 
     public static void GetChildren(GameObject obj, ref List<GameObject> allChildren)
     {
-        // Returns this object's own Transform, since a component on the object itself comes first.
-        Transform children = obj.GetComponentInChildren<Transform>();
+        Transform children = obj.transform;
         if (children.childCount == 0)
         {
             return;

@@ -51,8 +51,13 @@ public static class NBPTMainSystem
     public static string nextScenarioID = string.Empty;
     public static string bannerJumpID;
     public static string bannerJumpCharaID;
-    /// <summary>動画報酬画面のキャラボイス [キャラ番号-1][0 = 通常, 1 = クールタイム中]</summary>
-    public static string[][] cmVoiceArray;
+    /// <summary>動画報酬画面のキャラボイス [キャラ番号-1][0 = 通常, 1 = クールタイム中]（ボイスのアセットバンドルのファイル名）</summary>
+    public static string[][] cmVoiceArray =
+    {
+        new[] { "cm_chara_01", "cm_chara_01_cooltime" },
+        new[] { "cm_chara_02", "cm_chara_02_cooltime" },
+        new[] { "cm_chara_03", "cm_chara_03_cooltime" },
+    };
 
     public static MyData[] mydata;
     public static Purchaser purchaser = new Purchaser();

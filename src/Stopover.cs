@@ -84,8 +84,8 @@ public class Stopover : MonoBehaviour
         {
             case "MyPage":
                 {
-                    // After the first entry to MyPage from the title, none of the sync below runs;
-                    // only the shared user/status call at the end is sent.
+                    // The sync below runs once the title has led into MyPage; before that only the
+                    // shared user/status call at the end is sent.
                     if (!NBPTMainSystem.isTopToMyPageFirst)
                     {
                         break;

@@ -152,6 +152,15 @@ public class TopManager : MonoBehaviour
     }
 
 
+	//タップでマイページへ（Stopover でマイページの同期を行う）.
+	public void TapToMyPage()
+	{
+		NBPTMainSystem.isTopToMyPageFirst = true;
+		Stopover.nextScene = "MyPage";
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Stopover");
+	}
+
+
 	//お問い合わせメールを送信.
 	public void ContactButton()
 	{

@@ -49,7 +49,7 @@ internal sealed class GameApi
             ["time/get"] = (false, (r, p) => new { time = new { date = S.Now.ToString("yyyy-MM-dd HH:mm:ss.ffffff", CultureInfo.InvariantCulture), timezone_type = 3, timezone = "UTC" } }),
             ["app/version/get"] = (false, (r, p) => new { versions = S.AppVersions.Select(kv => new { platform = kv.Key, version = kv.Value }).ToArray() }),
             ["asset/get"] = (false, AssetGet), ["storeitem/get"] = (false, StoreItemGet), ["minigame/get"] = (false, MiniGameGet),
-            ["info/get"] = (false, (r, p) => new { info = S.Infos.Where(i => i.Open <= S.Now && S.Now < i.Close).Select(i => new { id = i.ID, enable = 1, forceView = 0,
+            ["info/get"] = (false, (r, p) => new { info = S.Infos.Where(i => i.Open <= S.Now && S.Now < i.Close).Select(i => new { id = i.ID, enable = 1, forceView = i.Force ? 1 : 0,
                 category = i.Category, infoTitle = i.Title, infoData = i.Title + ".", infoOpenDate = Fmt(i.Open), infoCloseDate = Fmt(i.Close), banner_image_url = i.Banner,
                 scene = "", targetPlatform = "all", targetCountry = "all" }).ToList() }),
             ["banner/get"] = (false, (r, p) => new { banners = S.Banners.Where(b => b.Open <= S.Now && S.Now < b.Close).Select(b => new {

@@ -22,7 +22,7 @@ public sealed record StoreItem(string ID, string Present, string Image, bool Sal
 public sealed record GameEvent(string ID, string Images, string Banner, string[][] Charas, int LimitTime, int NeedCoin,
     DateTime Start, DateTime End, List<Story> Stories, string ClearPresent, string SpecialPresent)
 { public string Prologue => Stories[0].First; }
-public sealed record Info(int ID, string Category, string Title, DateTime Open, DateTime Close, string Banner);
+public sealed record Info(int ID, string Category, string Title, DateTime Open, DateTime Close, string Banner, bool Force = false);
 public sealed record Banner(string Scene, string Image, DateTime Open, DateTime Close);
 public sealed record HomeVoice(string CharaID, int FromHour, int ToHour, string Comment);
 public sealed record Question(string ID, string Text, string[] Selections, int Answer, string Tips);
@@ -101,9 +101,9 @@ public sealed class GameState
             Characters = new() { new("chara_00", "Common", "", "main_story_common"), new("chara_01", "Ren", "Ichinose", "main_story_chara_1"),
                 new("chara_02", "Minato", "Nikaido", "main_story_chara_2"), new("chara_03", "Yu", "Saegusa", "main_story_chara_3") };
             Stories = new() {
-                new("prologue_story_1", "chara_00", "story_prologue.png", new() { new("prologue_001", "prologue_story_1", "Beginning", 1, 1, 0, A("prologue_002")),
+                new("prologue_story_1", null, "story_prologue.png", new() { new("prologue_001", "prologue_story_1", "Beginning", 1, 1, 0, A("prologue_002")),
                     new("prologue_002", "prologue_story_1", "Meeting", 1, 2, 0, A()) }),
-                new("main_story_common", "chara_00", "story_common.png", new() { new("common_001", "main_story_common", "New job", 1, 1, 0, A("common_002")),
+                new("main_story_common", null, "story_common.png", new() { new("common_001", "main_story_common", "New job", 1, 1, 0, A("common_002")),
                     new("common_002", "main_story_common", "First talk", 1, 2, 0, A(), TipsID: "tips_001") }) };
             TipsList = new() { new("tips_001", "Breathe out slowly to calm down.") };
             SideStories = new() { new("main_digest_01", "The story so far", "chara_00", true) };

@@ -129,9 +129,10 @@ namespace UnityEngine
 
     public partial class AsyncOperation : YieldInstruction
     {
-        internal bool done;
+        internal bool done, held;
         public bool isDone => done;
-        public virtual float progress => done ? 1f : 0f;
+        // Unity stops a scene load at 0.9 while its activation is held back.
+        public virtual float progress => done ? 1f : held ? 0.9f : 0f;
         public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
         public event Action<AsyncOperation> completed;

@@ -83,7 +83,7 @@ namespace UnityEngine.SceneManagement
         {
             foreach (Pending p in pending.ToArray())
             {
-                if (p.op != null && !p.op.allowSceneActivation) continue;
+                if (p.op != null && !p.op.allowSceneActivation) { p.op.held = true; continue; }
                 pending.Remove(p);
                 Load(p.name, p.mode);
                 p.op?.Complete();

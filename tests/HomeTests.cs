@@ -1,0 +1,462 @@
+using System;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class HomeTests : HostTest
+    {
+        Player P => host.Server.State.Player;
+        bool On(string name) => host.Find(name) != null;
+        string Text(string path) => host.Find(path).GetComponent<Text>().text;
+        int Count(string request) => host.Server.Requests.Count(r => r == "POST " + request + " 200");
+        static string Etc(SystemTextManager.SystemLanguage text) => SystemTextManager.GetSystemTextAutoLanguageSelect(text);
+        void Server(Action<GameState> change) { lock (host.Server.State.Sync) change(host.Server.State); }
+
+        // A player who has played the prologue and the common story starts the game again: it opens at Top.
+        void Returning()
+        {
+            host.Start();
+            Server(s =>
+            {
+                foreach (var story in s.Stories.Take(2))
+                {
+                    P.Read.UnionWith(story.Scenarios.Select(c => c.ID));
+                    P.Stories[story.ID].Next.Clear();
+                }
+                P.SideRead.Add("main_digest_01");
+            });
+            host.Start();
+        }
+
+        // Top's tap, then the day's login bonus, closed back to the home screen.
+        void AtMyPage()
+        {
+            Returning();
+            host.Tap("StartButton");
+            host.Tap("CloseButton");
+            Assert.Equal("MyPage", host.SceneName);
+        }
+
+        // What another scene's button does: ChangeSceneAsync.LoadSceneAsync.
+        void Load(string scene)
+        {
+            UnityEngine.Object.FindObjectOfType<ChangeSceneAsync>().LoadSceneAsync(scene);
+            host.Settle();
+            Assert.Equal(scene, host.SceneName);
+        }
+
+        [Fact]
+        public void TopLeadsIntoTheHomeScreenWithThePlayersData()
+        {
+            Returning();
+            int before = host.Server.Requests.Length;
+            host.Tap("StartButton");
+            Assert.Equal("time/get character/get user/sidestory/get user/storystatus/get user/homevoice/get shopitem/get info/get banner/get user/present/get event/get "
+                + "user/story/get user/loginbonus/get user/loginbonus/add user/present/use user/status user/status",
+                string.Join(" ", host.Server.Requests.Skip(before).Select(r => r.Split(' ')[1])));
+            host.Tap("CloseButton");
+            Assert.Equal("0", Text("Gem"));
+            Assert.Equal(P.Point.ToString(), Text("Heart"));
+            Assert.Equal("5", Text("StoryGauge"));
+            Assert.Equal("5", Text("MiniGameGauge"));
+            Assert.False(On("PageNameUI"));
+            Assert.EndsWith("it's Ren.", Text("Comment"));
+            Assert.StartsWith("home_chara_01_", AudioManager.voicename);
+
+            host.Tap("NextCharacter");
+            Assert.EndsWith("it's Minato.", Text("Comment"));
+            Assert.StartsWith("home_chara_02_", AudioManager.voicename);
+
+            host.Tap("Banner");
+            Assert.Equal("Gacha", host.SceneName);
+            Assert.Equal(("gacha_001", "chara_01"), (NBPTMainSystem.bannerJumpID, NBPTMainSystem.bannerJumpCharaID));
+        }
+
+        [Fact]
+        public void TheOtherBannersOpenTradeAndEventAndALaterVisitSkipsTheBonus()
+        {
+            AtMyPage();
+            host.Tap("Banner/Next");
+            host.Wait(1.1f);   // the slide
+            host.Tap("Banner");
+            Assert.Equal("Trade", host.SceneName);
+            Assert.Equal(("shop_001", "chara_01"), (NBPTMainSystem.bannerJumpID, NBPTMainSystem.bannerJumpCharaID));
+
+            Stopover.nextScene = "MyPage";   // as SelectCharacter comes back
+            host.Open("Stopover");
+            Assert.Equal("MyPage", host.SceneName);
+            Assert.Equal(1, Count("user/loginbonus/get"));
+            host.Tap("EventBanner");
+            Assert.Equal("Event", host.SceneName);
+            Assert.Equal("event_001", NBPTMainSystem.bannerJumpID);
+        }
+
+        [Fact]
+        public void TheDaysLoginBonusIsClaimedAndTheVideoAddsOneMoreOnce()
+        {
+            Returning();
+            host.Tap("StartButton");
+            Assert.Equal("LoginBonus", host.SceneName);
+            Assert.Equal(1, P.LoginDay);
+            Assert.Equal(0, P.Presents.Single(x => x.TemplateID == "loginbonus_day1").Status);
+            Assert.Equal(1, P.Point);
+            Assert.Equal("1 hearts", Text("Today/Text"));
+            Assert.Equal("×2 ×3 ×4 ×5 ×6 ×1", string.Join(" ", Enumerable.Range(1, 6).Select(d => Text("NextDays/Day" + d + "/Num"))));
+
+            host.Tap("GetMore");
+            Assert.Equal(2, P.Point);
+            Assert.Equal(0, P.Presents.Single(x => x.TemplateID == "login_reward_item001").Status);
+            Assert.Equal("1 heart", Text("WatchedPOP/Text"));
+            Assert.False(On("WatchPOP"));
+
+            host.Tap("CloseButton");
+            host.Tap("LoginBonusButton");
+            Assert.Equal(1, Count("user/loginbonus/add"));
+            Assert.False(On("GetMore"));
+        }
+
+        [Fact]
+        public void PastTheFixedWeekTheLoginBonusLoops()
+        {
+            Returning();
+            Server(s => P.LoginDay = 9);
+            host.Tap("StartButton");
+            Assert.Equal(10, P.LoginDay);
+            Assert.Equal("3 hearts", Text("Today/Text"));
+            Assert.Equal("×1 ×2 ×3 ×1 ×2 ×3", string.Join(" ", Enumerable.Range(1, 6).Select(d => Text("NextDays/Day" + d + "/Num"))));
+        }
+
+        [Fact]
+        public void TheMailBoxReceivesOneAndThenAll()
+        {
+            Returning();
+            Server(s => P.Presents.Add(new Present { ID = P.Presents.Count + 1, TemplateID = "gem_005", Date = s.Now }));   // a gift from the operator
+            host.Tap("StartButton");
+            host.Tap("CloseButton");
+            Assert.True(On("MailButton/icon_surprisedmark"));
+
+            host.Tap("MailButton");
+            Assert.Equal(new[] { "5 gems", "5 hearts", "10 hearts" }, Rows().Select(r => r.DescriptionText.text));
+            Assert.False(On("NoUnreceivedText"));
+            Tap(Rows()[0].recieveButton);
+            Assert.Equal(5, P.Coin);
+            Assert.Equal("5", Text("Gem"));
+            Assert.Equal(2, Rows().Length);
+
+            host.Tap("ReceiveAll");
+            Assert.All(P.Presents, x => Assert.Equal(0, x.Status));
+            Assert.Equal(1 + 10 + 5, P.Point);
+            Assert.Equal("16", Text("Heart"));
+            Assert.Empty(Rows());
+            Assert.False(On("MailButton/icon_surprisedmark"));
+
+            host.Tap("HistoryTab");
+            Assert.Equal(4, Rows().Length);
+            Assert.All(Rows(), r => Assert.False(r.recieveButton.gameObject.activeSelf));
+        }
+
+        MailItemScript[] Rows() => host.Find("MailScroll").GetComponentsInChildren<MailItemScript>();
+        void Tap(Component c) { c.gameObject.name = "tapped"; host.Tap("tapped"); c.gameObject.name = "done"; }
+
+        [Fact]
+        public void NewsShowsAForcedNoticeOnceThenTabsWithReadMarks()
+        {
+            Returning();
+            Server(s => s.Infos[1] = s.Infos[1] with { Force = true });
+            host.Tap("StartButton");
+            host.Tap("CloseButton");
+            Assert.Equal("Display bug fixed", Text("InfoTitle"));
+            host.Find("DontDisplay").GetComponent<Toggle>().isOn = true;
+            host.Tap("CloseNewsView");
+            Assert.False(On("NewsViewCanvas"));
+            Assert.Equal(1, PlayerPrefs.GetInt("nbpt_info_id_2"));
+            Assert.True(On("NewsButton/icon_surprisedmark"));
+
+            host.Tap("NewsButton");
+            Assert.True(On("icon_update_surprisedmark"));
+            Assert.False(On("icon_bug_surprisedmark"));
+            var rows = host.Find("NewsScroll").GetComponentsInChildren<Button>();
+            Assert.Equal(new[] { "要進行壓力檢測嗎？", "Service started\n" + P.CreatedAt.Date.AddDays(-2).ToString("yyyy-MM-dd HH:mm:ss") },
+                rows.Select(r => r.transform.Find("MainText").GetComponent<Text>().text));
+            Assert.NotNull(rows[1].transform.Find("banner"));
+            Tap(rows[1]);
+            Assert.Equal("Service started.", Text("InfoText"));
+            Assert.False(On("DontDisplay"));
+            host.Tap("CloseNewsView");
+            Assert.False(On("NewsButton/icon_surprisedmark"));
+            Assert.False(On("NewsScroll/Content/Banner_News_M(Clone)/icon_ surprisedmark"));
+            host.Tap("BugTab");
+            Assert.Equal("Display bug fixed", host.Find("NewsScroll").GetComponentInChildren<Text>().text.Split('\n')[0]);
+
+            // Back on the home screen the forced notice is not shown again.
+            Load("Menu");
+            Load("MyPage");
+            Assert.False(On("NewsViewCanvas"));
+        }
+
+        [Fact]
+        public void HelpFaqAndEventFaqOpenTheirTexts()
+        {
+            AtMyPage();
+            host.Tap("MenuButton");
+            host.Tap("HelpButton");
+            Assert.Equal("Story gauge", Text("List/storyGauge/Title"));
+            host.Tap("storyGauge");
+            Assert.Equal("Story gauge", Text("PopUpTitle"));
+            Assert.Equal("Story gauge", Text("PopUpText"));
+            Assert.True(On("Header/help") && On("Header/PageNameOnlyUI") && !On("Header/StatusUI"));
+            host.Tap("ToiawaseButton");
+            Assert.True(On("ToiawasePopUp"));
+
+            Load("FAQ");
+            host.Tap("aboutGacha");
+            Assert.Equal("About gacha", Text("PopUpTitle"));
+            Load("EventFAQ");
+            Assert.Equal("What is an event", Text("List/whatIsAnEvent/Title"));
+            host.Tap("aboutTheEventBenefit");
+            Assert.Equal("About the event benefit", Text("PopUpText"));
+        }
+
+        [Fact]
+        public void FreeGemsVideoGivesAFragmentThenCoolsDown()
+        {
+            AtMyPage();
+            host.Tap("FREEButton");
+            Assert.Equal("cm_chara_01", AudioManager.voicename);
+            Assert.True(On("Fragments/Fragment0") && On("CharaLayer/Comment1") && !On("CharaLayer/Comment2"));
+
+            host.Tap("WatchButton");
+            Assert.Equal(1, P.CoinFragments);
+            Assert.True(On("Fragments/Fragment1") && !On("Fragments/Fragment0"));
+            Assert.True(On("PopUp_SS") && !On("PopUp_L"));
+            Assert.False(On("WatchButton"));
+            Assert.Equal("00 小时 59 分", Text("TimeFrame/Text"));
+            Assert.True(On("CoolTimeLayer/CoolComment1"));
+        }
+
+        [Fact]
+        public void TheFifthFragmentMakesAGemAndTheCoolDownOutlastsTheScreen()
+        {
+            AtMyPage();
+            Server(s => P.CoinFragments = 4);
+            Load("FREE");
+            host.Tap("WatchButton");
+            Assert.Equal((1, 0), (P.Coin, P.CoinFragments));
+            Assert.True(On("PopUp_L") && !On("PopUp_SS"));
+            Assert.Equal(("0", "1"), (Text("PopUp_L/Left"), Text("PopUp_L/Right")));
+
+            Load("Menu");
+            Load("FREE");
+            Assert.Equal("cm_chara_01_cooltime", AudioManager.voicename);
+            Assert.False(On("WatchButton"));
+            Assert.True(On("TimeFrame"));
+        }
+
+        [Fact]
+        public void ProfileShowsNameIdBirthdayAndEachRoute()
+        {
+            AtMyPage();
+            host.Tap("MenuButton");
+            host.Tap("MyDateButton");
+            Assert.Equal(P.LastName + " " + P.FirstName, Text("UserName"));
+            Assert.Equal(P.UserID.ToString(), Text("ID"));
+            Assert.Equal("未登錄", Text("Birthday"));
+            Assert.Equal("劇情　　　：Episode 1\n信賴度：0", Text("Chara1"));
+            Assert.Equal("劇情　　　：Episode 1\n信賴度：0", Text("Chara3"));
+        }
+
+        [Fact]
+        public void NameChangeSavesTheNameAndRefusesAnEmptyOne()
+        {
+            AtMyPage();
+            host.Tap("MenuButton");
+            host.Tap("ChangeNameButton");
+            host.Type("LastName", "Sato");
+            host.Type("FirstName", "");
+            host.Wait(0.1f);
+            Assert.False(host.Find("EnterButton").GetComponent<Button>().interactable);
+            host.Tap("EnterButton");
+            Assert.Equal(1, Count("user/name/save"));   // the first start's
+
+            host.Type("FirstName", "Hanakoko");
+            host.Wait(0.1f);
+            Assert.Equal("Hanak", host.Find("FirstName").GetComponent<InputField>().text);
+            host.Tap("EnterButton");
+            Assert.Equal(("Sato", "Hanak"), (P.LastName, P.FirstName));
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.nameChangeCompleted), Text("Dialog/Close_SS/Text"));
+            host.Tap("CloseButton");
+            Assert.Equal("ChangeName", host.SceneName);
+        }
+
+        void Pick(string dropdown, int index) => host.Find(dropdown).GetComponent<Dropdown>().value = index;
+
+        [Fact]
+        public void AfterStoryTenOfStageOneTheBirthdayIsAskedThenTheStoryGoesOn()
+        {
+            AtMyPage();
+            Server(s => { var c = s.Stories.First(x => x.ID == "main_story_chara_1").Scenarios; c[0] = c[0] with { Story = 10 }; });
+            host.Tap("StoryButton");
+            Assert.Equal("c1_101", NBPTMainSystem.scenarioStart.scenarioID);
+            // What the story player leaves when the scenario ends, then its way out through Stopover.
+            NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinish_Post { scenarioID = "c1_101", route = 1 };
+            Stopover.nextScene = "Story";
+            host.Open("Stopover");
+            Assert.Equal("BirthDayRegist", host.SceneName);
+            Assert.DoesNotContain(P.Read, x => x == "c1_101");
+
+            host.Tap("CloseButton");
+            Pick("DropdownYear", 1990 - 1919);
+            Pick("DropdownMonth", 5);
+            Pick("DropdownDay", 7);
+            host.Wait(0.1f);
+            host.Tap("DecideButton");
+            Assert.Equal("1990-05-07", P.Birthday);
+            Assert.Equal("Story", host.SceneName);
+            Assert.Contains("c1_101", P.Read);
+            Assert.Equal("c1_102", NBPTMainSystem.scenarioStart.scenarioID);
+            Assert.Equal(4, NBPTMainSystem.storyGauge);
+        }
+
+        [Fact]
+        public void BirthdayDaysFollowTheMonthAndLeapYears()
+        {
+            AtMyPage();
+            Stopover.nextScene = "BirthDayRegist";
+            host.Open("Stopover");
+            host.Tap("CloseButton");
+            int Days() => host.Find("DropdownDay").GetComponent<Dropdown>().options.Count - 1;
+            Assert.Equal(DateTime.Now.Year - 1920, host.Find("DropdownYear").GetComponent<Dropdown>().options.Count - 1);
+            Pick("DropdownYear", 2000 - 1919);
+            Assert.Equal(0, Days());
+            Pick("DropdownMonth", 2);
+            Assert.Equal(29, Days());
+            Pick("DropdownYear", 1999 - 1919);
+            Assert.Equal(28, Days());
+            Pick("DropdownMonth", 4);
+            Assert.Equal(30, Days());
+            host.Wait(0.1f);
+            Assert.False(host.Find("DecideButton").GetComponent<Button>().interactable);
+            Pick("DropdownDay", 30);
+            host.Wait(0.1f);
+            Assert.True(host.Find("DecideButton").GetComponent<Button>().interactable);
+        }
+
+        [Fact]
+        public void ChoosingARouteCharacterSavesItAndStartsItsStory()
+        {
+            AtMyPage();
+            Load("SelectCharacter");
+            host.Tap("CloseButton");   // the first visit's notice
+            host.Tap("Chara2");
+            host.Tap("YesButton");
+            Assert.Equal(2, NBPTMainSystem.selectCharaNumber);
+            Assert.Equal(2, PlayerPrefs.GetInt("nbpt_select_chara_number"));
+            Assert.Equal("Story", host.SceneName);
+            Assert.Equal("c2_101", NBPTMainSystem.scenarioStart.scenarioID);
+            Assert.Equal("SelectCharacter", ChangeSceneAsync.returnSceneName.Last());
+        }
+
+        [Fact]
+        public void CharacterIntroductionChoosesARouteAndStartsTheSideStoryInMain()
+        {
+            AtMyPage();
+            host.Tap("MenuButton");
+            host.Tap("CharacterIntroductionButton");
+            host.Tap("Tab3");
+            host.Tap("RouteButton");
+            host.Tap("YesButton");
+            Assert.Equal(3, NBPTMainSystem.selectCharaNumber);
+
+            host.Tap("ReadButton");
+            Assert.Equal("Main", host.SceneName);
+            Assert.Equal("intro_chara_03", NBPTMainSystem.sideStoryStart.sideStoryID);
+            Assert.True(NBPTMainSystem.isSideStoryPlay);
+            Assert.Equal(2, CharacterIntroductionScript.retTab1No);
+            Assert.Equal("CharacterIntroduction", ADVManager.returnScene);
+        }
+
+        [Fact]
+        public void DataTransferSetsAPasswordThenShowsAndCopiesTheCode()
+        {
+            AtMyPage();
+            host.Tap("MenuButton");
+            host.Tap("DateTransferButton");
+            host.Tap("CreateCodeButton");
+            host.Type("CreateCodeCanvas/Password", "abc123");
+            host.Type("CreateCodeCanvas/PasswordRetype", "abc123");
+            host.Tap("CreateCodeCanvas/DecideButton");
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.pleaseInputUsingMoreThan8CharactersButLessThan12), Text("Dialog/OK/Text"));
+            host.Tap("OKButton");
+            Assert.Equal(0, Count("transfer/password/save"));
+
+            host.Type("CreateCodeCanvas/Password", "abcd1234");
+            host.Type("CreateCodeCanvas/PasswordRetype", "abcd1234");
+            host.Tap("CreateCodeCanvas/DecideButton");
+            Assert.Equal("abcd1234", P.Password);
+            Assert.Equal(P.TransferCode, Text("CreatedCodeCanvas/Code"));
+            Assert.Equal("abcd1234", Text("CreatedCodeCanvas/PassWord"));
+            host.Tap("CopyButton");
+            Assert.Equal(P.TransferCode, UniClipboard.GetText());
+            host.Tap("OKButton");
+            host.Tap("CreatedCodeCanvas/CloseButton");
+            Assert.False(On("CreateCodeButton"));
+
+            host.Tap("ConfirmCodeButton");
+            host.Type("ConfirmCodeCanvas/Password", "abcd1235");
+            host.Tap("ConfirmCodeCanvas/DecideButton");
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.itIsADifferentPasswordPleaseEnterTheCorrectPassword), Text("Dialog/OK/Text"));
+            host.Tap("OKButton");
+            host.Type("ConfirmCodeCanvas/Password", "abcd1234");
+            host.Tap("ConfirmCodeCanvas/DecideButton");
+            Assert.Equal(P.TransferCode, Text("CreatedCodeCanvas/Code"));
+        }
+
+        [Fact]
+        public void ClearingTheCacheDownloadsTheAssetsAgain()
+        {
+            AtMyPage();
+            int downloads = Count("asset/get");
+            host.Tap("MenuButton");
+            host.Tap("ClearCacheButton");
+            host.Tap("YesButton");
+            Assert.Equal("Top", host.SceneName);
+            Assert.Equal(downloads + 1, Count("asset/get"));
+            Assert.True(System.IO.Directory.GetFiles(System.IO.Path.Combine(host.DataFolder, "Cache")).Length >= 4);
+            Assert.NotEqual("", PlayerPrefs.GetString("nbpt_timestamp_ja"));
+        }
+
+        [Fact]
+        public void ADeviceClockAheadOfTheServerSendsTheHomeBackToTop()
+        {
+            Returning();
+            Server(s => { var now = s.UtcNow; s.UtcNow = () => now().AddMinutes(-20); });
+            host.Tap("StartButton");
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.timeIsOutOfOrder), Text("Dialog/OK/Text"));
+            host.Tap("OKButton");
+            Assert.Equal("Top", host.SceneName);
+            Assert.Equal(0, Count("user/loginbonus/add"));
+        }
+
+        [Fact]
+        public void AnEventWhoseTimeRanOutIsEndedAndNoticedOnTheHomeScreen()
+        {
+            Returning();
+            Server(s =>
+            {
+                var e = s.Events[0];
+                P.Event = new EventProgress { EventID = e.ID, JoinedAt = s.Now.AddSeconds(-e.LimitTime - 60) };
+                foreach (var story in e.Stories) P.Event.Stories[story.ID] = new StoryProgress { StoryID = story.ID, Next = { story.First } };
+            });
+            host.Tap("StartButton");
+            Assert.Null(P.Event);
+            Assert.Contains("event_001", P.EventsPlayed);
+            host.Tap("CloseButton");
+            Assert.Equal("「event_001」的時間已經結束了。", Text("Dialog/Close_SS/Text"));
+            Assert.Equal("", PlayerPrefs.GetString("nbpt_event_limit_over"));
+        }
+    }
+}
