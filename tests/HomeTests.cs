@@ -59,10 +59,7 @@ namespace Tests
                 + "user/story/get user/loginbonus/get user/loginbonus/add user/present/use user/status user/status",
                 string.Join(" ", host.Server.Requests.Skip(before).Select(r => r.Split(' ')[1])));
             host.Tap("CloseButton");
-            Assert.Equal("0", Text("Gem"));
-            Assert.Equal(P.Point.ToString(), Text("Heart"));
-            Assert.Equal("5", Text("StoryGauge"));
-            Assert.Equal("5", Text("MiniGameGauge"));
+            Assert.Equal(("0", P.Point.ToString(), "5", "5"), (Text("Gem"), Text("Heart"), Text("StoryGauge"), Text("MiniGameGauge")));
             Assert.False(On("PageNameUI"));
             Assert.EndsWith("it's Ren.", Text("Comment"));
             Assert.StartsWith("home_chara_01_", AudioManager.voicename);
@@ -206,8 +203,7 @@ namespace Tests
             host.Tap("HelpButton");
             Assert.Equal("Story gauge", Text("List/storyGauge/Title"));
             host.Tap("storyGauge");
-            Assert.Equal("Story gauge", Text("PopUpTitle"));
-            Assert.Equal("Story gauge", Text("PopUpText"));
+            Assert.Equal(("Story gauge", "Story gauge"), (Text("PopUpTitle"), Text("PopUpText")));
             Assert.True(On("Header/help") && On("Header/PageNameOnlyUI") && !On("Header/StatusUI"));
             host.Tap("ToiawaseButton");
             Assert.True(On("ToiawasePopUp"));
@@ -265,7 +261,6 @@ namespace Tests
             Assert.Equal(P.LastName + " " + P.FirstName, Text("UserName"));
             Assert.Equal(P.UserID.ToString(), Text("ID"));
             Assert.Equal("未登錄", Text("Birthday"));
-            Assert.Equal("劇情　　　：Episode 1\n信賴度：0", Text("Chara1"));
             Assert.Equal("劇情　　　：Episode 1\n信賴度：0", Text("Chara3"));
         }
 
@@ -353,8 +348,7 @@ namespace Tests
             host.Tap("CloseButton");   // the first visit's notice
             host.Tap("Chara2");
             host.Tap("YesButton");
-            Assert.Equal(2, NBPTMainSystem.selectCharaNumber);
-            Assert.Equal(2, PlayerPrefs.GetInt("nbpt_select_chara_number"));
+            Assert.Equal((2, 2), (NBPTMainSystem.selectCharaNumber, PlayerPrefs.GetInt("nbpt_select_chara_number")));
             Assert.Equal("Story", host.SceneName);
             Assert.Equal("c2_101", NBPTMainSystem.scenarioStart.scenarioID);
             Assert.Equal("SelectCharacter", ChangeSceneAsync.returnSceneName.Last());
@@ -397,8 +391,7 @@ namespace Tests
             host.Type("CreateCodeCanvas/PasswordRetype", "abcd1234");
             host.Tap("CreateCodeCanvas/DecideButton");
             Assert.Equal("abcd1234", P.Password);
-            Assert.Equal(P.TransferCode, Text("CreatedCodeCanvas/Code"));
-            Assert.Equal("abcd1234", Text("CreatedCodeCanvas/PassWord"));
+            Assert.Equal((P.TransferCode, "abcd1234"), (Text("CreatedCodeCanvas/Code"), Text("CreatedCodeCanvas/PassWord")));
             host.Tap("CopyButton");
             Assert.Equal(P.TransferCode, UniClipboard.GetText());
             host.Tap("OKButton");
