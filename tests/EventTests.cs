@@ -252,7 +252,7 @@ namespace Tests
             host.Tap("NextButton");
 
             Assert.Equal("MyPage", host.SceneName);
-            Assert.Equal("event_001", PlayerPrefs.GetString("nbpt_event_limit_over"));
+            Assert.Contains("「event_001」", host.Screen());   // MyPage's event-ended notice
             Assert.Equal("", PlayerPrefs.GetString("nbpt_event_route_id"));
             Assert.Null(P.Event);
             Assert.Contains("event_001", P.EventsPlayed);

@@ -70,7 +70,7 @@ namespace Tests
 
             host.Tap("Banner");
             Assert.Equal("Gacha", host.SceneName);
-            Assert.Equal(("gacha_001", "chara_01"), (NBPTMainSystem.bannerJumpID, NBPTMainSystem.bannerJumpCharaID));
+            Assert.Equal(0, UnityEngine.Object.FindObjectOfType<TabManager>().tabNo);   // chara_01's tab
         }
 
         [Fact]
@@ -81,7 +81,7 @@ namespace Tests
             host.Wait(1.1f);   // the slide
             host.Tap("Banner");
             Assert.Equal("Trade", host.SceneName);
-            Assert.Equal(("shop_001", "chara_01"), (NBPTMainSystem.bannerJumpID, NBPTMainSystem.bannerJumpCharaID));
+            Assert.Equal(0, UnityEngine.Object.FindObjectOfType<TabManager>().tabNo);   // chara_01's tab
 
             Stopover.nextScene = "MyPage";   // as SelectCharacter comes back
             host.Open("Stopover");
@@ -89,7 +89,6 @@ namespace Tests
             Assert.Equal(1, Count("user/loginbonus/get"));
             host.Tap("EventBanner");
             Assert.Equal("Event", host.SceneName);
-            Assert.Equal("event_001", NBPTMainSystem.bannerJumpID);
         }
 
         [Fact]

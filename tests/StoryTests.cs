@@ -281,7 +281,8 @@ namespace Tests
             host.Tap("NormalRouteButton");
             BackFromMain();
             Assert.Equal("MyPage", host.SceneName);
-            Assert.True(NBPTMainSystem.isEndPOPShow);
+            Assert.Contains("The story greeted the ending", host.Screen());   // MyPage's end pop-up
+            host.Tap("CloseButton");
 
             // The prologue's last story goes on to the character choice.
             lock (host.Server.State.Sync) Player.Stories["main_story_common"].Next = new() { "common_002" };
