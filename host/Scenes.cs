@@ -91,7 +91,10 @@ namespace Host
         {
             var go = new GameObject("EventSystem");
             go.AddComponent<EventSystem>();
-            go.AddComponent<StandaloneInputModule>();
+            // The pad's Circle and Cross submit and cancel, as the game's input settings have them.
+            var module = go.AddComponent<StandaloneInputModule>();
+            module.submitButton = "Circle";
+            module.cancelButton = "Cross";
             return go;
         }
     }

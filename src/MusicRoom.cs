@@ -318,7 +318,7 @@ public class MusicRoom : MonoBehaviour
             }
 
             // In single-play mode the end of a track resets the screen state.
-            if (!audiomanager.GetBGMisPlaying() && playing && playstateNo == 0)
+            if (!audiomanager.GetBGMisPlaying() && playing && playmode == 0)
             {
                 pause = false;
                 playing = false;
@@ -364,7 +364,7 @@ public class MusicRoom : MonoBehaviour
                     bgmplayedlist[bgmNo] = true;
                 }
                 PlayingTitle.text = titlelist[bgmNo];
-                StartCoroutine(audiomanager.PlayBGM(filename, false, true));
+                StartCoroutine(audiomanager.PlayBGM(filename, false, true, false));
             }
         }
         // プレイ中の曲ならpauseする

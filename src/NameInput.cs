@@ -538,12 +538,10 @@ public class NameInput : MonoBehaviour
         {
             this.text[i].text = name.Substring(i, 1);
         }
-        if (this.text.Length > name.Length)
+        for (int k = name.Length; k < this.text.Length; k++)
         {
-            // Only the slot just after the name is cleared. That is enough because the name
-            // changes by one character at a time, but a reset to a shorter initname can leave
-            // stale glyphs in later slots.
-            this.text[name.Length].text = string.Empty;
+            // Every slot after the name is cleared, also after a reset to a shorter initname.
+            this.text[k].text = string.Empty;
         }
         for (int j = 0; j < this.underbar.Length; j++)
         {

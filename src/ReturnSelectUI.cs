@@ -9,7 +9,7 @@ public class ReturnSelectUI : MonoBehaviour
     /// Static so the choice survives scene loads and is read by the next instance's Awake.
     /// </summary>
     public static string returnUIName = string.Empty;
-    public static string returnShowType = "show";
+    public static string returnShowType = "Show";
 
 
     private void Awake()

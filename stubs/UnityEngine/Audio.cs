@@ -34,18 +34,22 @@ namespace UnityEngine
         public int priority { get; set; } = 128;
         public float spatialBlend { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public float time { get => playing && !paused ? Time.time - startedAt : 0f; set => startedAt = Time.time - value; }
+        // A clip plays for its length on the stand-in clock; a paused source keeps its position
+        // (pausedAt) and Play or UnPause goes on from it. At the end time reads 0 again.
+        float pausedAt;
+        float Now => paused ? pausedAt : Time.time;
+        bool Running => playing && clip != null && (loop || Now - startedAt < clip.length);
+        public float time { get => Running ? Now - startedAt : 0f; set => startedAt = Now - value; }
         public int timeSamples { get; set; }
-        // A clip plays for its length on the stand-in clock.
-        public bool isPlaying => playing && !paused && clip != null && (loop || Time.time - startedAt < clip.length);
-        public void Play() { playing = true; paused = false; startedAt = Time.time; }
+        public bool isPlaying => Running && !paused;
+        public void Play() { if (paused && playing) UnPause(); else { playing = true; paused = false; startedAt = Time.time; } }
         public void Play(ulong delay) => Play();
         public void PlayDelayed(float delay) => Play();
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { playing = false; paused = false; }
-        public void Pause() { paused = true; }
-        public void UnPause() { paused = false; }
+        public void Pause() { if (!paused) { paused = true; pausedAt = Time.time; } }
+        public void UnPause() { if (paused) { paused = false; startedAt += Time.time - pausedAt; } }
     }
 
     public partial class AudioListener : Behaviour

@@ -15,6 +15,7 @@ namespace UnityEngine
         class Scheduled { public float at; public Action action; public object owner; public string name; }
         static readonly List<Scheduled> scheduled = new List<Scheduled>();
         static readonly Queue<Action> mainThread = new Queue<Action>();
+        static float fixedTime;
         public static int FrameCount { get; private set; }
         /// <summary>While true (a scene or prefab being built), added behaviours wait to wake.</summary>
         public static bool Suspended { get; set; }
@@ -37,6 +38,11 @@ namespace UnityEngine
             SceneManagement.SceneManager.ProcessPending();
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (!mb.destroyed && !mb.started && mb.isActiveAndEnabled) { mb.started = true; mb.Invoke("Start"); }
+            // FixedUpdate runs as many times as fixed steps fit in the time passed (at most a third of a second).
+            fixedTime = Math.Max(fixedTime, Time.time - 1f / 3f);
+            for (; fixedTime <= Time.time; fixedTime += Time.fixedDeltaTime)
+                foreach (MonoBehaviour mb in behaviours.ToArray())
+                    if (!mb.destroyed && mb.started && mb.isActiveAndEnabled) mb.Invoke("FixedUpdate");
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (!mb.destroyed && mb.started && mb.isActiveAndEnabled) mb.Invoke("Update");
             foreach (Scheduled s in scheduled.Where(s => s.at <= Time.time).ToArray()) { scheduled.Remove(s); s.action(); }
@@ -68,10 +74,17 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in GameObject.all.ToArray()) go.DestroyTree();
-            behaviours.Clear(); scheduled.Clear(); pendingDestroy.Clear();
+            behaviours.Clear(); scheduled.Clear(); pendingDestroy.Clear(); fixedTime = 0f;
             SceneManagement.SceneManager.Reset();
             Time.Reset();
         }
+    }
+
+    // Unity's runtime reads the legacy code pages (shift_jis and the like); .NET has them once registered.
+    static class CodePages
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Register() => System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
     }
 
     public static class Time
@@ -131,7 +144,8 @@ namespace UnityEngine
     {
         internal bool done;
         public bool isDone => done;
-        public virtual float progress => done ? 1f : 0f;
+        // A scene load held by allowSceneActivation = false stops at 0.9, as in Unity.
+        public virtual float progress => done ? 1f : allowSceneActivation ? 0f : 0.9f;
         public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
         public event Action<AsyncOperation> completed;

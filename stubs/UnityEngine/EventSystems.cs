@@ -75,8 +75,45 @@ namespace UnityEngine.EventSystems
         public MoveDirection moveDir { get; set; }
     }
 
-    public abstract class BaseInputModule : UIBehaviour { }
-    public class StandaloneInputModule : BaseInputModule { }
+    public abstract class BaseInputModule : UIBehaviour { public virtual void Process() { } }
+
+    // Each frame the current event system's module sends its selected object a Move from the axes
+    // (the first at once, held ones after a delay), else Submit and Cancel from their buttons.
+    public class StandaloneInputModule : BaseInputModule
+    {
+        public string horizontalAxis { get; set; } = "Horizontal";
+        public string verticalAxis { get; set; } = "Vertical";
+        public string submitButton { get; set; } = "Submit";
+        public string cancelButton { get; set; } = "Cancel";
+        public float inputActionsPerSecond { get; set; } = 10f;
+        public float repeatDelay { get; set; } = 0.5f;
+        Vector2 lastMove;
+        float nextMoveTime;
+
+        public override void Process()
+        {
+            GameObject selected = EventSystem.current?.currentSelectedGameObject;
+            if (selected == null || !EventSystem.current.sendNavigationEvents) return;
+            var move = new Vector2(Input.GetAxisRaw(horizontalAxis), Input.GetAxisRaw(verticalAxis));
+            if (move == Vector2.zero) lastMove = Vector2.zero;
+            else
+            {
+                bool held = move.x * lastMove.x + move.y * lastMove.y > 0;
+                if (!held || Time.unscaledTime >= nextMoveTime)
+                {
+                    nextMoveTime = Time.unscaledTime + (held ? 1f / inputActionsPerSecond : repeatDelay);
+                    lastMove = move;
+                    var axis = new AxisEventData(EventSystem.current) { moveVector = move, moveDir = move.magnitude < 0.6f ? MoveDirection.None
+                        : Math.Abs(move.x) > Math.Abs(move.y) ? (move.x > 0 ? MoveDirection.Right : MoveDirection.Left) : (move.y > 0 ? MoveDirection.Up : MoveDirection.Down) };
+                    ExecuteEvents.Execute(selected, axis, ExecuteEvents.moveHandler);
+                    if (axis.used) return;
+                }
+            }
+            var data = new BaseEventData(EventSystem.current);
+            if (Input.GetButtonDown(submitButton)) ExecuteEvents.Execute(selected, data, ExecuteEvents.submitHandler);
+            if (Input.GetButtonDown(cancelButton)) ExecuteEvents.Execute(selected, data, ExecuteEvents.cancelHandler);
+        }
+    }
     public abstract class BaseRaycaster : UIBehaviour { }
     public class PhysicsRaycaster : BaseRaycaster { }
 
@@ -111,6 +148,7 @@ namespace UnityEngine.EventSystems
         protected override void OnEnable() { if (currentSystem == null || !currentSystem) currentSystem = this; }
         protected override void OnDisable() { if (currentSystem == this) currentSystem = null; }
         protected override void Start() { if (firstSelectedGameObject != null) SetSelectedGameObject(firstSelectedGameObject); }
+        protected virtual void Update() { if (current == this) GetComponent<BaseInputModule>()?.Process(); }
     }
 
     public static class ExecuteEvents

@@ -116,6 +116,7 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             pending.Clear(); loaded.Clear(); active = default; loadingScene = default;
+            sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
         }
     }
 }

@@ -263,6 +263,19 @@ namespace UnityEngine.UI
             }
         }
         public void SetValueWithoutNotify(float v) { current = Mathf.Clamp(v, minValue, maxValue); }
+        // A move along the slider's axis, with nothing to navigate to that way, steps the value by a tenth (1 for whole numbers).
+        public override void OnMove(AxisEventData eventData)
+        {
+            bool horizontal = direction == Direction.LeftToRight || direction == Direction.RightToLeft;
+            bool reverse = direction == Direction.RightToLeft || direction == Direction.TopToBottom;
+            int sign = eventData.moveDir switch
+            {
+                MoveDirection.Left when horizontal && FindSelectableOnLeft() == null => -1, MoveDirection.Right when horizontal && FindSelectableOnRight() == null => 1,
+                MoveDirection.Down when !horizontal && FindSelectableOnDown() == null => -1, MoveDirection.Up when !horizontal && FindSelectableOnUp() == null => 1, _ => 0
+            };
+            if (sign == 0) base.OnMove(eventData);
+            else value += (reverse ? -sign : sign) * (wholeNumbers ? 1f : (maxValue - minValue) * 0.1f);
+        }
     }
 
     public partial class Scrollbar : Selectable
