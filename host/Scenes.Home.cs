@@ -12,15 +12,6 @@ namespace Host
     {
         static void HomeScenes()
         {
-            Scene("Stopover", () =>
-            {
-                GameObject canvas = Canvas();
-                Add<Stopover>(canvas,
-                    ("text", Label("Percent", canvas)),
-                    ("gaugeMaskScript", Add<GaugeMaskScript>(Obj("Gauge", canvas))),
-                    ("NowLoading", Obj("NowLoading", canvas)));
-            });
-
             Scene("MyPage", () =>
             {
                 GameObject canvas = Canvas();

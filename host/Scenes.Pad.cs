@@ -19,13 +19,6 @@ namespace Host
             Scene("NameInput", NameEntry);
             Scene("Config", Settings);
             Scene("Config_Main", Settings);
-            // The loading stop between scenes (the story player and home build it too).
-            Scene("Stopover", () =>
-            {
-                GameObject canvas = Canvas();
-                Add<Stopover>(canvas, ("NowLoading", Obj("NowLoading", canvas)), ("text", Label("Percent", canvas)),
-                    ("gaugeMaskScript", Add<GaugeMaskScript>(Obj("Gauge", canvas))));
-            });
         }
 
         // A screen and its Hide twin: Hide fades out, then loads its next scene (or closes Config_Main).

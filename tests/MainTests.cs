@@ -105,7 +105,7 @@ namespace Tests
         {
             Open();
             host.Tap("AutoButton");
-            host.Wait(1);
+            host.Wait(0.5f);   // the next line, its voice still playing
             Assert.Equal("Ren: I am Ren.", Line);
             host.Tap("AutoButton");
             host.Wait(3);
