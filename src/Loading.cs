@@ -242,6 +242,9 @@ public class Loading : MonoBehaviour
 		gaugeMaskScript.value = 1.0f;
 		text.text = 100 + "%";
 
+		// The character list: the route choice after the prologue reads it before any home screen.
+		yield return StartCoroutine (MyWebRequest.Post ("character/get", MyWebRequest.ErrorDialogType.OK_RETRY, null, true));
+
 		request = MyWebRequest.Post ("user/status", MyWebRequest.ErrorDialogType.OK_RETRY, null, true);
 		yield return StartCoroutine (request);
 

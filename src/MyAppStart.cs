@@ -20,6 +20,7 @@ public class MyAppStart : MonoBehaviour
         NBPTMainSystem.apiURL = Setting.apiURL;
         NBPTMainSystem.userToken = PlayerPrefs.GetString(PlayerPrefsKey.userToken, string.Empty);
         NBPTMainSystem.eventSystemObj = EventSystem.current.gameObject;
+        NBPTMainSystem.isTopToMyPageFirst = true;   // the first home screen of a run syncs everything
         DontDestroyOnLoad(NBPTMainSystem.eventSystemObj);
         SystemTextManager.InitSystemText();
         Config.LoadConfig();

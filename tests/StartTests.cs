@@ -28,6 +28,26 @@ namespace Tests
             Assert.Equal("Main", host.SceneName);   // the prologue is unplayed
         }
 
+        // The whole first run: the prologue, its skip, the route choice, and the first home visit's sync,
+        // which sends the player on to the story so far.
+        [Fact]
+        public void AfterThePrologueTheRouteChoiceLeadsHomeThroughTheFirstSync()
+        {
+            host.Start();
+            host.Tap("AgreeButton");
+            for (int i = 0; i < 20 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(2); }
+            Assert.Equal("Story", host.SceneName);
+            host.Tap("CloseButton");
+            host.Tap("CloseButton");
+            host.Tap("SkipButton");
+            Assert.Equal("SelectCharacter", host.SceneName);
+            host.Tap("CloseButton");
+            host.Tap("Chara1");
+            host.Tap("YesButton");
+            Assert.Equal("Main", host.SceneName);
+            Assert.Contains(host.Server.Requests, r => r.StartsWith("POST user/sidestory/start"));
+        }
+
         [Fact]
         public void SecondStartKeepsThePlayerAndDownloadsNothing()
         {
