@@ -28,7 +28,7 @@ namespace Host
             Server = new GameServer.GameServer(new GameServer.GameServerOptions
             {
                 AssetFolder = Path.Combine(Repo.Root, "stubs", "GameServer", "assets"),
-                PhpFolder = Path.Combine(DataFolder, "php"),
+                PhpFolder = DataFolder + "-php",   // beside the device's folder, which the game searches whole
                 AssetNameDecoder = Encrypt_Decrypt.DecryptionString,
             });
             Server.Start();

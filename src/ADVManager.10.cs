@@ -16,7 +16,7 @@ public partial class ADVManager : MonoBehaviour
 	{
 		ADVManager.scenario = name;
 		string scenarioText = null;
-		if (filemanager.FileExists (name)) {
+		if (File.Exists (filemanager.ScenarioFilePath (name))) {
 			scenarioText = File.ReadAllText (filemanager.ScenarioFilePath (name), System.Text.Encoding.UTF8);
 		} else {
 			TextAsset textAsset = Resources.Load<TextAsset> ("scenario/" + Path.GetFileNameWithoutExtension (name));
@@ -2243,6 +2243,8 @@ public partial class ADVManager : MonoBehaviour
 					SceneManager.LoadScene ("ScriptWorkTitle");
 				} else if (ADVManager.BoolDic.TryGetValue ("StoryManager", out endFlag) && endFlag) {
 					SceneManager.LoadScene ("StoryManager");
+				} else if (ADVManager.BoolDic.TryGetValue ("EventRoot_Scenario_Manager", out endFlag) && endFlag) {
+					SceneManager.LoadScene ("EventRoute_Scenario_Manager");
 				} else {
 					filemanager.InitSpriteDic ();
 					FileManager.objlist.Clear ();

@@ -446,6 +446,9 @@ public partial class ADVManager:MonoBehaviour {
 		else if(BoolDic.TryGetValue("StoryManager",out boolcheck)&&boolcheck==true){
 			SceneManager.LoadScene("StoryManager");
 		}
+		else if(BoolDic.TryGetValue("EventRoot_Scenario_Manager",out boolcheck)&&boolcheck==true){
+			SceneManager.LoadScene("EventRoute_Scenario_Manager");
+		}
 		else{
 			if(returnScene!=string.Empty){
 				var tmp = returnScene;

@@ -72,7 +72,8 @@ namespace Tests
             Assert.EndsWith("*gouryu|\nUnsaved end.", CreateStoryManager.scenarioText);
 
             // The story player's way back: the editor again, with what was typed.
-            host.Open("StoryManager");
+            for (int i = 0; i < 10 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(3); }
+            Assert.Equal("StoryManager", host.SceneName);
             Assert.Equal("Unsaved end.", Ui<InputField>("inputfield_gouryu").text.TrimEnd('\n'));
             Assert.Equal("First day", Ui<InputField>("inputfield_title").text);
             Assert.False(ADVManager.BoolDic["StoryManager"]);
@@ -110,7 +111,8 @@ namespace Tests
             Assert.Contains("[seladd text=\"Yes\" target=*select01_01]\n[select]\n*select01_01|\n\nWent.\n[next target=*honbun02]\n", CreateStoryManager.scenarioText);
             Assert.DoesNotContain("select01_02", CreateStoryManager.scenarioText);
 
-            host.Open("StoryManager");
+            for (int i = 0; i < 10 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(3); }
+            Assert.Equal("StoryManager", host.SceneName);
             Assert.Equal(1, Ui<Dropdown>("dropdown").value);
             Assert.Equal("x", Ui<InputField>("inputfield_honbun01Select01_Trust").text);
             Assert.NotNull(host.Find("inputfield_honbun01Select01"));
@@ -160,7 +162,8 @@ namespace Tests
             Assert.Equal("Main", host.SceneName);
             Assert.True(ADVManager.BoolDic["EventRoot_Scenario_Manager"]);
             Assert.StartsWith("Cold.", CreateEventRoot_Scenario_Manager.scenarioText);
-            host.Open("EventRoute_Scenario_Manager");
+            for (int i = 0; i < 10 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(3); }
+            Assert.Equal("EventRoute_Scenario_Manager", host.SceneName);   // the preview's way back
             Assert.Equal("Snow", Ui<InputField>("inputfield_title").text);
             Assert.False(ADVManager.BoolDic["EventRoot_Scenario_Manager"]);
 
