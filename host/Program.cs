@@ -24,7 +24,8 @@ namespace Host
             }
             UnityEngine.Debug.Sink = line => Console.Error.WriteLine(line);
             using var host = new GameHost(data);
-            if (scene == null) host.Start(); else host.Open(scene);
+            host.Start();   // the game's own start sets what every scene expects
+            if (scene != null) host.Open(scene);
             Console.WriteLine(host.Screen());
             foreach (string step in steps)
             {
