@@ -17,7 +17,10 @@ namespace Host
                 GameObject canvas = Canvas();
                 var change = Change(canvas);
                 Header(canvas);
-                Add<MyPageManager>(canvas, ("StressCheckRecoveryPOP", Obj("StressCheckRecoveryPOP", canvas, false)));
+                GameObject recovery = Obj("StressCheckRecoveryPOP", canvas, false);
+                Add<StressCheckRecoveryText>(recovery, ("titleText", Label("Title", recovery)), ("mainText", Label("Text", recovery)));
+                Btn("RecoveryCloseButton", recovery, "Close").onClick.AddPersistentListener(recovery, "SetActive", false);
+                Add<MyPageManager>(canvas, ("StressCheckRecoveryPOP", recovery));
 
                 GameObject comment = Obj("HomeComment", canvas);
                 var home = Add<HomeCommentScript>(comment,

@@ -283,6 +283,8 @@ namespace Tests
             Assert.Equal("MyPage", host.SceneName);
             Assert.Contains("The story greeted the ending", host.Screen());   // MyPage's end pop-up
             host.Tap("CloseButton");
+            Assert.Contains("獲得愛心", host.Screen());   // the stress checks that now earn hearts
+            host.Tap("RecoveryCloseButton");
 
             // The prologue's last story goes on to the character choice.
             lock (host.Server.State.Sync) Player.Stories["main_story_common"].Next = new() { "common_002" };
