@@ -442,7 +442,7 @@ public class DownloadAssrts : MonoBehaviour
         }
         bool useUpdateFile = false;
         byte[] time = null;
-        UnityWebRequest request = UnityWebRequest.Get("http://resource-host.example/sharefile/test/php/GetResourcesCreateTime.php");
+        UnityWebRequest request = UnityWebRequest.Get(Setting.phpURL + "GetResourcesCreateTime.php");
         yield return request.Send();
         if(File.Exists(filemanager.FilePath(Path.GetFileName("GetResourcesCreateTime.dat"))))
         {
@@ -470,12 +470,12 @@ public class DownloadAssrts : MonoBehaviour
         if (useUpdateFile)
         {
             List<string> newFileNames = new List<string>();
-            request = UnityWebRequest.Get("http://resource-host.example/sharefile/test/php/GetResourcesFileName.php");
+            request = UnityWebRequest.Get(Setting.phpURL + "GetResourcesFileName.php");
             yield return request.Send();
 
             string[] fileNames = JsonMapper.ToObject<string[]>(request.downloadHandler.text);
             byte[] date = request.downloadHandler.data;
-            request = UnityWebRequest.Get("http://resource-host.example/sharefile/test/php/GetResourcesDate.php");
+            request = UnityWebRequest.Get(Setting.phpURL + "GetResourcesDate.php");
             yield return request.Send();
             byte[] on = request.downloadHandler.data;
             JsonData getDate = JsonMapper.ToObject(request.downloadHandler.text);
@@ -521,7 +521,7 @@ public class DownloadAssrts : MonoBehaviour
                 isProcessing = true;
                 WWWForm form = new WWWForm();
                 form.AddField("filename", newFileNames[index]);
-                request = UnityWebRequest.Post("http://resource-host.example/sharefile/test/php/DownloadResources.php", form);
+                request = UnityWebRequest.Post(Setting.phpURL + "DownloadResources.php", form);
                 StartCoroutine(UnityWebRequestDownloadProgressShow(newFileNames[index], request));
                 yield return request.Send();
                 while (request.downloadProgress < 1f)
