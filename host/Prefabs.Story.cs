@@ -1,4 +1,4 @@
-// The story area's prefabs: the Incrased*Manager pop-ups (gain, before and after) and a gem store row.
+// The story area's prefabs: the Incrased*Manager pop-ups (gain, before and after).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,12 +12,6 @@ namespace Host
             Resources.Register("Prefab/IncreasedMission", Increased<IncrasedMissionManager>("IncreasedMission"));
             Resources.Register("Prefab/IncreasedEventAffection", Increased<IncrasedEventAffectionManager>("IncreasedEventAffection"));
             Resources.Register("Prefab/IncreasedEventMission", Increased<IncrasedEventMissionManager>("IncreasedEventMission"));
-
-            GameObject row = Scenes.Obj("PurchaseItem");
-            Button buy = Scenes.Btn("PurchaseButton", row);
-            Scenes.Add<PurchaseItem>(row, ("iconImage", Scenes.Obj("Icon", row).AddComponent<Image>()), ("purchaseButton", buy),
-                ("titleText", Scenes.Label("Title", row)), ("subText", Scenes.Label("Price", row)));
-            Resources.Register("Prefab/PurchaseItem", row);
         }
 
         // Each pop-up closes itself with its DestroyObject (the replenish flow waits for that).

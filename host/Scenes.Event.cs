@@ -1,6 +1,5 @@
 // The event screens: Event (list and join), EventRoute, EventMain, EventAffection / EventEndAffection,
-// EventMission / EventEndMission, EventEndRoute, EventEndingAfter, EventData; and Stopover, the
-// loading screen a finished story returns through.
+// EventMission / EventEndMission, EventEndRoute, EventEndingAfter and EventData.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,13 +12,13 @@ namespace Host
             Scene("Event", () =>
             {
                 GameObject canvas = Canvas();
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 // On the root it wakes before the tab bar, whose Awake applies the tab it chose.
                 var manager = canvas.AddComponent<EventManager>();
                 var (scroll, rect, content) = EvCarousel(canvas);
                 TabManager tabs = EvTabs(canvas, 3);
                 Set(tabs, "eventManager", manager);
-                GameObject purchase = EvPurchase(canvas);
+                GameObject purchase = GemStore(canvas, "PurchaseGems");
                 GameObject replenish = EvReplenish(canvas, null, null);
                 Button decide = Btn("DecideButton", replenish);
                 decide.onClick.AddPersistentListener(replenish.GetComponent<ReplenishManager>(), "ReplenishEvent");
@@ -38,7 +37,7 @@ namespace Host
             Scene("EventRoute", () =>
             {
                 GameObject canvas = Canvas();
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 var (scroll, rect, content) = EvCarousel(canvas);
                 GameObject progress = Obj("Progress", canvas);
                 Button decide = Btn("DecideButton", canvas, "Decide");
@@ -52,7 +51,7 @@ namespace Host
             Scene("EventMain", () =>
             {
                 GameObject canvas = Canvas();
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 var (scroll, rect, content) = EvCarousel(canvas);
                 var charas = new GameObject[3];
                 for (int i = 0; i < charas.Length; i++) (charas[i] = Obj("Chara" + (i + 1), canvas)).AddComponent<Image>();
@@ -72,7 +71,7 @@ namespace Host
             Scene("EventEndRoute", () =>
             {
                 GameObject canvas = Canvas();
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 var (scroll, rect, content) = EvCarousel(canvas);
                 GameObject need = Obj("NeedPoint", canvas);
                 Button decide = Btn("DecideButton", canvas, "Decide");
@@ -86,7 +85,7 @@ namespace Host
             Scene("EventEndingAfter", () =>
             {
                 GameObject canvas = Canvas();
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 var (scroll, rect, content) = EvCarousel(canvas);
                 GameObject item = Obj("RewardItem", canvas, false);
                 Add<EventRewardItemScript>(item, ("titleText", Label("Title", item)), ("DescriptionText", Label("Description", item)),
@@ -104,14 +103,14 @@ namespace Host
             Scene("EventData", () =>
             {
                 GameObject canvas = Canvas();
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 var (scroll, rect, content) = EvCarousel(canvas);
                 var data = canvas.AddComponent<EventData>();
                 GameObject replenish = EvReplenish(canvas, "ReplenishEventMission", "Prefab/IncreasedEventMission", ("eventData", data));
                 Fill(data, ("changeSceneAsync", change), ("routeText", Label("Route", canvas)), ("pointText", Label("Point", canvas)),
                     ("progressText", Label("Progress", canvas)), ("eventRouteThumnailObject", EvThumb(canvas)),
                     ("eventRouteHeaderFooterObject", Obj("HeaderFooter", canvas, false)), ("eventRouteThumnailMyScroll", scroll),
-                    ("eventRouteScrollRect", rect), ("eventRouteContent", content), ("POPUP_Replenish", replenish), ("POPUP_Perchase", EvPurchase(canvas)));
+                    ("eventRouteScrollRect", rect), ("eventRouteContent", content), ("POPUP_Replenish", replenish), ("POPUP_Perchase", GemStore(canvas, "PurchaseGems")));
                 foreach (var (name, method, label) in new[] { ("EndButton", "EventEnd", "End event"), ("AddPointButton", "AddPoint", "Add points"), ("AlbumButton", "GoScenarioAlbum", "Album") })
                     Btn(name, canvas, label).onClick.AddPersistentListener(data, method);
                 Btn("BackButton", canvas, "Back").onClick.AddPersistentListener(change, "LoadReturnSceneAsync");
@@ -122,7 +121,7 @@ namespace Host
         static void EvPoints(bool mission)
         {
             GameObject canvas = Canvas();
-            var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+            var change = Change(canvas);
             MonoBehaviour screen = mission ? canvas.AddComponent<EventMission>() : canvas.AddComponent<EventAffection>();
             GameObject replenish = mission ? EvReplenish(canvas, "ReplenishEventMission", "Prefab/IncreasedEventMission", ("eventMission", screen))
                 : EvReplenish(canvas, "ReplenishEventAffection", "Prefab/IncreasedEventAffection");
@@ -131,7 +130,7 @@ namespace Host
             clear.onClick.AddPersistentListener(screen, "NextStory");
             Fill(screen, ("requiredValueText", Label("Required", canvas)), ("currentValueText", Label("Current", canvas)),
                 ("banner", Obj("Banner", canvas).AddComponent<Image>()), ("replenishWithGemsButton", refill), ("clearButton", clear),
-                ("PurchaseGemsCanvas", EvPurchase(canvas)), ("ReplenishCanvas", replenish), ("changeSceneAsync", change));
+                ("PurchaseGemsCanvas", GemStore(canvas, "PurchaseGems")), ("ReplenishCanvas", replenish), ("changeSceneAsync", change));
             Btn("BackButton", canvas, "Back").onClick.AddPersistentListener(change, "LoadReturnSceneAsync");
         }
 
@@ -175,15 +174,6 @@ namespace Host
                 tabs.tabList.Add(new TabManager.Tab { root = b.gameObject, ON = Obj("ON", b.gameObject), OFF = Obj("OFF", b.gameObject), Icon = Obj("Icon", b.gameObject) });
             }
             return tabs;
-        }
-
-        // The gem purchase pop-up the event screens open (its store list is the shop's).
-        static GameObject EvPurchase(GameObject parent)
-        {
-            GameObject pop = Obj("PurchaseGems", parent, false);
-            Label("Title", pop, "Buy gems");
-            Btn("CloseButton", pop, "Close").onClick.AddPersistentListener(pop, "SetActive", false);
-            return pop;
         }
 
         // ReplenishManager's pop-up: use 1..3 gems for points (method), or one decide button (Event).

@@ -1,4 +1,4 @@
-// The home screens: Stopover, MyPage (home comment, banners, mail box, news), LoginBonus, Menu, Help,
+// The home screens: MyPage (home comment, banners, mail box, news), LoginBonus, Menu, Help,
 // FAQ, EventFAQ, FREE, MyDate, ChangeName, BirthDayRegist, SelectCharacter, CharacterIntroduction
 // and DateTransfer.
 using System.Linq;
@@ -244,19 +244,8 @@ namespace Host
             });
         }
 
-        static ChangeSceneAsync Change(GameObject canvas) => Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
-
         static void Link(string name, GameObject parent, ChangeSceneAsync change, string scene)
             => Btn(name, parent, scene).onClick.AddPersistentListener(change, "LoadSceneAsync", scene);
-
-        /// <summary>A scroll view and its content (with a ContentSizeFitter), as the lists and pop-ups hold them.</summary>
-        static (ScrollRect, GameObject) Scroll(string name, GameObject parent)
-        {
-            var scroll = Obj(name, parent).AddComponent<ScrollRect>();
-            GameObject content = Obj("Content", scroll.gameObject);
-            content.AddComponent<ContentSizeFitter>();
-            return (scroll, content);
-        }
 
         /// <summary>The common header: the status bar (gems, hearts, gauges) and one title panel per page.</summary>
         static void Header(GameObject canvas)

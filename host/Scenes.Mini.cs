@@ -13,7 +13,7 @@ namespace Host
             Scene("MiniGame", () =>
             {
                 GameObject canvas = Canvas();
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 GameObject gems = Obj("POPUP_PurchaseGems", canvas, false), replenish = Obj("POPUP_Replenish", canvas, false), skip = Obj("POPUP_Skip", canvas, false);
                 TabManager counts = Tabs(skip, "Skip", new[] { "1", "2", "3", "4", "5" }, -1);
                 Button decide = Btn("SkipDecideButton", skip, "Skip");
@@ -30,7 +30,7 @@ namespace Host
             Scene("MiniGameMain", () =>
             {
                 GameObject canvas = Canvas();
-                var main = Add<MiniGameMain>(canvas, ("question", Label("Question", canvas)), ("changeSceneAsync", Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas))));
+                var main = Add<MiniGameMain>(canvas, ("question", Label("Question", canvas)), ("changeSceneAsync", Change(canvas)));
                 for (int i = 1; i <= 3; i++)
                 {
                     Button b = Btn("Selection" + i, canvas);
@@ -44,7 +44,7 @@ namespace Host
                 GameObject canvas = Canvas();
                 GameObject tips = Obj("Tips", canvas), main = Obj("MainOnly", canvas), both = Obj("MainAndEvent", canvas);
                 var result = Add<MiniGameResult>(canvas, ("textSpaceObject", tips), ("tipsText", Label("TipsText", tips)), ("mainOnlyLayer", main), ("mainAndEventLayer", both),
-                    ("POPUP_LL", Obj("POPUP_LL", canvas)), ("POPUP_S", Obj("POPUP_S", canvas, false)), ("changeSceneAsync", Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas))),
+                    ("POPUP_LL", Obj("POPUP_LL", canvas)), ("POPUP_S", Obj("POPUP_S", canvas, false)), ("changeSceneAsync", Change(canvas)),
                     ("pointText", Label("Point", main)), ("staminaText", Label("Gauge", main)), ("adRewardButton", Btn("AdRewardButton", main, "x2")),
                     ("event_pointText", Label("Point", both)), ("event_eventPointText", Label("EventPoint", both)), ("event_staminaText", Label("Gauge", both)),
                     ("event_GoEventButton", Btn("GoEventButton", both, "Event")), ("event_AdRewardButton", Btn("AdRewardButton", both, "x2")));
@@ -60,7 +60,7 @@ namespace Host
             {
                 GameObject canvas = Canvas();
                 GameObject history = Obj("HistoryPOP", canvas, false), scroll = Obj("Scroll", history), content = Obj("Content", scroll);
-                var manager = Add<StressCheckManager>(canvas, ("changeSceneAsync", Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas))), ("historyPOP", history),
+                var manager = Add<StressCheckManager>(canvas, ("changeSceneAsync", Change(canvas)), ("historyPOP", history),
                     ("historyText", Label("HistoryText", content)), ("memoText", Label("MemoText", content)), ("inputField", Field("MemoField", history)),
                     ("scrollRect", scroll.AddComponent<ScrollRect>()), ("contentSizeFitter", content.AddComponent<ContentSizeFitter>()), ("startButton", Btn("StartButton", canvas, "Start")));
                 string[] categories = { "A", "B", "C", "All" };
@@ -91,7 +91,7 @@ namespace Host
             Scene("StressCheckMain", () =>
             {
                 GameObject canvas = Canvas();
-                var check = Add<StressCheckMain>(canvas, ("changeSceneAsync", Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas))),
+                var check = Add<StressCheckMain>(canvas, ("changeSceneAsync", Change(canvas)),
                     ("gaugeMaskScript_arrow", Add<GaugeMaskScript>(Obj("Arrow", canvas))), ("gaugeMaskScript", Add<GaugeMaskScript>(Obj("Gauge", canvas))),
                     ("questionText", Label("Question", canvas)), ("back", Btn("BackButton", canvas, "Back")), ("next", Btn("NextButton", canvas, "Next")));
                 Button[] answers = new Button[4];
@@ -117,7 +117,7 @@ namespace Host
                 InputField memo = Field("MemoField", canvas);
                 memo.onEndEdit.AddPersistentListener(result, "SetMemoText", memo);
                 Btn("SendMemoButton", canvas, "Save").onClick.AddPersistentListener(result, "SendMemoText", memo);
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 Btn("TopButton", canvas, "Back").onClick.AddPersistentListener(change, "LoadSceneAsync", "StressCheckTop");
             });
 
@@ -143,7 +143,7 @@ namespace Host
             Scene("ScenarioAlbum", () =>
             {
                 GameObject canvas = Canvas();
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 TabManager category = Tabs(canvas, "CategoryTab", new[] { "Story", "Intro", "Event", "Extra" });
                 GameObject[] pages = { Obj("Story", canvas), Obj("Intro", canvas), Obj("Event", canvas), Obj("Extra", canvas) };
                 category.bgList = pages.ToList();

@@ -12,7 +12,7 @@ namespace Host
             Scene("Gacha", () =>
             {
                 GameObject canvas = Canvas();
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 // Wake order: the pages (MyScroll counts its content), the manager (picks the tab and
                 // fills the pages), then the tabs (show the picked tab).
                 var (scroll, scrollRect, content) = ShopPages("GachaScroll", canvas);
@@ -40,7 +40,7 @@ namespace Host
             Scene("Trade", () =>
             {
                 GameObject canvas = Canvas();
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 // As in Gacha, the manager sets the tab before TabManager wakes.
                 var (scroll, scrollRect, content) = ShopPages("TradeScroll", canvas);
                 GameObject managerObj = Obj("TradeManager", canvas);
@@ -66,20 +66,10 @@ namespace Host
 
         static GameObject ShopPrefab(string name) => Resources.Load<GameObject>("Prefab/Shop/" + name);
 
-        // A list in a scroll view; the content fits its entries.
-        static (ScrollRect, GameObject) ShopScroll(string name, GameObject parent)
-        {
-            GameObject go = Obj(name, parent);
-            var rect = go.AddComponent<ScrollRect>();
-            GameObject content = Obj("Content", go);
-            content.AddComponent<ContentSizeFitter>();
-            return (rect, content);
-        }
-
         // A horizontal list paged by MyScroll, with its arrows.
         static (MyScroll, ScrollRect, GameObject) ShopPages(string name, GameObject parent)
         {
-            var (rect, content) = ShopScroll(name, parent);
+            var (rect, content) = Scroll(name, parent);
             rect.vertical = false;
             var scroll = Add<MyScroll>(rect.gameObject, ("Content", content));
             Button left = Btn("LeftButton", rect.gameObject, "<"), right = Btn("RightButton", rect.gameObject, ">");
@@ -113,7 +103,7 @@ namespace Host
         {
             GameObject popup = Obj(name, parent, false);
             popup.AddComponent<CanvasGroup>();
-            var (rect, content) = ShopScroll("Scroll", popup);
+            var (rect, content) = Scroll("Scroll", popup);
             var fields = new List<(string, object)> { ("enableGachaItem", ShopPrefab("EnableGachaItem")), ("canvas", popup),
                 ("gachaScrollRect", rect), ("gachaContent", content), ("changeSceneAsync", change) };
             if (all)
@@ -126,18 +116,25 @@ namespace Host
             return popup;
         }
 
-        // The header's shop button (MenuScript, which asks for a minor's consent first) and the gem shop pop-up.
-        static GameObject GemShop(GameObject parent)
+        /// <summary>The gem store pop-up (PurchaseManager), hidden: one entry per store item.</summary>
+        internal static GameObject GemStore(GameObject parent, string name)
         {
-            GameObject popup = Obj("PurchaseGemsPOP", parent, false);
+            GameObject popup = Obj(name, parent, false);
             var group = popup.AddComponent<CanvasGroup>();
-            var (rect, content) = ShopScroll("Scroll", popup);
+            var (rect, content) = Scroll("Scroll", popup);
             Obj("header", content);
             Obj("footer", content);
             GameObject textImage = Obj("TextImage", popup);
             Add<PurchaseManager>(popup, ("scrollRect", rect), ("content", content), ("prefab_M", ShopPrefab("PurchaseItem_M")),
                 ("prefab_S", ShopPrefab("PurchaseItem_S")), ("purchaseText", Label("PurchaseText", popup)), ("canvasGroup", group), ("textImageObject", textImage));
             Btn("CloseButton", popup, "Close").onClick.AddPersistentListener(popup, "SetActive", false);
+            return popup;
+        }
+
+        // The header's shop button (MenuScript, which asks for a minor's consent first) and the gem store.
+        static GameObject GemShop(GameObject parent)
+        {
+            GameObject popup = GemStore(parent, "PurchaseGemsPOP");
             var menu = Add<MenuScript>(Obj("Header", parent), ("purchaseGemsPOP", popup));
             Btn("ShopButton", menu.gameObject, "Gems").onClick.AddPersistentListener(menu, "Shop");
             return popup;

@@ -17,7 +17,7 @@ namespace Host
             Scene("LanguageSelect", () =>
             {
                 GameObject canvas = Canvas();
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 GameObject header = Obj("InitialActivationHeader", canvas);
                 Label("Text", header, "Language");
                 var select = Add<ConfigLanguageSelect>(canvas,
@@ -52,7 +52,7 @@ namespace Host
             Scene("PrivacyPolicy", () =>
             {
                 GameObject canvas = Canvas();
-                var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+                var change = Change(canvas);
                 Label("Title", canvas, "Privacy Policy");
                 Btn("AgreeButton", canvas, "Agree").onClick.AddPersistentListener(change, "LoadSceneAsync", "Top");
             });

@@ -27,7 +27,7 @@ namespace Host
         static void StoryScene(Kind kind)
         {
             GameObject canvas = Canvas();
-            var change = Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+            var change = Change(canvas);
             Add<NBPTStoryGaugeTextUpdate>(Label("StoryGaugeCount", canvas).gameObject);
             Add<NBPTGemTextUpdate>(Label("GemCount", canvas).gameObject);
             var charas = new GameObject[4];
@@ -38,7 +38,7 @@ namespace Host
                 ("StoryGauge_GaugeMaskScript", Add<GaugeMaskScript>(Obj("StoryGauge", canvas))),
                 ("charaGameObjects", charas),
                 ("IncreasedAffection", Resources.Load<GameObject>("Prefab/IncreasedAffection")),
-                ("PurchaseGemsCanvas", PurchaseCanvas(canvas)));
+                ("PurchaseGemsCanvas", GemStore(canvas, "PurchaseGemsCanvas")));
             Set(story, "ReplenishCanvas_StoryGauge", ReplenishCanvas(canvas, "ReplenishCanvas_StoryGauge", "ReplenishStoryGauge", 5, null, ("storyManager", story)));
 
             if (kind == Kind.Story)
@@ -111,25 +111,6 @@ namespace Host
             Set(replenish, "replenishAffectionButtons", gauge ? new Button[0] : list);
             Set(replenish, "decideButtonText", list[0].GetComponentInChildren<Text>());
             foreach (var (field, value) in owner) Set(replenish, field, value);
-            Btn("CloseButton", root, "Close").onClick.AddPersistentListener(root, "SetActive", false);
-            return root;
-        }
-
-        /// <summary>The gem store pop-up (PurchaseManager), hidden: one row per store item.</summary>
-        internal static GameObject PurchaseCanvas(GameObject parent)
-        {
-            GameObject root = Obj("PurchaseGemsCanvas", parent, false);
-            GameObject scroll = Obj("Scroll", root), content = Obj("Content", scroll);
-            content.AddComponent<ContentSizeFitter>();
-            GameObject row = Resources.Load<GameObject>("Prefab/PurchaseItem");
-            Add<PurchaseManager>(root,
-                ("scrollRect", scroll.AddComponent<ScrollRect>()),
-                ("content", content),
-                ("prefab_M", row),
-                ("prefab_S", row),
-                ("purchaseText", Label("PurchaseText", root)),
-                ("canvasGroup", root.AddComponent<CanvasGroup>()),
-                ("textImageObject", Obj("TextImage", root)));
             Btn("CloseButton", root, "Close").onClick.AddPersistentListener(root, "SetActive", false);
             return root;
         }

@@ -80,6 +80,17 @@ namespace Host
             return b;
         }
 
+        internal static ChangeSceneAsync Change(GameObject canvas) => Add<ChangeSceneAsync>(Obj("ChangeSceneAsync", canvas));
+
+        /// <summary>A scroll view and its content, which sizes to what it holds.</summary>
+        internal static (ScrollRect, GameObject) Scroll(string name, GameObject parent)
+        {
+            var scroll = Obj(name, parent).AddComponent<ScrollRect>();
+            GameObject content = Obj("Content", scroll.gameObject);
+            content.AddComponent<ContentSizeFitter>();
+            return (scroll, content);
+        }
+
         internal static GameObject Canvas(string name = "Canvas")
         {
             GameObject go = Obj(name);
