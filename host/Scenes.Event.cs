@@ -19,7 +19,7 @@ namespace Host
                 TabManager tabs = EvTabs(canvas, 3);
                 Set(tabs, "eventManager", manager);
                 GameObject purchase = GemStore(canvas, "PurchaseGems");
-                GameObject replenish = EvReplenish(canvas, null, null);
+                GameObject replenish = ReplenishCanvas(canvas, "Replenish", null, 0, null);
                 Button decide = Btn("DecideButton", replenish);
                 decide.onClick.AddPersistentListener(replenish.GetComponent<ReplenishManager>(), "ReplenishEvent");
                 Set(replenish.GetComponent<ReplenishManager>(), "decideButtonText", Label("Text", decide.gameObject));
@@ -106,7 +106,7 @@ namespace Host
                 var change = Change(canvas);
                 var (scroll, rect, content) = EvCarousel(canvas);
                 var data = canvas.AddComponent<EventData>();
-                GameObject replenish = EvReplenish(canvas, "ReplenishEventMission", "Prefab/IncreasedEventMission", ("eventData", data));
+                GameObject replenish = ReplenishCanvas(canvas, "Replenish", "ReplenishEventMission", 3, Resources.Load<GameObject>("Prefab/IncreasedEventMission"), ("eventData", data));
                 Fill(data, ("changeSceneAsync", change), ("routeText", Label("Route", canvas)), ("pointText", Label("Point", canvas)),
                     ("progressText", Label("Progress", canvas)), ("eventRouteThumnailObject", EvThumb(canvas)),
                     ("eventRouteHeaderFooterObject", Obj("HeaderFooter", canvas, false)), ("eventRouteThumnailMyScroll", scroll),
@@ -123,8 +123,8 @@ namespace Host
             GameObject canvas = Canvas();
             var change = Change(canvas);
             MonoBehaviour screen = mission ? canvas.AddComponent<EventMission>() : canvas.AddComponent<EventAffection>();
-            GameObject replenish = mission ? EvReplenish(canvas, "ReplenishEventMission", "Prefab/IncreasedEventMission", ("eventMission", screen))
-                : EvReplenish(canvas, "ReplenishEventAffection", "Prefab/IncreasedEventAffection");
+            GameObject replenish = mission ? ReplenishCanvas(canvas, "Replenish", "ReplenishEventMission", 3, Resources.Load<GameObject>("Prefab/IncreasedEventMission"), ("eventMission", screen))
+                : ReplenishCanvas(canvas, "Replenish", "ReplenishEventAffection", 3, Resources.Load<GameObject>("Prefab/IncreasedEventAffection"));
             Button refill = Btn("ReplenishButton", canvas, "Use gems"), clear = Btn("ClearButton", canvas, "Read");
             refill.onClick.AddPersistentListener(screen, "ReplenishOrPurchase");
             clear.onClick.AddPersistentListener(screen, "NextStory");
@@ -174,23 +174,6 @@ namespace Host
                 tabs.tabList.Add(new TabManager.Tab { root = b.gameObject, ON = Obj("ON", b.gameObject), OFF = Obj("OFF", b.gameObject), Icon = Obj("Icon", b.gameObject) });
             }
             return tabs;
-        }
-
-        // ReplenishManager's pop-up: use 1..3 gems for points (method), or one decide button (Event).
-        static GameObject EvReplenish(GameObject parent, string method, string increased, params (string, object)[] links)
-        {
-            GameObject pop = Obj("Replenish", parent, false);
-            var manager = Add<ReplenishManager>(pop, ("replenishText", Label("Text", pop)), ("replenishCanvasGroup", pop.AddComponent<CanvasGroup>()), ("parentObject", pop));
-            Fill(manager, links);
-            if (method != null)
-            {
-                var buttons = new Button[3];
-                for (int i = 0; i < buttons.Length; i++)
-                    (buttons[i] = Btn("Use" + (i + 1), pop, (i + 1) + " gem")).onClick.AddPersistentListener(manager, method, i + 1);
-                Fill(manager, ("replenishAffectionButtons", buttons), ("IncreasedAffection", Resources.Load<GameObject>(increased)));
-            }
-            Btn("CloseButton", pop, "Close").onClick.AddPersistentListener(pop, "SetActive", false);
-            return pop;
         }
     }
 }

@@ -109,7 +109,7 @@ namespace Host
             bool gauge = method == "ReplenishStoryGauge";
             Set(replenish, "replenishButtons", gauge ? list : new Button[0]);
             Set(replenish, "replenishAffectionButtons", gauge ? new Button[0] : list);
-            Set(replenish, "decideButtonText", list[0].GetComponentInChildren<Text>());
+            Set(replenish, "decideButtonText", buttons > 0 ? list[0].GetComponentInChildren<Text>() : null);
             foreach (var (field, value) in owner) Set(replenish, field, value);
             Btn("CloseButton", root, "Close").onClick.AddPersistentListener(root, "SetActive", false);
             return root;

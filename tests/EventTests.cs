@@ -139,9 +139,9 @@ namespace Tests
         {
             ToSecondScenario(coin: 1);
             host.Tap("ReplenishButton");
-            Assert.True(host.Find("Use1").GetComponent<Button>().interactable);
-            Assert.False(host.Find("Use2").GetComponent<Button>().interactable);   // one gem already covers the 50 missing
-            host.Tap("Use1");
+            Assert.True(host.Find("Replenish1").GetComponent<Button>().interactable);
+            Assert.False(host.Find("Replenish2").GetComponent<Button>().interactable);   // one gem already covers the 50 missing
+            host.Tap("Replenish1");
             host.Tap("YesButton");
             Assert.Equal("150", Text("Now"));
             host.Tap("CloseButton");
@@ -170,7 +170,7 @@ namespace Tests
             Assert.Equal("100", Text("Required"));
             Assert.Equal("0", Text("Current"));
             host.Tap("ReplenishButton");
-            host.Tap("Use1");
+            host.Tap("Replenish1");
             host.Tap("YesButton");
             host.Tap("CloseButton");
             Assert.Null(host.Find("Replenish"));
@@ -201,7 +201,7 @@ namespace Tests
             Assert.Equal("EventData", host.SceneName);
             Assert.Equal("Ichinose\u3000Ren", Text("Route"));
             host.Tap("AddPointButton");
-            host.Tap("Use1");
+            host.Tap("Replenish1");
             host.Tap("YesButton");
             host.Tap("CloseButton");
             Assert.Equal("100", Text("Point"));
