@@ -23,7 +23,7 @@ namespace Tests
             initial ??= Capture();
             foreach (var (field, value) in initial)
             {
-                if (value is Kind k && !k.empty) continue;   // a filled table stays as the live one holds it
+                if (value == Keep) continue;
                 object fresh = Fresh(field.FieldType, value);
                 if (!field.IsInitOnly) field.SetValue(null, fresh);
                 else if (field.GetValue(null) is IList list && !(list is Array)) list.Clear();
@@ -58,27 +58,24 @@ namespace Tests
             return found;
         }
 
-        // What can be carried across: plain values as they are; anything else as its kind, made anew.
-        static object Snapshot(object v) => v is UnityEngine.Object ? new Kind(new[] { v }) : v == null || v is string || v.GetType().IsPrimitive || v is DateTime || v is decimal ? v
-            : v.GetType().IsEnum ? Convert.ToInt64(v) : (object)new Kind(v);
+        // What can be carried across: plain values as they are; an engine object or a filled table stays
+        // as the live one holds it; anything else as its kind, made anew.
+        static readonly object Keep = new object();
+        static object Snapshot(object v) => v == null || v is string || v.GetType().IsPrimitive || v is DateTime || v is decimal ? v
+            : v.GetType().IsEnum ? Convert.ToInt64(v)
+            : v is UnityEngine.Object || Filled(v) ? Keep
+            : new Kind { length = v is Array a ? a.Length : 0 };
 
-        sealed class Kind
-        {
-            public readonly int length;
-            public readonly bool empty;
-            public Kind(object v)
-            {
-                length = v is Array a ? a.Length : 0;
-                empty = !(v is IEnumerable e) || v is string || !e.Cast<object>().Any(x => x != null && !(x.GetType().IsValueType && x.Equals(Activator.CreateInstance(x.GetType()))));
-            }
-        }
+        static bool Filled(object v) => v is IEnumerable e && e.Cast<object>().Any(x => x != null && !(x.GetType().IsValueType && x.Equals(Activator.CreateInstance(x.GetType()))));
+
+        sealed class Kind { public int length; }
 
         static object Fresh(Type type, object snap)
         {
             if (snap is Kind k)
             {
                 if (type.IsArray) return Array.CreateInstance(type.GetElementType(), k.length);
-                if (type.IsValueType || typeof(UnityEngine.Object).IsAssignableFrom(type)) return type.IsValueType ? Activator.CreateInstance(type) : null;
+                if (type.IsValueType) return Activator.CreateInstance(type);
                 ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
                 return ctor == null || type.IsAbstract ? null : ctor.Invoke(null);
             }
