@@ -433,22 +433,24 @@ namespace UnityEngine
         // Calls a message method (public or private, with or without one argument) if the class has one.
         internal bool Invoke(string method, object arg = null)
         {
-            for (Type t = GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (m.Name != method) continue;
-                    var ps = m.GetParameters();
-                    if (ps.Length > 1) continue;
-                    object[] args = ps.Length == 0 ? null : new[] { arg };
-                    object r;
-                    try { r = m.Invoke(this, args); }
-                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return true; }
-                    if (r is IEnumerator routine) StartCoroutine(routine);
-                    return true;
-                }
-            }
-            return false;
+            MethodInfo m = MessageMethod(GetType(), method);
+            if (m == null) return false;
+            object r;
+            try { r = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { arg }); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return true; }
+            if (r is IEnumerator routine) StartCoroutine(routine);
+            return true;
+        }
+
+        // The player loop asks every behaviour for Update and the rest each frame: look each up once per class.
+        static readonly Dictionary<(Type, string), MethodInfo> messageMethods = new Dictionary<(Type, string), MethodInfo>();
+        static MethodInfo MessageMethod(Type type, string method)
+        {
+            if (messageMethods.TryGetValue((type, method), out MethodInfo found)) return found;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
+                found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == method && m.GetParameters().Length <= 1);
+            return messageMethods[(type, method)] = found;
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)
