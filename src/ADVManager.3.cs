@@ -403,7 +403,7 @@ public partial class ADVManager : MonoBehaviour
     /// <param name="time">待ち時間(ミリ秒)</param>
     IEnumerator Wait(int time)
     {
-        // Real time is used, so the wait does not depend on the frame rate. Enter, skip or the
+        // Game time (Time.time) is used, so the wait does not depend on the frame rate. Enter, skip or the
         // config screen end it at once, the same as the image and portrait fades.
         float endtime = Time.time + time / 1000f;
         while (Time.time < endtime)

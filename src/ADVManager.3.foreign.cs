@@ -2,7 +2,8 @@
 // KeyConfigManager, battles, a video player and MessageWindow members this game does not have.
 // Game.csproj keeps this file out of the build. This game's own versions are quickSaveFade,
 // quickLoadFade, selectJumpCoroutine, KihonSousaCoroutine, AiCatchCoroutine and quickSave (the
-// scenario load) in ADVManager.9.cs, and Wait and PushSelectButton in ADVManager.3.cs.
+// scenario load) in ADVManager.9.cs. Wait and PushSelectButton in ADVManager.3.cs are not the game's
+// own: they were written here to stand in for the other game's ones.
 using UnityEngine;
 using UnityEngine.UI;
 using System;
