@@ -37,8 +37,8 @@ public partial class ADVManager : MonoBehaviour
 			} else {
 				scenarioText = ConvertJsonScenarioText (NBPTMainSystem.scenarioStart);
 			}
-			// The read marks are keyed by scenario ID, so a scenario that is not among the
-			// resources takes 9999, the ID the editors give their preview scenario.
+			// 既読はシナリオIDごとに記録するので、リソースにないシナリオには
+			// エディタがプレビュー用シナリオに付けるID 9999 を割り当てる
 			if (!ADVManager.ScenarioID.ContainsKey (Path.GetFileNameWithoutExtension (name))) {
 				ADVManager.ScenarioID [Path.GetFileNameWithoutExtension (name)] = 9999;
 			}

@@ -13,6 +13,8 @@ public class MyAppStart : MonoBehaviour
 {
     public static string uniqueUserId = "demoUserUnity";
     public static string appKey = "APP_KEY_PLACEHOLDER";
+    private AudioManager audiomanager;
+    private TapEffect tapEffect;
     // Use this for initialization
     void Start ()
     {
@@ -20,12 +22,12 @@ public class MyAppStart : MonoBehaviour
         NBPTMainSystem.apiURL = Setting.apiURL;
         NBPTMainSystem.userToken = PlayerPrefs.GetString(PlayerPrefsKey.userToken, string.Empty);
         NBPTMainSystem.eventSystemObj = EventSystem.current.gameObject;
-        NBPTMainSystem.isTopToMyPageFirst = true;   // the first home screen of a run syncs everything
+        NBPTMainSystem.isTopToMyPageFirst = true;   // 起動後最初のホーム画面で全データを同期する
         DontDestroyOnLoad(NBPTMainSystem.eventSystemObj);
         SystemTextManager.InitSystemText();
         Config.LoadConfig();
-        _ = AudioManager.Instance;
-        _ = TapEffect.Instance;
+        audiomanager = AudioManager.Instance;
+        tapEffect = TapEffect.Instance;
         WebPreViewScript.LoadConfigFile();
         SceneManager.LoadScene("LanguageSelect");
     }
