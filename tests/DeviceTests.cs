@@ -114,26 +114,6 @@ namespace Tests
             Assert.Equal(id, Welletec8CoreModel.getUserId());
         }
 
-        // ---- S3 (the stand-in reads buckets from a local folder) ----
-
-        [Fact]
-        public void AnObjectReadFromS3IsCachedUnderItsEncodedName()
-        {
-            host.Start();
-            string root = Path.Combine(host.DataFolder, "s3");
-            Directory.CreateDirectory(Path.Combine(root, "nbpt", "android"));
-            File.WriteAllText(Path.Combine(root, "nbpt", "android", "voice_home"), "bundle bytes");
-            Amazon.S3.LocalFolder.Root = root;
-            var download = new GameObject("DownloadAssets");
-            download.SetActive(false);
-            // GetObject is private and nothing calls it (the assets now come over HTTP): called as DownloadAssrts would.
-            typeof(DownloadAssrts).GetMethod("GetObject", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .Invoke(download.AddComponent<DownloadAssrts>(), new object[] { S3Manager.Instance.GetS3Client(), "android/voice_home", "nbpt", "voice_home" });
-            host.Settle();
-            string name = Convert.ToBase64String(Encrypt_Decrypt.Encryption(System.Text.Encoding.UTF8.GetBytes("voice_home"))).Replace("/", "_");
-            Assert.Equal("bundle bytes", File.ReadAllText(Path.Combine(Application.persistentDataPath, "Cache", name)));
-        }
-
         // ---- preview server mode (config files beside the app's folder) ----
 
         [Fact]
@@ -209,24 +189,24 @@ namespace Tests
             Assert.NotNull(host.Find("NetworkPlayer(Clone)"));
             Assert.Contains("create 1 port=25001", AdhocStandIn.Log);
 
-            AdhocStandIn.AddClient("192.168.0.7", 25001);
+            AdhocStandIn.AddClient("127.0.0.7", 25001);
             host.Wait(0.1f);
-            Assert.Contains("select 1 192.168.0.7", AdhocStandIn.Log);
+            Assert.Contains("select 1 127.0.0.7", AdhocStandIn.Log);
         }
 
         [Fact]
         public void NetworkManagerJoinsAnAdhocHostItHearsAndConnectsToIt()
         {
             AdhocStandIn.Reset();
-            AdhocStandIn.AddHost("192.168.0.9", 25001);
-            MasterServer.OtherServers.Add(new HostData { ip = new[] { "192.168.0.9" }, port = 25001, playerLimit = 4 });
+            AdhocStandIn.AddHost("127.0.0.9", 25001);
+            MasterServer.OtherServers.Add(new HostData { ip = new[] { "127.0.0.9" }, port = 25001, playerLimit = 4 });
             host.Open("Network");
             host.Tap("Refresh Hosts");   // starts the matching client; this refresh reads the list before it is up
             host.Tap("Refresh Hosts");
-            host.Tap("192.168.0.9");
+            host.Tap("127.0.0.9");
             Assert.True(Network.isClient);
             Assert.NotNull(host.Find("NetworkPlayer(Clone)"));
-            Assert.EndsWith("select 1 192.168.0.9\nstop 1\ndelete 1\n", AdhocStandIn.Log);
+            Assert.EndsWith("select 1 127.0.0.9\nstop 1\ndelete 1\n", AdhocStandIn.Log);
         }
 
         [Fact]
@@ -234,7 +214,7 @@ namespace Tests
         {
             AdhocStandIn.Reset();
             AdhocStandIn.Available = false;
-            MasterServer.OtherServers.Add(new HostData { gameType = "MudGrape", gameName = "Room A", ip = new[] { "10.0.0.5" }, port = 25001, playerLimit = 4 });
+            MasterServer.OtherServers.Add(new HostData { gameType = "MudGrape", gameName = "Room A", ip = new[] { "127.0.0.5" }, port = 25001, playerLimit = 4 });
             host.Open("Network");
             host.Tap("Refresh Hosts");   // the init answers "off"; this refresh polls a list never asked for, until it times out
             host.Wait(10);

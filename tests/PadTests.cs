@@ -257,39 +257,23 @@ namespace Tests
             Assert.Equal("らんたん", NameInput.name);
         }
 
-        // The part of the story player's Main the system menu works in: the message window, the
-        // menu's parent and the phone's text-box buttons.
-        void MainStandIn()
+        // The story player on a scenario, reached through Stopover as the replay room reaches it.
+        void OpenMain()
         {
-            var build = SceneManager.SceneBuilder;
-            SceneManager.SceneBuilder = name =>
-            {
-                if (name != "Main") { build(name); return; }
-                GameObject Ui(string n, GameObject parent) { var go = new GameObject(n, typeof(RectTransform)); go.transform.SetParent(parent?.transform, false); return go; }
-                GameObject canvas = Ui("MainCanvas", null), message = Ui("Message", canvas);
-                message.AddComponent<CanvasGroup>();
-                message.AddComponent<MessageWindow>().enableButtons = new Button[0];
-                var corner = canvas.AddComponent<SystemMenu_iOSAndroid>();
-                foreach (string f in new[] { "SystemMenu", "TextBOX_ON", "TextBOX_OFF" })
-                    typeof(SystemMenu_iOSAndroid).GetField(f, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(corner, Ui(f, canvas));
-            };
+            ADVManager.scenario = "advtest";
+            Stopover.nextScene = "Main";
+            host.Open("Stopover");
+            host.Wait(3);
         }
 
-        // As the story player's menu button does (ADVManager.SystemMenuShow).
-        void OpenMenu()
-        {
-            var panel = Object.Instantiate(Resources.Load<GameObject>(ADVManager.isNormalPlay ? "Prefab/SystemMenuPanel" : "Prefab/SystemMenuPanel_ReplayMode"), GameObject.Find("SystemMenu").transform);
-            panel.name = "SystemMenuPanel";
-            panel.GetComponent<SystemMenu>().SystemMenuShow();
-            GameObject.Find("Message").GetComponent<MessageWindow>().MessageHide();
-            host.Settle();
-        }
+        // The story player's menu button (ADVManager.Button_SystemMenuShow).
+        void OpenMenu() => host.Tap("MenuButton");
 
         [Fact]
         public void SystemMenuOpensClosesOpensConfigAndGoesBackToTheTitleAfterAsking()
         {
-            MainStandIn();
-            Open("Main");
+            host.Start();
+            OpenMain();
             OpenMenu();
             Assert.NotNull(host.Find("TextBOX_ON"));
             Pad("Cross");
@@ -319,9 +303,9 @@ namespace Tests
         [Fact]
         public void SystemMenuInAReplayGoesBackToTheReplayRoomOrFromAStillReplayToTheGallery()
         {
-            MainStandIn();
+            host.Start();
             ADVManager.isNormalPlay = false;
-            Open("Main");
+            OpenMain();
             OpenMenu();
             host.Tap("ReplayRoomButton");
             host.Tap("YesButton");
@@ -329,7 +313,7 @@ namespace Tests
             Assert.Equal("SceneReplayRoom", host.SceneName);
 
             ADVManager.isStillRePlay = true;
-            host.Open("Main");
+            OpenMain();
             OpenMenu();
             host.Tap("ReplayRoomButton");
             host.Tap("YesButton");

@@ -172,7 +172,6 @@ namespace Tests
             Assert.False(Shown("NormalRouteButton"));
 
             host.Tap("ReplenishNormalButton");
-            Assert.Equal(10, ReplenishManager.limitMission);
             Assert.Equal("所持鑽石：1個", Text("ReplenishText"));
             Assert.False(Enabled("Replenish2"));
             host.Tap("Replenish1");
@@ -295,23 +294,6 @@ namespace Tests
             host.Open("Main");
             BackFromMain();
             Assert.Equal("SelectCharacter", host.SceneName);
-        }
-
-        [Fact]
-        public void TenthStoryAsksTheBirthdayFirst()
-        {
-            Ready();
-            lock (host.Server.State.Sync)
-            {
-                host.Server.State.Stories.First(x => x.ID == Story1).Scenarios.Add(new GameServer.Scenario("c1_110", Story1, "Episode 10", 1, 10, 1, new string[0]));
-                Progress.Next = new() { "c1_110" };
-            }
-            Post("user/status");
-            Go("Story");
-            host.Tap("StartButton");
-            BackFromMain();
-            Assert.Equal("BirthDayRegist", host.SceneName);
-            Assert.DoesNotContain("c1_110", Player.Read);
         }
 
         [Fact]

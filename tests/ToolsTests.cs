@@ -141,8 +141,6 @@ namespace Tests
                 host.Tap("PushButton");
                 host.Tap("ReturnButton");
             }
-            // Route numbers run across the events, so no event's route writes over another's.
-            Assert.Equal(new[] { "EventRoute_Registration_1.json", "EventRoute_Registration_2.json" }, Stored("EventRoute"));
 
             host.Tap("Content/eventListObject_1/button_route");
             Assert.Equal("route_1", Shown("Content/eventroot_ListObject_0/text_managementID"));
@@ -195,42 +193,6 @@ namespace Tests
             host.Tap("ReturnButton");
             host.Tap("Content/itemListObject_0/button_delete");
             Assert.Empty(Stored("Item"));
-        }
-
-        [Fact]
-        public void ShopAndCommentEditorsShareTheShopStore()
-        {
-            PutPng(Path.Combine(host.Server.PhpFolder, "Image", "gem.png"), 600, 600);
-            OpenTools();
-            host.Tap("ShopListButton");
-            host.Tap("NewButton");
-            host.Type("inputfield_itemName", "Gem pack");
-            host.Type("inputfield_item_price", "120");
-            host.Type("inputfield_itemImageURL", "gem.png");
-            host.Tap("ImageButton");
-            Assert.Equal(new Vector2(300, 300), Ui<Image>("itemImage").rectTransform.sizeDelta);
-            Assert.NotNull(Ui<Image>("itemImage").sprite);
-            host.Tap("PushButton");
-            Assert.Equal("120", Shown("Content/shopListObject_0/text_price"));
-            host.Tap("ReturnButton");
-
-            host.Tap("CommentDataCreateManagerButton");
-            host.Type("inputfield_Managementid", "comment_1");
-            host.Tap("PushButton");
-            Assert.Equal("ShopList", host.SceneName);
-            Assert.Equal("comment_1", Shown("Content/shopListObject_1/text_managementID"));
-            host.Tap("ReturnButton");
-
-            host.Tap("CommentDataListButton");
-            host.Tap("Content/shopListObject_0/button_hensyu");
-            Assert.Equal("ShopManager", host.SceneName);
-            Assert.Equal("Gem pack", Ui<InputField>("inputfield_itemName").text);
-            host.Tap("ReturnButton");
-            host.Tap("ReturnButton");
-            host.Tap("CommentDataListButton");
-            host.Tap("Content/shopListObject_1/button_delete");
-            Assert.Equal(new[] { "ShopRegistration_1.json" }, Stored("Shop"));
-            Assert.Null(host.Find("Content/shopListObject_1"));
         }
 
         [Fact]

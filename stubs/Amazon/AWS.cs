@@ -120,7 +120,7 @@ namespace Amazon.S3
     using Amazon.Runtime;
     using Amazon.S3.Model;
 
-    /// <summary>Where the stand-in S3 keeps its buckets: one folder a bucket under Root. Only a test sets it; unset, a read fails.</summary>
+    /// <summary>Where the stand-in S3 keeps its buckets: one folder a bucket under Root. Nothing sets it, as the game reads its assets over HTTP; unset, a read fails.</summary>
     public static class LocalFolder
     {
         public static string Root { get; set; }
