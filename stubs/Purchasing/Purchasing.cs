@@ -42,20 +42,12 @@ namespace UnityEngine.Purchasing
         public static StandardPurchasingModule Instance() => new StandardPurchasingModule();
     }
 
-    /// <summary>Store-specific ids of one product (store name to id).</summary>
-    public class IDs
-    {
-        internal readonly Dictionary<string, string> byStore = new Dictionary<string, string>();
-        public void Add(string id, params string[] stores) { foreach (string s in stores) byStore[s] = id; }
-    }
-
     public class ConfigurationBuilder
     {
         internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
         ConfigurationBuilder() { }
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
-        public ConfigurationBuilder AddProduct(string id, ProductType type) => AddProduct(id, type, null);
-        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
             if (products.All(p => p.id != id)) products.Add(new ProductDefinition(id, type));
             return this;
@@ -82,8 +74,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
         public bool availableToPurchase => true;
-        public string transactionID { get; internal set; }
-        public string receipt { get; internal set; }
     }
 
     public class ProductCollection
@@ -121,7 +111,6 @@ namespace UnityEngine.Purchasing
     public static class StandInStore
     {
         static bool payNext;
-        static int transactions;
         static readonly Dictionary<string, ProductMetadata> catalogue = new Dictionary<string, ProductMetadata>();
 
         /// <summary>Every purchase the store has answered: product id and whether it was paid.</summary>
@@ -174,8 +163,6 @@ namespace UnityEngine.Purchasing
                         listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled);
                         return;
                     }
-                    product.transactionID = "standin-" + (++transactions);
-                    product.receipt = "{\"Store\":\"StandInStore\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
                     listener.ProcessPurchase(new PurchaseEventArgs(product));
                 });
             }

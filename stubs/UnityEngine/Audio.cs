@@ -14,11 +14,7 @@ namespace UnityEngine
         public float length { get; set; } = 1f;
         public int samples { get; set; } = 44100;
         public int channels { get; set; } = 1;
-        public int frequency { get; set; } = 44100;
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
         public bool GetData(float[] data, int offsetSamples) { Array.Clear(data, 0, data.Length); return true; }
-        public bool SetData(float[] data, int offsetSamples) => true;
     }
 
     public partial class AudioSource : Behaviour
@@ -27,12 +23,7 @@ namespace UnityEngine
         bool playing, paused;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public int priority { get; set; } = 128;
-        public float spatialBlend { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         // A clip plays for its length on the stand-in clock; a paused source keeps its position
         // (pausedAt) and Play or UnPause goes on from it. At the end time reads 0 again.
@@ -40,22 +31,12 @@ namespace UnityEngine
         float Now => paused ? pausedAt : Time.time;
         bool Running => playing && clip != null && (loop || Now - startedAt < clip.length);
         public float time { get => Running ? Now - startedAt : 0f; set => startedAt = Now - value; }
-        public int timeSamples { get; set; }
         public bool isPlaying => Running && !paused;
         public void Play() { if (paused && playing) UnPause(); else { playing = true; paused = false; startedAt = Time.time; } }
-        public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) => Play();
         public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { playing = false; paused = false; }
         public void Pause() { if (!paused) { paused = true; pausedAt = Time.time; } }
         public void UnPause() { if (paused) { paused = false; startedAt += Time.time - pausedAt; } }
-    }
-
-    public partial class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public enum AudioType { UNKNOWN = 0, OGGVORBIS = 14, WAV = 20, MPEG = 13 }
@@ -92,7 +73,6 @@ namespace UnityEngine
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) => Done(LoadFromFile(path));
         public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] data) => Done(LoadFromMemory(data));
         static AssetBundleCreateRequest Done(AssetBundle b) { var r = new AssetBundleCreateRequest { bundle = b }; r.Complete(); return r; }
-        public static AssetBundle[] GetAllLoadedAssetBundles() => open.ToArray();
 
         byte[] Find(string name)
         {
@@ -100,10 +80,7 @@ namespace UnityEngine
             string key = entries.Keys.FirstOrDefault(k => Path.GetFileNameWithoutExtension(k).Equals(Path.GetFileNameWithoutExtension(name), StringComparison.OrdinalIgnoreCase));
             return key == null ? null : entries[key];
         }
-        public bool Contains(string name) => Find(name) != null;
-        public string[] GetAllAssetNames() => entries.Keys.ToArray();
         public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public Object LoadAsset(string name, Type type)
         {
             byte[] d = Find(name);
@@ -115,13 +92,9 @@ namespace UnityEngine
             if (type == typeof(U2D.SpriteAtlas)) return new U2D.SpriteAtlas(file, System.Text.Encoding.UTF8.GetString(d));
             return new TextAsset(file, d);
         }
-        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => LoadAssetAsync(name, typeof(T));
         public AssetBundleRequest LoadAssetAsync(string name, Type type) { var r = new AssetBundleRequest { result = LoadAsset(name, type) }; r.Complete(); return r; }
-        public Object[] LoadAllAssets() => entries.Keys.Select(k => LoadAsset(k)).ToArray();
         public T[] LoadAllAssets<T>() where T : Object => entries.Keys.Select(k => LoadAsset(k, typeof(T)) as T).Where(x => x != null).ToArray();
         public void Unload(bool unloadAllLoadedObjects) { open.Remove(this); destroyed = true; }
-        public AsyncOperation UnloadAsync(bool unloadAllLoadedObjects) { Unload(unloadAllLoadedObjects); var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (AssetBundle b in open.ToArray()) b.Unload(unloadAllObjects); }
     }
 
     public partial class AssetBundleCreateRequest : AsyncOperation
@@ -134,16 +107,12 @@ namespace UnityEngine
     {
         internal Object result;
         public Object asset => result;
-        public Object[] allAssets => new[] { result };
     }
 
     public static class JsonUtility
     {
         public static T FromJson<T>(string json) => Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json);
-        public static object FromJson(string json, Type type) => Newtonsoft.Json.JsonConvert.DeserializeObject(json, type);
         public static string ToJson(object obj) => Newtonsoft.Json.JsonConvert.SerializeObject(obj);
-        public static string ToJson(object obj, bool prettyPrint) => Newtonsoft.Json.JsonConvert.SerializeObject(obj, prettyPrint ? Newtonsoft.Json.Formatting.Indented : Newtonsoft.Json.Formatting.None);
-        public static void FromJsonOverwrite(string json, object target) => Newtonsoft.Json.JsonConvert.PopulateObject(json, target);
     }
 }
 
@@ -166,7 +135,6 @@ namespace UnityEngine.Audio
         }
         public bool SetFloat(string name, float value) { floats[name] = value; return true; }
         public bool GetFloat(string name, out float value) => floats.TryGetValue(name, out value) || (value = 0f) == 0f;
-        public bool ClearFloat(string name) => floats.Remove(name);
         public AudioMixerGroup[] FindMatchingGroups(string subPath) => groups.Where(g => g.name.StartsWith(subPath ?? "") || subPath == "Master").ToArray();
     }
 }

@@ -24,8 +24,6 @@ namespace UnityEngine
         internal static void Register(MonoBehaviour mb) { if (!behaviours.Contains(mb)) behaviours.Add(mb); }
         internal static void Schedule(float delay, Action action, object owner = null, string name = null)
             => scheduled.Add(new Scheduled { at = Time.time + delay, action = action, owner = owner, name = name });
-        internal static void CancelScheduled(object owner, string name) => scheduled.RemoveAll(s => s.owner == owner && (name == null || s.name == name));
-        internal static bool IsScheduled(object owner, string name) => scheduled.Any(s => s.owner == owner && s.name == name);
 
         // Work finished on another thread (an HTTP reply) is handed back to the loop here.
         public static void Post(Action action) { lock (mainThread) mainThread.Enqueue(action); }
@@ -102,18 +100,12 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; set; } = 1f / 30f;
-        public static float unscaledDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
         public static float time { get; private set; }
         public static float unscaledTime => time;
-        public static float realtimeSinceStartup => time;
-        public static float timeSinceLevelLoad => time;
         public static int frameCount => EngineLoop.FrameCount;
         internal static void Advance() { time += deltaTime; }
         internal static void Reset() { time = 0f; }
-        /// <summary>Moves the stand-in clock on (the host's "wait").</summary>
-        public static void Skip(float seconds) { time += seconds; }
     }
 
     public class YieldInstruction { }
@@ -130,7 +122,6 @@ namespace UnityEngine
         public override bool keepWaiting => Time.time < until;
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -138,18 +129,6 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 
     public partial class AsyncOperation : YieldInstruction
@@ -159,7 +138,6 @@ namespace UnityEngine
         // A scene load held by allowSceneActivation = false stops at 0.9, as Unity's does.
         public virtual float progress => done ? 1f : ready ? 0.9f : 0f;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Complete() { done = true; completed?.Invoke(this); }
     }
@@ -178,7 +156,6 @@ namespace UnityEngine
             this.owner = owner; this.routine = routine; stack.Push(routine);
         }
         internal bool WaitsForEndOfFrame => waitingOn is WaitForEndOfFrame;
-        internal string MethodName => routine.GetType().Name.Split('>')[0].TrimStart('<');
         internal bool WaitsOnWork => waitingOn is AsyncOperation || waitingOn is CustomYieldInstruction c && !(c is WaitForSecondsRealtime) || waitingOn is Coroutine co && co.WaitsOnWork;
 
         bool Waiting()

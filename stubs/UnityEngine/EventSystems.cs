@@ -21,7 +21,6 @@ namespace UnityEngine.EventSystems
     public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
     public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
     public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
-    public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
 
     public class UIBehaviour : MonoBehaviour
     {
@@ -33,36 +32,22 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDestroy() { }
     }
 
-    public class AbstractEventData { public bool used { get; private set; } public void Use() { used = true; } public void Reset() { used = false; } }
+    public class AbstractEventData { public bool used { get; private set; } public void Reset() { used = false; } }
 
     public class BaseEventData : AbstractEventData
     {
         public BaseEventData(EventSystem eventSystem) { currentInputModule = null; }
         public BaseInputModule currentInputModule { get; }
-        public GameObject selectedObject { get => EventSystem.current?.currentSelectedGameObject; set => EventSystem.current?.SetSelectedGameObject(value); }
     }
-
-    public struct RaycastResult { public GameObject gameObject { get; set; } }
 
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public Vector2 scrollDelta { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject pointerEnter { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public GameObject rawPointerPress { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-        public int clickCount { get; set; } = 1;
-        public float clickTime { get; set; }
-        public int pointerId { get; set; }
-        public bool dragging { get; set; }
-        public bool eligibleForClick { get; set; } = true;
         public InputButton button { get; set; }
     }
 
@@ -114,8 +99,6 @@ namespace UnityEngine.EventSystems
             if (Input.GetButtonDown(cancelButton)) ExecuteEvents.Execute(selected, data, ExecuteEvents.cancelHandler);
         }
     }
-    public abstract class BaseRaycaster : UIBehaviour { }
-    public class PhysicsRaycaster : BaseRaycaster { }
 
     public class EventSystem : UIBehaviour
     {
@@ -129,7 +112,6 @@ namespace UnityEngine.EventSystems
         public GameObject firstSelectedGameObject { get; set; }
         public GameObject currentSelectedGameObject => selected;
         public bool sendNavigationEvents { get; set; } = true;
-        public int pixelDragThreshold { get; set; } = 10;
         public bool alreadySelecting { get; private set; }
         public void SetSelectedGameObject(GameObject go) => SetSelectedGameObject(go, new BaseEventData(this));
         public void SetSelectedGameObject(GameObject go, BaseEventData data)
@@ -142,9 +124,6 @@ namespace UnityEngine.EventSystems
             ExecuteEvents.Execute(go, data, ExecuteEvents.selectHandler);
             alreadySelecting = false;
         }
-        public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> results) { }
         protected override void OnEnable() { if (currentSystem == null || !currentSystem) currentSystem = this; }
         protected override void OnDisable() { if (currentSystem == this) currentSystem = null; }
         protected override void Start() { if (firstSelectedGameObject != null) SetSelectedGameObject(firstSelectedGameObject); }
@@ -157,11 +136,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick((PointerEventData)d);
         public static EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown((PointerEventData)d);
         public static EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp((PointerEventData)d);
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, d) => h.OnPointerEnter((PointerEventData)d);
-        public static EventFunction<IPointerExitHandler> pointerExitHandler = (h, d) => h.OnPointerExit((PointerEventData)d);
-        public static EventFunction<IBeginDragHandler> beginDragHandler = (h, d) => h.OnBeginDrag((PointerEventData)d);
-        public static EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag((PointerEventData)d);
-        public static EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag((PointerEventData)d);
         public static EventFunction<ISelectHandler> selectHandler = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler = (h, d) => h.OnDeselect(d);
         public static EventFunction<ISubmitHandler> submitHandler = (h, d) => h.OnSubmit(d);
@@ -188,12 +162,6 @@ namespace UnityEngine.EventSystems
         {
             for (Transform t = root?.transform; t != null; t = t.parent)
                 if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-            return null;
-        }
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-        {
-            for (Transform t = root?.transform; t != null; t = t.parent)
-                if (t.gameObject.GetComponent<T>() != null) return t.gameObject;
             return null;
         }
     }

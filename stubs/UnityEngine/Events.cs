@@ -34,14 +34,10 @@ namespace UnityEngine.Events
         }
     }
 
-    public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
-
     [Serializable]
     public abstract class UnityEventBase
     {
         public List<PersistentCall> persistentCalls = new List<PersistentCall>();
-        public int GetPersistentEventCount() => persistentCalls.Count;
-        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 
         /// <summary>A call as a scene file holds it: the target's method, with a fixed argument or the event's.</summary>
         public void AddPersistentListener(Object target, string methodName) => persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
@@ -64,7 +60,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> calls = new List<UnityAction>();
         List<UnityAction> Calls => calls ??= new List<UnityAction>();
         public void AddListener(UnityAction call) => Calls.Add(call);
-        public void RemoveListener(UnityAction call) => Calls.Remove(call);
         public void RemoveAllListeners() => Calls.Clear();
         public void Invoke() { InvokePersistent(); foreach (UnityAction c in Calls.ToArray()) c(); }
     }
@@ -74,20 +69,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         List<UnityAction<T0>> Calls => calls ??= new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Calls.Remove(call);
-        public void RemoveAllListeners() => Calls.Clear();
         public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (UnityAction<T0> c in Calls.ToArray()) c(arg0); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        [NonSerialized] List<UnityAction<T0, T1>> calls = new List<UnityAction<T0, T1>>();
-        List<UnityAction<T0, T1>> Calls => calls ??= new List<UnityAction<T0, T1>>();
-        public void AddListener(UnityAction<T0, T1> call) => Calls.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Calls.Remove(call);
-        public void RemoveAllListeners() => Calls.Clear();
-        public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(arg0, arg1); foreach (UnityAction<T0, T1> c in Calls.ToArray()) c(arg0, arg1); }
     }
 }

@@ -6,16 +6,11 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
 
     public partial class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public partial class Texture2D : Texture
@@ -29,7 +24,6 @@ namespace UnityEngine
             pixels = new Color32[Math.Max(0, width * height)];
         }
         public static Texture2D blackTexture => new Texture2D(4, 4) { name = "blackTexture" };
-        public static Texture2D whiteTexture => new Texture2D(4, 4) { name = "whiteTexture" };
 
         internal static Texture2D Placeholder(string name, byte[] bytes)
         {
@@ -63,8 +57,6 @@ namespace UnityEngine
             width = w; height = h; pixels = new Color32[w * h];
             return true;
         }
-        public bool LoadImage(byte[] data, bool markNonReadable) => LoadImage(data);
-        public void LoadRawTextureData(byte[] data) { }
         public byte[] EncodeToPNG()
         {
             // A minimal PNG header carrying the size, enough for LoadImage to read it back.
@@ -74,30 +66,13 @@ namespace UnityEngine
             b[20] = (byte)(height >> 24); b[21] = (byte)(height >> 16); b[22] = (byte)(height >> 8); b[23] = (byte)height;
             return b;
         }
-        public byte[] EncodeToJPG() => EncodeToPNG();
-        public byte[] GetRawTextureData() => new byte[width * height * 4];
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color[] GetPixels() => Array.ConvertAll(pixels, c => (Color)c);
-        public void SetPixels(Color[] colors) { for (int i = 0; i < colors.Length && i < pixels.Length; i++) pixels[i] = colors[i]; }
-        public Color32[] GetPixels32() => (Color32[])pixels.Clone();
-        public void SetPixels32(Color32[] colors) { for (int i = 0; i < colors.Length && i < pixels.Length; i++) pixels[i] = colors[i]; }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public bool Resize(int w, int h) { width = w; height = h; pixels = new Color32[w * h]; return true; }
     }
 
     public partial class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
-        public static RenderTexture active { get; set; }
-        public bool Create() => true;
-        public void Release() { }
-        public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height, 0);
-        public static RenderTexture GetTemporary(int width, int height, int depth) => new RenderTexture(width, height, depth);
-        public static void ReleaseTemporary(RenderTexture t) { }
     }
 
     public partial class Sprite : Object
@@ -105,7 +80,6 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
-        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0));
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
             => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name };
@@ -114,13 +88,6 @@ namespace UnityEngine
             Texture2D t = Texture2D.Placeholder(name, bytes);
             return Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
         }
-    }
-
-    public partial struct Bounds
-    {
-        public Vector3 center, size;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 extents => size * 0.5f;
     }
 
     public partial class Shader : Object
@@ -132,17 +99,11 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; color = source.color; }
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
         public void SetFloat(string name, float v) => props[name] = v;
-        public float GetFloat(string name) => props.TryGetValue(name, out object v) ? (float)v : 0f;
         public void SetColor(string name, Color v) => props[name] = v;
-        public Color GetColor(string name) => props.TryGetValue(name, out object v) ? (Color)v : Color.white;
         public void SetTexture(string name, Texture v) => props[name] = v;
-        public Texture GetTexture(string name) => props.TryGetValue(name, out object v) ? (Texture)v : null;
-        public void SetInt(string name, int v) => props[name] = (float)v;
     }
 
     public static class ColorUtility
@@ -184,53 +145,27 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public partial class Camera : Behaviour
     {
-        public static Camera main => Object.FindObjectOfType<Camera>();
         public RenderTexture targetTexture { get; set; }
-        public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; }
-        public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
-        public float fieldOfView { get; set; } = 60f;
-        public float depth { get; set; }
-        public float aspect => (float)Screen.width / Screen.height;
-        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public int cullingMask { get; set; } = -1;
-        public void Render() { }
         public Vector3 ScreenToWorldPoint(Vector3 p) => p;
-        public Vector3 WorldToScreenPoint(Vector3 p) => p;
-        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
     }
 
     public partial class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
-        public Material material { get; set; }
-        public Material sharedMaterial { get => material; set => material = value; }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; }
-        public Bounds bounds => new Bounds();
     }
 
     public partial class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public partial class Font : Object
     {
         public Font() { }
-        public Font(string name) { this.name = name; }
     }
 
     public partial class GUIStyleState { public Color textColor { get; set; } public Texture2D background { get; set; } }
@@ -238,12 +173,7 @@ namespace UnityEngine
     {
         public int fontSize { get; set; }
         public GUIStyleState normal { get; set; } = new GUIStyleState();
-        public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
-        public bool wordWrap { get; set; }
     }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     /// <summary>IMGUI, drawn in OnGUI each frame. A button answers true once to the host's click on its label.</summary>
     public static class GUI
@@ -255,7 +185,6 @@ namespace UnityEngine
         public static void Click(string label) { click = label; }
         internal static void BeginPass() { Buttons.Clear(); Texts.Clear(); }
         internal static void EndPass() { click = null; }
-        public static void Label(Rect r, string text) { Texts.Add(text); }
         public static void Label(Rect r, string text, GUIStyle style) { Texts.Add(text); }
         public static bool Button(Rect r, string text)
         {
@@ -264,9 +193,7 @@ namespace UnityEngine
             click = null;
             return true;
         }
-        public static void Box(Rect r, string text) { }
         public static string TextArea(Rect r, string text) { Texts.Add(text); return text; }
         public static void DrawTexture(Rect r, Texture image) { }
-        public static Color color { get; set; }
     }
 }

@@ -20,9 +20,6 @@ namespace UnityEngine.U2D
                 sprites.Add(Sprite.Create(t, new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f)));
             }
         }
-        public int spriteCount => sprites.Count;
-        public string tag => name;
-        public bool isVariant => false;
         // Unity hands back a copy named "<name>(Clone)".
         public Sprite GetSprite(string name)
         {
@@ -32,39 +29,14 @@ namespace UnityEngine.U2D
             clone.name = name + "(Clone)";
             return clone;
         }
-        public int GetSprites(Sprite[] array)
-        {
-            int n = Math.Min(array.Length, sprites.Count);
-            for (int i = 0; i < n; i++) array[i] = GetSprite(sprites[i].name);
-            return n;
-        }
-        public bool CanBindTo(Sprite sprite) => sprites.Any(s => s.name == sprite.name);
     }
 }
 
-namespace UnityEngine.Playables
-{
-    public enum PlayState { Paused, Playing }
-    public partial class PlayableDirector : Behaviour
-    {
-        public PlayState state { get; private set; }
-        public double time { get; set; }
-        public double duration { get; set; }
-        public void Play() { state = PlayState.Playing; }
-        public void Pause() { state = PlayState.Paused; }
-        public void Stop() { state = PlayState.Paused; time = 0; }
-    }
-}
-
-namespace UnityEngine.Rendering
-{
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-}
-
-namespace UnityEngine.Assertions
-{
-    public static class AssertionsInfo { public const bool Enabled = false; }
-}
+// Namespaces that src/ names in `using` lines (Movie, CreateEventRoot_Manager, SceneReplayRoom) but calls
+// nothing from; a namespace exists only through a type, so each holds one empty marker.
+namespace UnityEngine.Playables { internal static class NamespaceMarker { } }
+namespace UnityEngine.Rendering { internal static class NamespaceMarker { } }
+namespace UnityEngine.Assertions { internal static class NamespaceMarker { } }
 
 namespace AOT
 {

@@ -25,7 +25,6 @@ namespace UnityEngine.Networking
     public class DownloadHandlerTexture : DownloadHandler
     {
         public DownloadHandlerTexture() { }
-        public DownloadHandlerTexture(bool readable) { }
         public Texture2D texture => received == null ? null : Texture2D.Placeholder("texture", received);
         public static Texture2D GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerTexture)?.texture ?? Texture2D.Placeholder("texture", www.downloadHandler.data ?? new byte[0]);
     }
@@ -35,24 +34,6 @@ namespace UnityEngine.Networking
         public DownloadHandlerAudioClip(string url, AudioType type) { this.url = url; }
         public AudioClip audioClip => received == null ? null : new AudioClip { name = Path.GetFileNameWithoutExtension(new Uri(url).LocalPath) };
         public static AudioClip GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerAudioClip)?.audioClip;
-    }
-    public class DownloadHandlerAssetBundle : DownloadHandler
-    {
-        public DownloadHandlerAssetBundle(string url, uint crc) { }
-        public AssetBundle assetBundle => received == null ? null : AssetBundle.LoadFromMemory(received);
-        public static AssetBundle GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerAssetBundle)?.assetBundle;
-    }
-    public class DownloadHandlerFile : DownloadHandler
-    {
-        readonly string path;
-        public DownloadHandlerFile(string path) { this.path = path; }
-        public bool removeFileOnAbort { get; set; }
-        internal override void Received(byte[] bytes)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllBytes(path, bytes);
-            base.Received(bytes);
-        }
     }
 
     public class UploadHandler : IDisposable
@@ -71,7 +52,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbDELETE = "DELETE";
+        public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST";
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         static int inFlight;
         /// <summary>Requests sent and not yet handed back to the player loop.</summary>
@@ -88,13 +69,9 @@ namespace UnityEngine.Networking
         }
 
         public string url { get; set; }
-        public Uri uri { get => new Uri(url); set => url = value.ToString(); }
         public string method { get; set; } = kHttpVerbGET;
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public int timeout { get; set; }
-        public bool chunkedTransfer { get; set; }
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public long responseCode { get; private set; }
         public string error { get; private set; }
         volatile bool done;
@@ -102,11 +79,8 @@ namespace UnityEngine.Networking
         public bool isDone => done;
         public bool isNetworkError { get; private set; }
         public bool isHttpError => responseCode >= 400;
-        public Result result => !isDone ? Result.InProgress : isNetworkError ? Result.ConnectionError : isHttpError ? Result.ProtocolError : Result.Success;
         public float downloadProgress => isDone ? 1f : 0f;
         public float uploadProgress => isDone ? 1f : 0f;
-        public ulong downloadedBytes => (ulong)(downloadHandler?.data?.Length ?? 0);
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
         public static UnityWebRequest Get(string url) => new UnityWebRequest(url, kHttpVerbGET, new DownloadHandlerBuffer(), null);
         public static UnityWebRequest Post(string url, WWWForm form)
@@ -114,21 +88,10 @@ namespace UnityEngine.Networking
             var r = new UnityWebRequest(url, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(form.data) { contentType = form.contentType });
             return r;
         }
-        public static UnityWebRequest Post(string url, string postData)
-            => new UnityWebRequest(url, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData)) { contentType = "application/x-www-form-urlencoded" });
-        public static UnityWebRequest Post(string url, Dictionary<string, string> formFields)
-        {
-            var form = new WWWForm();
-            foreach (var kv in formFields) form.AddField(kv.Key, kv.Value);
-            return Post(url, form);
-        }
         public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
 
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
-        public string GetResponseHeader(string name) => responseHeaders.TryGetValue(name, out string v) ? v : null;
         Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
-        public Dictionary<string, string> GetResponseHeaders() => responseHeaders;
 
         [Obsolete] public UnityWebRequestAsyncOperation Send() => SendWebRequest();
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -184,7 +147,6 @@ namespace UnityEngine.Networking
             });
         }
 
-        public void Abort() { }
         public void Dispose() { }
     }
 
@@ -197,11 +159,6 @@ namespace UnityEngine.Networking
     {
         public static UnityWebRequest GetAudioClip(string uri, AudioType audioType) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAudioClip(uri, audioType), null);
     }
-    public static class UnityWebRequestAssetBundle
-    {
-        public static UnityWebRequest GetAssetBundle(string uri) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAssetBundle(uri, 0), null);
-        public static UnityWebRequest GetAssetBundle(string uri, uint crc) => GetAssetBundle(uri);
-    }
 }
 
 namespace UnityEngine
@@ -213,13 +170,9 @@ namespace UnityEngine
         bool multipart;
 
         public void AddField(string fieldName, string value) => fields.Add((fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null));
-        public void AddField(string fieldName, string value, Encoding e) => fields.Add((fieldName, e.GetBytes(value ?? ""), null, null));
         public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-        public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, fieldName + ".dat", "application/octet-stream");
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents, fileName, "application/octet-stream");
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) { multipart = true; fields.Add((fieldName, contents, fileName, mimeType)); }
 
-        public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = contentType };
         internal string contentType => multipart ? "multipart/form-data; boundary=" + boundary : "application/x-www-form-urlencoded";
 
         public byte[] data
@@ -248,9 +201,7 @@ namespace UnityEngine
     {
         readonly UnityWebRequest request;
         public WWW(string url) { request = UnityWebRequest.Get(url); request.SendWebRequest(); }
-        public WWW(string url, WWWForm form) { request = UnityWebRequest.Post(url, form); request.SendWebRequest(); }
         public WWW(string url, byte[] postData) { request = new UnityWebRequest(url, "POST", new DownloadHandlerBuffer(), new UploadHandlerRaw(postData)); request.SendWebRequest(); }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData) { }
         public override bool keepWaiting => !request.isDone;
         public bool isDone => request.isDone;
         public string url => request.url;
@@ -260,14 +211,9 @@ namespace UnityEngine
         public int bytesDownloaded => bytes.Length;
         public float progress => request.isDone ? 1f : 0f;
         public Texture2D texture => Texture2D.Placeholder(System.IO.Path.GetFileNameWithoutExtension(url), bytes);
-        public AssetBundle assetBundle => AssetBundle.LoadFromMemory(bytes);
-        public Dictionary<string, string> responseHeaders => request.GetResponseHeaders();
         public AudioClip GetAudioClip() => GetAudioClip(false, false);
-        public AudioClip GetAudioClip(bool threeD) => GetAudioClip(threeD, false);
         public AudioClip GetAudioClip(bool threeD, bool stream) => new AudioClip { name = System.IO.Path.GetFileNameWithoutExtension(url) };
-        public AudioClip GetAudioClip(bool threeD, bool stream, AudioType type) => GetAudioClip(threeD, stream);
         public static string EscapeURL(string s) => UnityWebRequest.EscapeURL(s);
-        public static string UnEscapeURL(string s) => UnityWebRequest.UnEscapeURL(s);
         public void Dispose() { }
     }
 }

@@ -13,21 +13,10 @@ namespace UnityEngine
     {
         /// <summary>Where log lines go; the host and tests may swap it.</summary>
         public static Action<string> Sink = Console.WriteLine;
-        public static bool isDebugBuild => true;
         public static void Log(object message) => Sink?.Invoke(Convert.ToString(message));
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Sink?.Invoke("Warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Sink?.Invoke("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) => Sink?.Invoke("Exception: " + e);
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void Break() { }
     }
 
     public static class PlayerPrefs
@@ -47,11 +36,9 @@ namespace UnityEngine
         static void Set(string key, object v) { Values[key] = JsonSerializer.SerializeToElement(v); }
 
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
         // Unity reads a key under the type it was written with; another type reads as the default.
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) => Values.Remove(key);
@@ -80,36 +67,21 @@ namespace UnityEngine
         /// <summary>The app's folder, inside the device's data folder (so "../" paths stay on this device).</summary>
         public static string dataPath => Path.Combine(persistentDataPath, "Data");
         public static string streamingAssetsPath => Path.Combine(persistentDataPath, "StreamingAssets");
-        public static string temporaryCachePath => Path.Combine(persistentDataPath, "Temp");
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.Japanese;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
-        public static string version { get; set; } = "1.0.8";
-        public static string identifier { get; set; } = "game";
-        public static bool runInBackground { get; set; }
         /// <summary>Every URL the game opens (mail links, web pages), newest last.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
         public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL " + url); }
-        public static event Action Quitting;
-        public static void Quit() { Debug.Log("Application.Quit"); Quitting?.Invoke(); }
     }
 
     public static class Screen
     {
         public static int width { get; set; } = 750;
         public static int height { get; set; } = 1334;
-        public static float dpi => 326f;
         public static bool fullScreen { get; set; }
-        public static ScreenOrientation orientation { get; set; }
-        public static int sleepTimeout { get; set; }
-        public static Rect safeArea => new Rect(0, 0, width, height);
         public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
     }
-    public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3, AutoRotation = 5 }
-    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public enum KeyCode
     {
@@ -126,7 +98,6 @@ namespace UnityEngine
     {
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
-        public int fingerId { get; set; }
     }
 
     /// <summary>Keys, buttons and axes pressed for one frame; the host feeds them.</summary>
@@ -169,7 +140,6 @@ namespace UnityEngine
         public static string operatingSystem => "Android OS 10 / API-29";
         public static string deviceModel => "StandIn Device";
         public static string deviceUniqueIdentifier { get; set; } = "0123456789abcdef";
-        public static string deviceName => "stand-in";
     }
 
     public static class QualitySettings
@@ -186,7 +156,6 @@ namespace UnityEngine
         public TextAsset(string text) { content = text; data = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(string name, byte[] bytes) { this.name = name; data = bytes; content = System.Text.Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); }
         public string text => content;
-        public byte[] bytes => data;
     }
 
     public sealed class ResourceRequest : AsyncOperation
@@ -247,7 +216,6 @@ namespace UnityEngine
             return Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f)
                 .Select(f => FromFile(f, typeof(T)) as T).Where(o => o != null).ToArray();
         }
-        public static Object[] LoadAll(string path) => LoadAll<Object>(path);
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
         public static ResourceRequest LoadAsync(string path, Type type)
@@ -257,27 +225,18 @@ namespace UnityEngine
             return r;
         }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object asset) { }
     }
 
     public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         internal readonly Type[] types;
         public RequireComponent(Type t) { types = new[] { t }; }
-        public RequireComponent(Type a, Type b) { types = new[] { a, b }; }
     }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
 }

@@ -8,18 +8,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public partial class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; }
-        public bool overrideSorting { get; set; }
-        public float planeDistance { get; set; } = 100f;
-        public float scaleFactor { get; set; } = 1f;
-        public static void ForceUpdateCanvases() { }
     }
 
     public partial class CanvasGroup : Behaviour
@@ -27,10 +17,7 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
-
-    public partial class CanvasRenderer : Component { public void SetAlpha(float a) { } public float GetAlpha() => 1f; }
 }
 
 namespace UnityEngine.UI
@@ -40,35 +27,16 @@ namespace UnityEngine.UI
         public virtual Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
         public virtual Material material { get; set; }
-        public Canvas canvas => GetComponentInParent<Canvas>();
         public RectTransform rectTransform => transform as RectTransform;
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { Color c = color; c.a = alpha; color = c; }
-        public void CrossFadeColor(Color target, float duration, bool ignoreTimeScale, bool useAlpha) { color = target; }
-        public virtual void SetAllDirty() { }
-        public virtual void SetVerticesDirty() { }
         public virtual void SetNativeSize() { }
     }
 
-    public partial class MaskableGraphic : Graphic { public bool maskable { get; set; } = true; }
+    public partial class MaskableGraphic : Graphic { }
 
     public partial class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get => sprite; set => sprite = value; }
-        public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
-        public float fillAmount { get; set; } = 1f;
-        public bool fillClockwise { get; set; } = true;
-        public int fillOrigin { get; set; }
         public bool preserveAspect { get; set; }
-        public float alphaHitTestMinimumThreshold { get; set; }
-        public Texture mainTexture => sprite?.texture;
-        public float minWidth => 0f;
-        public float minHeight => 0f;
-        public float preferredWidth => sprite == null ? 0f : sprite.rect.width;
-        public float preferredHeight => sprite == null ? 0f : sprite.rect.height;
         public float flexibleWidth => -1f;
         public float flexibleHeight => -1f;
         public override void SetNativeSize()
@@ -80,16 +48,11 @@ namespace UnityEngine.UI
     public partial class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
-        public Texture mainTexture => texture;
         public override void SetNativeSize()
         {
             if (texture != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
         }
     }
-
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
 
     public partial class Text : MaskableGraphic
     {
@@ -97,32 +60,11 @@ namespace UnityEngine.UI
         public virtual string text { get => value; set => this.value = value ?? ""; }
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
         public float lineSpacing { get; set; } = 1f;
-        public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
-        public int resizeTextMinSize { get; set; }
-        public int resizeTextMaxSize { get; set; }
-        public HorizontalWrapMode horizontalOverflow { get; set; }
-        public VerticalWrapMode verticalOverflow { get; set; }
         // Measured as a fixed width a character and a fixed height a line: there is no font engine.
         public float preferredWidth => value.Split('\n').Max(l => l.Length) * fontSize;
         public float preferredHeight => value.Split('\n').Length * fontSize * lineSpacing;
-        public TextGenerator cachedTextGenerator => new TextGenerator(this);
     }
-
-    public class TextGenerator
-    {
-        readonly Text owner;
-        internal TextGenerator(Text t) { owner = t; }
-        public int lineCount => owner.text.Split('\n').Length;
-        public int characterCount => owner.text.Length;
-        public int characterCountVisible => owner.text.Length;
-    }
-
-    public partial class Outline : Shadow { }
-    public partial class Shadow : UIBehaviour { public Color effectColor { get; set; } public Vector2 effectDistance { get; set; } }
 
     public partial struct ColorBlock
     {
@@ -140,7 +82,6 @@ namespace UnityEngine.UI
     {
         public Sprite highlightedSprite { get; set; }
         public Sprite pressedSprite { get; set; }
-        public Sprite selectedSprite { get; set; }
         public Sprite disabledSprite { get; set; }
     }
 
@@ -159,14 +100,11 @@ namespace UnityEngine.UI
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
         bool isInteractable = true;
-        public static List<Selectable> allSelectablesArray => FindObjectsOfType<Selectable>().ToList();
         public bool interactable { get => isInteractable; set => isInteractable = value; }
         public Transition transition { get; set; } = Transition.ColorTint;
         public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
         public SpriteState spriteState { get; set; }
         public Navigation navigation { get; set; } = Navigation.defaultNavigation;
-        public Graphic targetGraphic { get; set; }
-        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
         public virtual bool IsInteractable() => isInteractable && (GetComponentInParent<CanvasGroup>()?.interactable ?? true);
         public virtual void Select() { EventSystem.current?.SetSelectedGameObject(gameObject); }
         public Selectable FindSelectableOnUp() => navigation.selectOnUp;
@@ -188,7 +126,6 @@ namespace UnityEngine.UI
             };
             if (next != null && next.IsActive() && next.IsInteractable()) next.Select();
         }
-        protected virtual void DoStateTransition(int state, bool instant) { }
     }
 
     public partial class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -200,27 +137,11 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
-    public partial class ToggleGroup : UIBehaviour
-    {
-        internal readonly List<Toggle> toggles = new List<Toggle>();
-        public bool allowSwitchOff { get; set; }
-        public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
-        public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
-        public void SetAllTogglesOff() { foreach (Toggle t in toggles) t.isOn = false; }
-    }
-
     public partial class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         bool on;
-        ToggleGroup toggleGroup;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public Graphic graphic { get; set; }
-        public ToggleGroup group
-        {
-            get => toggleGroup;
-            set { toggleGroup?.toggles.Remove(this); toggleGroup = value; value?.toggles.Add(this); }
-        }
         public bool isOn
         {
             get => on;
@@ -228,12 +149,10 @@ namespace UnityEngine.UI
             {
                 if (on == value) return;
                 on = value;
-                if (value && toggleGroup != null) foreach (Toggle t in toggleGroup.toggles.ToArray()) if (t != this) t.isOn = false;
                 onValueChanged.Invoke(value);
             }
         }
-        public void SetIsOnWithoutNotify(bool value) { on = value; }
-        public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn || (toggleGroup != null && !toggleGroup.allowSwitchOff); }
+        public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
         public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
     }
 
@@ -247,9 +166,6 @@ namespace UnityEngine.UI
         public float maxValue { get; set; } = 1f;
         public bool wholeNumbers { get; set; }
         public Direction direction { get; set; }
-        public RectTransform fillRect { get; set; }
-        public RectTransform handleRect { get; set; }
-        public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
         public virtual float value
         {
             get => current;
@@ -262,7 +178,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public void SetValueWithoutNotify(float v) { current = Mathf.Clamp(v, minValue, maxValue); }
         // A move along the slider's axis, with nothing to navigate to that way, steps the value by a tenth (1 for whole numbers).
         public override void OnMove(AxisEventData eventData)
         {
@@ -280,53 +195,37 @@ namespace UnityEngine.UI
 
     public partial class Scrollbar : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
         float current;
         public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
         public float size { get; set; } = 0.2f;
-        public int numberOfSteps { get; set; }
-        public Direction direction { get; set; }
-        public RectTransform handleRect { get; set; }
         public float value { get => current; set { float v = Mathf.Clamp01(value); if (v == current) return; current = v; onValueChanged.Invoke(v); } }
     }
 
     public partial class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
-        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         Vector2 normalized = new Vector2(0, 1);
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
-        public float elasticity { get; set; } = 0.1f;
-        public bool inertia { get; set; } = true;
-        public float decelerationRate { get; set; } = 0.135f;
-        public float scrollSensitivity { get; set; } = 1f;
-        public Vector2 velocity { get; set; }
         public Scrollbar horizontalScrollbar { get; set; }
         public Scrollbar verticalScrollbar { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
         public Vector2 normalizedPosition { get => normalized; set { normalized = value; onValueChanged.Invoke(value); } }
         public float horizontalNormalizedPosition { get => normalized.x; set => normalizedPosition = new Vector2(value, normalized.y); }
         public float verticalNormalizedPosition { get => normalized.y; set => normalizedPosition = new Vector2(normalized.x, value); }
-        public void StopMovement() { velocity = Vector2.zero; }
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }
         public virtual void OnScroll(PointerEventData data) { }
-        public virtual void SetLayoutHorizontal() { }
         public virtual void SetLayoutVertical() { }
     }
 
     public partial class InputField : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
-        public enum InputType { Standard, AutoCorrect, Password }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
@@ -334,17 +233,10 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public OnValidateInput onValidateInput { get; set; }
-        public ContentType contentType { get; set; }
-        public LineType lineType { get; set; }
-        public InputType inputType { get; set; }
-        public TouchScreenKeyboardType keyboardType { get; set; }
         public int characterLimit { get; set; }
         public Text textComponent { get; set; }
-        public Graphic placeholder { get; set; }
-        public bool readOnly { get; set; }
         public bool isFocused { get; private set; }
         public int caretPosition { get; set; }
-        public bool shouldHideMobileInput { get; set; }
         public virtual string text
         {
             get => value;
@@ -358,10 +250,8 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public void SetTextWithoutNotify(string v) { value = v ?? ""; if (textComponent != null) textComponent.text = value; }
         public void ActivateInputField() { isFocused = true; }
         public void DeactivateInputField() { isFocused = false; }
-        public void ForceLabelUpdate() => UpdateLabel();
         protected void UpdateLabel() { if (textComponent != null) textComponent.text = value; }
         /// <summary>The user types into the field and leaves it (the host's "type" step).</summary>
         public void Type(string typed)
@@ -431,65 +321,11 @@ namespace UnityEngine.UI
         public void SetLayoutVertical() { }
     }
 
-    public partial class LayoutGroup : UIBehaviour
-    {
-        public RectOffset padding { get; set; } = new RectOffset();
-        public TextAnchor childAlignment { get; set; }
-    }
-    public partial class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing { get; set; }
-        public bool childForceExpandWidth { get; set; } = true;
-        public bool childForceExpandHeight { get; set; } = true;
-        public bool childControlWidth { get; set; }
-        public bool childControlHeight { get; set; }
-    }
-    public partial class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public partial class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public partial class GridLayoutGroup : LayoutGroup
-    {
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-        public Vector2 cellSize { get; set; } = new Vector2(100, 100);
-        public Vector2 spacing { get; set; }
-        public Constraint constraint { get; set; }
-        public int constraintCount { get; set; } = 2;
-    }
-    public partial class LayoutElement : UIBehaviour
-    {
-        public bool ignoreLayout { get; set; }
-        public float minWidth { get; set; } = -1; public float minHeight { get; set; } = -1;
-        public float preferredWidth { get; set; } = -1; public float preferredHeight { get; set; } = -1;
-        public float flexibleWidth { get; set; } = -1; public float flexibleHeight { get; set; } = -1;
-    }
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-    }
-
     public partial class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-        public ScaleMode uiScaleMode { get; set; }
-        public ScreenMatchMode screenMatchMode { get; set; }
         public Vector2 referenceResolution { get; set; } = new Vector2(750, 1334);
-        public float matchWidthOrHeight { get; set; }
-        public float scaleFactor { get; set; } = 1f;
     }
 
-    public partial class Mask : UIBehaviour { public bool showMaskGraphic { get; set; } = true; }
-    public partial class RectMask2D : UIBehaviour { }
-    public partial class GraphicRaycaster : BaseRaycaster { }
+    public partial class Mask : UIBehaviour { }
 }
 
-namespace UnityEngine
-{
-    public partial class RectOffset
-    {
-        public int left { get; set; } public int right { get; set; } public int top { get; set; } public int bottom { get; set; }
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-    }
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
-}
