@@ -43,7 +43,8 @@ namespace UnityEngine.SceneManagement
         internal static bool HasPending => pending.Count > 0;
 
         public static Scene GetActiveScene() => active;
-        public static bool SetActiveScene(Scene s) { if (!s.isLoaded) return false; Scene old = active; active = s; activeSceneChanged?.Invoke(old, s); return true; }
+        // New objects join the active scene.
+        public static bool SetActiveScene(Scene s) { if (!s.isLoaded) return false; Scene old = active; active = loadingScene = s; activeSceneChanged?.Invoke(old, s); return true; }
         public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
         public static Scene GetSceneAt(int i) => loaded[i];
 
@@ -75,7 +76,7 @@ namespace UnityEngine.SceneManagement
             if (!scene.isLoaded) return;
             foreach (GameObject go in scene.GetRootGameObjects()) go.DestroyTree();
             loaded.RemoveAll(s => s.handle == scene.handle);
-            if (active == scene && loaded.Count > 0) active = loaded[0];
+            if (active == scene && loaded.Count > 0) active = loadingScene = loaded[0];
             sceneUnloaded?.Invoke(scene);
         }
 
