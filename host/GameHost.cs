@@ -15,16 +15,13 @@ namespace Host
     public sealed class GameHost : IDisposable
     {
         public GameServer.GameServer Server { get; }
-        public string DataFolder { get; }
+        public string DataFolder { get; private set; }
 
         /// <param name="dataFolder">The device's data folder (PlayerPrefs, cache); kept between runs when given.</param>
         public GameHost(string dataFolder = null)
         {
-            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(DataFolder);
             EngineLoop.Reset();
-            Application.persistentDataPath = DataFolder;
-            PlayerPrefs.Reload();
+            UseDevice(dataFolder);
             Server = new GameServer.GameServer(new GameServer.GameServerOptions
             {
                 AssetFolder = Path.Combine(Repo.Root, "stubs", "GameServer", "assets"),
@@ -53,14 +50,36 @@ namespace Host
             Prefabs.Register();
         }
 
-        /// <summary>Closes the game and starts it again on the same device and server.</summary>
-        public void Restart()
+        // The device's data folder (a new one when none is given), where PlayerPrefs and the cache live.
+        void UseDevice(string dataFolder)
+        {
+            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataFolder);
+            Application.persistentDataPath = DataFolder;
+            PlayerPrefs.Reload();
+        }
+
+        /// <summary>Closes the game and starts it again on the same device and server, as a new process.</summary>
+        public void Restart() => Relaunch(DataFolder);
+
+        /// <summary>Closes the game and starts it on another device (a fresh data folder) against the same server.</summary>
+        public void NewDevice() => Relaunch(null);
+
+        void Relaunch(string dataFolder)
         {
             PlayerPrefs.Save();   // Unity writes the prefs out when the app quits
             EngineLoop.Reset();
-            PlayerPrefs.Reload();
+            UseDevice(dataFolder);
+            FreshStatics.Restore();
             Boot();
             Start();
+        }
+
+        /// <summary>Moves the server's clock by the given minutes (negative: back).</summary>
+        public void MoveServerClock(double minutes)
+        {
+            Func<DateTime> now = Server.State.UtcNow;
+            Server.State.UtcNow = () => now().AddMinutes(minutes);
         }
 
         /// <summary>Starts the game as the device does: the first scene of the build.</summary>
@@ -113,16 +132,26 @@ namespace Host
             return null;
         }
 
-        /// <summary>Taps an object: pointer down, up and click, as a finger on the screen does (or an OnGUI button, by its label).</summary>
+        /// <summary>
+        /// Taps an object: mouse button 0 goes down at it for that frame, with pointer down, up and click, as
+        /// a finger on the screen does (or an OnGUI button, by its label). While the game has switched input
+        /// off (its event system object inactive), the tap does nothing.
+        /// </summary>
         public void Tap(string name)
         {
             GameObject go = Find(name);
             if (go == null && GUI.Buttons.Contains(name)) { GUI.Click(name); Settle(); return; }   // an OnGUI button, by its label
             if (go == null) throw new InvalidOperationException($"nothing named '{name}' is on screen");
+            if (NBPTMainSystem.eventSystemObj != null && !NBPTMainSystem.eventSystemObj.activeInHierarchy)
+                throw new InvalidOperationException("input is off (the event system object is inactive): the tap does nothing");
+            Input.mousePosition = go.transform.position;
+            Input.Press("mouse0");
             var data = new PointerEventData(EventSystem.current) { pointerPress = go, pointerEnter = go };
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+            EngineLoop.Frame();
+            Input.Clear();
             Settle();
         }
 
@@ -137,11 +166,17 @@ namespace Host
             Settle();
         }
 
-        /// <summary>Types text into an input field and leaves it.</summary>
+        /// <summary>Types text into an input field and leaves it, or picks a dropdown's option by its text.</summary>
         public void Type(string field, string text)
         {
             GameObject go = Find(field) ?? throw new InvalidOperationException($"nothing named '{field}' is on screen");
-            (go.GetComponent<InputField>() ?? throw new InvalidOperationException($"'{field}' is not an input field")).Type(text);
+            Dropdown dropdown = go.GetComponent<Dropdown>();
+            if (dropdown != null)
+            {
+                int i = dropdown.options.FindIndex(o => o.text == text);
+                dropdown.value = i >= 0 ? i : throw new InvalidOperationException($"'{field}' has no option '{text}'");
+            }
+            else (go.GetComponent<InputField>() ?? throw new InvalidOperationException($"'{field}' is not an input field or dropdown")).Type(text);
             Settle();
         }
 
@@ -159,6 +194,7 @@ namespace Host
 
         public void Dispose()
         {
+            PlayerPrefs.Save();   // the app quits: Unity writes the prefs out
             EngineLoop.Reset();
             Server.Dispose();
         }

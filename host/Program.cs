@@ -1,6 +1,6 @@
 // The start: `dotnet run --project host -- [--scene NAME] [--data DIR] [--input FILE] [STEP ...]`.
-// A step is tap:NAME, press:KEY (or press:AXIS=VALUE), type:FIELD=TEXT, wait:SECONDS or open:SCENE;
-// after each step the loaded scene and the texts on screen are printed.
+// A step is tap:NAME, press:KEY (or press:AXIS=VALUE), type:FIELD=TEXT, wait:SECONDS, open:SCENE, restart,
+// newdevice or clock:MINUTES; after each step the loaded scene and the texts on screen are printed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,6 +49,9 @@ namespace Host
                 case "wait": host.Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "open": host.Open(arg); break;
                 case "pick": FileDialog.Picks.Enqueue(arg); break;
+                case "restart": host.Restart(); break;
+                case "newdevice": host.NewDevice(); break;
+                case "clock": host.MoveServerClock(double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
                 default: throw new InvalidOperationException("unknown step " + step);
             }
         }

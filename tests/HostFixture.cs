@@ -17,11 +17,7 @@ namespace Tests
             host = new GameHost();
         }
         /// <summary>Closes the game and starts it again, as a new process on the same device.</summary>
-        protected void Restart()
-        {
-            FreshStatics.Restore();
-            host.Restart();
-        }
+        protected void Restart() => host.Restart();
         public void Dispose() => host.Dispose();
     }
 }

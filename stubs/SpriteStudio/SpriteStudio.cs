@@ -1,6 +1,7 @@
 // Stand-in for the SpriteStudio player library (Library_SpriteStudio, Script_SpriteStudio_Root,
 // Script_SpriteStudio_ManagerDraw), a renderer that cannot be had here. Nothing is drawn: a root keeps
-// its play state, counts plays on the stand-in clock and calls FunctionPlayEnd when the last play ends.
+// its play state, logs where each play starts, counts plays on the stand-in clock and calls FunctionPlayEnd
+// when the last play ends.
 // (Script_SpriteStudio_ControlPrefab is the game's own, in src/.)
 using UnityEngine;
 
@@ -73,6 +74,7 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         CountPlayed = 0;
         elapsed = System.Math.Clamp(frameInitial, 0, CountFrame) / (float)FramePerSecond;
         IsPlaying = true;
+        Debug.Log($"[SpriteStudio] {(transform.parent != null ? transform.parent.name + "/" : "")}{name} plays at {transform.position}");
         return true;
     }
 

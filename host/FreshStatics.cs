@@ -6,14 +6,14 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
 
-namespace Tests
+namespace Host
 {
     /// <summary>
-    /// Gives each test the static state of a freshly started process: the game keeps much of its
-    /// state in statics, and all tests share one process. A second copy of the game's assemblies,
-    /// loaded apart, shows the initial values; the live statics are set back to them.
+    /// Gives the game the static state of a freshly started process (each test, and the host's restart):
+    /// the game keeps much of its state in statics, and all runs share one process. A second copy of the
+    /// game's assemblies, loaded apart, shows the initial values; the live statics are set back to them.
     /// </summary>
-    static class FreshStatics
+    public static class FreshStatics
     {
         static readonly string[] assemblies = { "Game", "Stubs" };
         static List<(FieldInfo live, object initial)> initial;
@@ -29,6 +29,7 @@ namespace Tests
                 else if (field.GetValue(null) is IList list && !(list is Array)) list.Clear();
                 else if (field.GetValue(null) is IDictionary dict) dict.Clear();
             }
+            UnityEngine.Application.OpenedUrls.Clear();
         }
 
         static List<(FieldInfo, object)> Capture()
