@@ -18,9 +18,10 @@ namespace Host
         static readonly string[] assemblies = { "Game", "Stubs" };
         static List<(FieldInfo live, object initial)> initial;
 
-        public static void Restore()
+        /// <param name="again">Reads the initial values anew: some come from PlayerPrefs, which a restart on this or another device has changed.</param>
+        public static void Restore(bool again = false)
         {
-            initial ??= Capture();
+            if (again || initial == null) initial = Capture();
             foreach (var (field, value) in initial)
             {
                 if (value == Keep) continue;
@@ -56,6 +57,7 @@ namespace Host
                     }
                 }
             }
+            context.Unload();
             return found;
         }
 

@@ -70,7 +70,7 @@ namespace Host
             PlayerPrefs.Save();   // Unity writes the prefs out when the app quits
             EngineLoop.Reset();
             UseDevice(dataFolder);
-            FreshStatics.Restore();
+            FreshStatics.Restore(again: true);
             Boot();
             Start();
         }
