@@ -97,6 +97,7 @@ namespace Host
                     ("banner", Obj("Banner", canvas).AddComponent<Image>()), ("itemSpace", Obj("ItemSpace", canvas)), ("clearText", Label("ClearText", canvas)),
                     ("clearText2", Label("ClearText2", canvas)), ("presentBoxButton", Btn("PresentBoxButton", canvas, "Present box")), ("scenarioCheckButton", check));
                 check.onClick.AddPersistentListener(after, "ChangeSceneScenarioAlbum");
+                after.presentBoxButton.onClick.AddPersistentListener(change, "LoadSceneAsync", "MyPage");   // the present box is MyPage's mail box
                 Btn("NextButton", canvas, "Next").onClick.AddPersistentListener(change, "LoadSceneAsync", "EventMain");
             });
 

@@ -86,8 +86,10 @@ namespace Host
                 Btn("CloseNews", newsCanvas, "Close").onClick.AddPersistentListener(newsCanvas, "SetActive", false);
                 Btn("CloseNewsView", viewCanvas, "Close").onClick.AddPersistentListener(info, "ForceNewsViewClose");
 
-                GameObject footer = Obj("Footer", canvas);
-                foreach (string scene in new[] { "Story", "Menu", "FREE", "LoginBonus" }) Link(scene + "Button", footer, change, scene);
+                Link("FREEButton", canvas, change, "FREE");
+                Button bonus = Btn("LoginBonusButton", canvas, "LoginBonus");
+                bonus.onClick.AddPersistentListener(change, "SetReturnScene");
+                bonus.onClick.AddPersistentListener(change, "LoadSceneAsync", "LoginBonus");
             });
 
             Scene("LoginBonus", () =>
@@ -115,8 +117,9 @@ namespace Host
                 GameObject canvas = Canvas();
                 var change = Change(canvas);
                 Header(canvas);
-                var menu = Add<MenuScript>(canvas, ("purchaseGemsPOP", Obj("PurchaseGemsPOP", canvas, false)));
-                foreach (string scene in new[] { "MyPage", "MyDate", "ChangeName", "CharacterIntroduction", "DateTransfer", "Help", "FAQ", "FREE" })
+                var menu = Add<MenuScript>(canvas, ("purchaseGemsPOP", GemStore(canvas, "PurchaseGemsPOP")));
+                foreach (string scene in new[] { "MyDate", "ChangeName", "CharacterIntroduction", "DateTransfer", "Help", "FAQ", "FREE",
+                    "MiniGame", "StressCheckTop", "ImageAlbum", "ScenarioAlbum", "VoiceAlbum" })
                     Link(scene + "Button", canvas, change, scene);
                 Btn("ShopButton", canvas, "Buy gems").onClick.AddPersistentListener(menu, "Shop");
                 Btn("InquireButton", canvas, "Inquire").onClick.AddPersistentListener(menu, "Inquire");
@@ -137,7 +140,11 @@ namespace Host
                 Btn("ToiawaseButton", canvas, "Contact").onClick.AddPersistentListener(help, "ShowToiawase");
             });
             Scene("FAQ", () => HelpPage<FAQScript>("scrollRect", "content"));
-            Scene("EventFAQ", () => HelpPage<EventFAQ>("scrollRect", "content"));
+            Scene("EventFAQ", () =>
+            {
+                GameObject canvas = HelpPage<EventFAQ>("scrollRect", "content");
+                Btn("BackButton", canvas, "Back").onClick.AddPersistentListener(canvas.GetComponentInChildren<ChangeSceneAsync>(), "LoadReturnSceneAsync");
+            });
 
             Scene("FREE", () =>
             {
@@ -242,6 +249,15 @@ namespace Host
                 Btn("CopyButton", created, "Copy").onClick.AddPersistentListener(transfer, "CodeCopyClipboard");
                 Btn("CloseButton", created, "Close").onClick.AddPersistentListener(transfer, "HideCreatedCode");
             });
+        }
+
+        /// <summary>The footer every screen shows (where HeaderHooterCommonScript says so), through the scene's ChangeSceneAsync.</summary>
+        static void Footer(UnityEngine.SceneManagement.Scene scene)
+        {
+            ChangeSceneAsync change = scene.GetRootGameObjects().Select(g => g.GetComponentInChildren<ChangeSceneAsync>(true)).FirstOrDefault(c => c != null);
+            if (change == null) return;   // not a screen of the phone game (the gamepad layer, the tools)
+            GameObject footer = Obj("Footer", change.transform.parent.gameObject);
+            foreach (string name in new[] { "MyPage", "Story", "Event", "Gacha", "Menu" }) Link(name + "Button", footer, change, name);
         }
 
         static void Link(string name, GameObject parent, ChangeSceneAsync change, string scene)

@@ -14,7 +14,7 @@ namespace Host
             {
                 GameObject canvas = Canvas();
                 var change = Change(canvas);
-                GameObject gems = Obj("POPUP_PurchaseGems", canvas, false), replenish = Obj("POPUP_Replenish", canvas, false), skip = Obj("POPUP_Skip", canvas, false);
+                GameObject gems = GemStore(canvas, "POPUP_PurchaseGems"), replenish = Obj("POPUP_Replenish", canvas, false), skip = Obj("POPUP_Skip", canvas, false);
                 TabManager counts = Tabs(skip, "Skip", new[] { "1", "2", "3", "4", "5" }, -1);
                 Button decide = Btn("SkipDecideButton", skip, "Skip");
                 var manager = Add<MiniGameManager>(canvas, ("POPUP_PurchaseGems", gems), ("POPUP_Replenish", replenish), ("POPUP_Skip", skip),
@@ -25,6 +25,8 @@ namespace Host
                 Btn("SkipButton", canvas, "Skip").onClick.AddPersistentListener(manager, "POPUPShowMiniGameSkip");
                 var refill = Add<ReplenishManager>(replenish, ("miniGameManager", manager), ("replenishText", Label("Text", replenish)), ("parentObject", replenish));
                 Btn("ReplenishButton", replenish, "Use a gem").onClick.AddPersistentListener(refill, "ReplenishMiniGameGauge");
+                Btn("CloseButton", replenish, "Close").onClick.AddPersistentListener(replenish, "SetActive", false);
+                Btn("CloseButton", skip, "Close").onClick.AddPersistentListener(skip, "SetActive", false);
             });
 
             Scene("MiniGameMain", () =>
@@ -43,8 +45,10 @@ namespace Host
             {
                 GameObject canvas = Canvas();
                 GameObject tips = Obj("Tips", canvas), main = Obj("MainOnly", canvas), both = Obj("MainAndEvent", canvas);
+                var change = Change(canvas);
                 var result = Add<MiniGameResult>(canvas, ("textSpaceObject", tips), ("tipsText", Label("TipsText", tips)), ("mainOnlyLayer", main), ("mainAndEventLayer", both),
-                    ("POPUP_LL", Obj("POPUP_LL", canvas)), ("POPUP_S", Obj("POPUP_S", canvas, false)), ("changeSceneAsync", Change(canvas)),
+                    ("POPUP_LL", Obj("POPUP_LL", canvas)), ("POPUP_S", Obj("POPUP_S", canvas, false)), ("changeSceneAsync", change),
+                    ("showRewordedVideoScript", Add<ShowRewardedVideoScript>(Obj("ShowRewardedVideo", canvas))),
                     ("pointText", Label("Point", main)), ("staminaText", Label("Gauge", main)), ("adRewardButton", Btn("AdRewardButton", main, "x2")),
                     ("event_pointText", Label("Point", both)), ("event_eventPointText", Label("EventPoint", both)), ("event_staminaText", Label("Gauge", both)),
                     ("event_GoEventButton", Btn("GoEventButton", both, "Event")), ("event_AdRewardButton", Btn("AdRewardButton", both, "x2")));
@@ -54,6 +58,9 @@ namespace Host
                     more.onClick.AddPersistentListener(result, "PlayMore");
                     Set(result, field, more);
                 }
+                result.adRewardButton.onClick.AddPersistentListener(result, "ShowAds");
+                result.event_AdRewardButton.onClick.AddPersistentListener(result, "ShowAds");
+                result.event_GoEventButton.onClick.AddPersistentListener(change, "LoadSceneAsync", "EventMain");
             });
 
             Scene("StressCheckTop", () =>
@@ -124,6 +131,7 @@ namespace Host
             Scene("ImageAlbum", () =>
             {
                 GameObject canvas = Canvas();
+                Change(canvas);
                 GameObject view = Obj("CGView", canvas, false), scroll = Obj("ScrollView", canvas), content = Obj("Content", scroll);
                 content.AddComponent<ContentSizeFitter>();
                 GameObject line = Obj("Line", canvas, false);
@@ -149,6 +157,7 @@ namespace Host
                 category.bgList = pages.ToList();
                 TabManager chara = Tabs(pages[3], "CharaTab", new[] { "Ren", "Minato", "Yu" });
                 var manager = Add<ScenarioAlbunManager>(canvas, ("TAB1", category), ("TAB2", chara), ("changeSceneAsync", change));
+                Btn("BackButton", canvas, "Back").onClick.AddPersistentListener(change, "LoadReturnSceneAsync");
                 void Story(GameObject list, string sideStoryID)
                 {
                     Button b = Btn(sideStoryID, list, sideStoryID);
@@ -169,6 +178,7 @@ namespace Host
             Scene("VoiceAlbum", () =>
             {
                 GameObject canvas = Canvas();
+                Change(canvas);
                 GameObject scroll = Obj("ScrollView", canvas), content = Obj("Content", scroll), templates = Obj("Templates", canvas, false);
                 content.AddComponent<ContentSizeFitter>();
                 GameObject Frame(string name)

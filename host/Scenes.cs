@@ -26,8 +26,10 @@ namespace Host
 
         public static void Build(string name)
         {
-            if (builders.TryGetValue(name, out Action build)) build();
-            else Debug.LogWarning($"host: no objects are built for scene '{name}'");
+            if (!builders.TryGetValue(name, out Action build)) { Debug.LogWarning($"host: no objects are built for scene '{name}'"); return; }
+            build();
+            UnityEngine.SceneManagement.Scene scene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(name);
+            if (HeaderHooterCommonScript.CheckHeaderFooter(scene, HeaderHooterCommonScript.Type.Footer)) Footer(scene);
         }
 
         static void Scene(string name, Action build) => builders[name] = build;
