@@ -24,6 +24,10 @@ namespace Host
             Directory.CreateDirectory(DataFolder);
             EngineLoop.Reset();
             Application.persistentDataPath = DataFolder;
+            // The app's StreamingAssets, installed with it on the device.
+            Directory.CreateDirectory(Application.streamingAssetsPath);
+            foreach (string file in Directory.GetFiles(Path.Combine(Repo.Root, "StreamingAssets")))
+                File.Copy(file, Path.Combine(Application.streamingAssetsPath, Path.GetFileName(file)), true);
             PlayerPrefs.Reload();
             Server = new GameServer.GameServer(new GameServer.GameServerOptions
             {

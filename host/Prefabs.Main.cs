@@ -1,4 +1,4 @@
-// The story player's prefabs: the choice panels, the system menus and the character body and face.
+// The story player's prefabs: the choice panels, the eye-catch, the system menus and the character body and face.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -27,6 +27,11 @@ namespace Host
                 for (int i = 0; i < n; i++) Scenes.Btn("SelectButton" + i, panel, "");
                 Resources.Register("Prefab/Main/Select" + n, panel);
             }
+            // The eye-catch of [aicatch]: it spawns its particles into its own layer, then removes itself.
+            GameObject aiCatch = Scenes.Obj("AiCatch");
+            GameObject particles = Scenes.Obj("Particles", aiCatch);
+            Scenes.Add<AiCatch>(aiCatch, ("particleObj", Scenes.Obj("Particle", aiCatch, false)), ("targetLayer", particles));
+            Resources.Register("Prefab/Main/AiCatch", aiCatch);
             Resources.Register("Prefab/SystemMenuPanel", SystemMenuPanel(false));
             Resources.Register("Prefab/SystemMenuPanel_ReplayMode", SystemMenuPanel(true));
 

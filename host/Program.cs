@@ -1,5 +1,5 @@
 // The start: `dotnet run --project host -- [--scene NAME] [--data DIR] [--input FILE] [STEP ...]`.
-// A step is tap:NAME, press:KEY (or press:AXIS=VALUE), type:FIELD=TEXT, wait:SECONDS or open:SCENE;
+// A step is tap:NAME, press:KEY (or press:AXIS=VALUE), type:FIELD=TEXT, wait:SECONDS, open:SCENE or adhoc:IP;
 // after each step the loaded scene and the texts on screen are printed.
 using System;
 using System.Collections.Generic;
@@ -49,8 +49,16 @@ namespace Host
                 case "wait": host.Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "open": host.Open(arg); break;
                 case "pick": FileDialog.Picks.Enqueue(arg); break;
+                case "adhoc": AdhocDevice(arg); break;
                 default: throw new InvalidOperationException("unknown step " + step);
             }
+        }
+
+        /// <summary>Another device in range (adhoc:IP), hosting a match on NetworkManager's ad-hoc port; its server takes the connect.</summary>
+        static void AdhocDevice(string ip)
+        {
+            AdhocStandIn.AddHost(ip, 25001);
+            UnityEngine.MasterServer.OtherServers.Add(new UnityEngine.HostData { ip = new[] { ip }, port = 25001, playerLimit = 4 });
         }
     }
 }

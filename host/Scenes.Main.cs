@@ -22,6 +22,7 @@ namespace Host
                 Image cgPrev = Img("CGImagePrev", pictures), cgImage = Img("CGImage", pictures);
                 Image efPrev = Img("EFImagePrev", pictures), efImage = Img("EFImage", pictures);
                 GameObject preload = Obj("CharaPreLoad", pictures);
+                Obj("Effect", pictures);
                 GameObject faces = Obj("CharaRenderer");
 
                 GameObject canvas = Canvas();
@@ -60,7 +61,8 @@ namespace Host
                     ("_selectprefab", new[] { Resources.Load<GameObject>("Prefab/Main/Select2"), Resources.Load<GameObject>("Prefab/Main/Select3") }),
                     ("nameplate", plate), ("_UITransition", pictures), ("CameraLayer", cameraLayer), ("_CharaLayer", chara),
                     ("_CharaLayer_PreLoad", preload), ("_windowCharaLayer", windowChara), ("_CharaRenderer", faces),
-                    ("imageMaterial", new Material(Shader.Find("UI/Default"))), ("tapButton", tap));
+                    ("imageMaterial", new Material(Shader.Find("UI/Default"))), ("tapButton", tap),
+                    ("aiCatchObj", Resources.Load<GameObject>("Prefab/Main/AiCatch")));
                 tap.onClick.AddPersistentListener(adv, "CheckEnter", true);
                 slider.onValueChanged.AddPersistentListener(adv, "BackLogUpDate");
                 var pointerUp = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerUp };

@@ -32,7 +32,7 @@ namespace Host
             ListScene<CreateShopList>("ShopList", "ShopListObject", "EditNewEventRegistrationData");
             ListScene<CommentDataList>("CommentDataList", "ShopListObject", "EditNewEventRegistrationData");
 
-            ScenarioEditor<CreateStoryManager>("StoryManager", "ReturnStoryList");
+            ScenarioEditor<CreateStoryManager>("StoryManager", "ReturnStoryList", "PushImageData");
             ScenarioEditor<CreateEventRoot_Scenario_Manager>("EventRoute_Scenario_Manager", "ReturnEventRoute_Scenario_List");
             Editor<CreateEventManager>("EventManager", "PushEventRegistration", "ReturnEventList");
             Editor<CreateEventRoot_Manager>("EventRoute_Manager", "PushEventRoute_Registration", "ReturnEventRoute_List");
@@ -85,8 +85,9 @@ namespace Host
             if (image != null) Btn("ImageButton", canvas, "Show image").onClick.AddPersistentListener(editor, image);
         });
 
-        // The scenario editors: the scenario dropdown loads the chosen one, the choice dropdowns show their choices.
-        static void ScenarioEditor<T>(string scene, string back) where T : MonoBehaviour => Scene(scene, () =>
+        // The scenario editors: the scenario dropdown loads the chosen one, the choice dropdowns show their choices;
+        // the story editor also uploads its image.
+        static void ScenarioEditor<T>(string scene, string back, string upload = null) where T : MonoBehaviour => Scene(scene, () =>
         {
             GameObject canvas = Canvas();
             var ui = Form(typeof(T), canvas);
@@ -97,6 +98,7 @@ namespace Host
             Btn("PushButton", canvas, "Save").onClick.AddPersistentListener(editor, "PushStoryText");
             Btn("PreviewButton", canvas, "Preview").onClick.AddPersistentListener(editor, "PreView");
             Btn("ReturnButton", canvas, "Back").onClick.AddPersistentListener(editor, back);
+            if (upload != null) Btn("UploadImageButton", canvas, "Upload image").onClick.AddPersistentListener(editor, upload);
         });
 
         static TC Get<TC>((string field, object value)[] ui, string field) => (TC)ui.First(f => f.field == field).value;

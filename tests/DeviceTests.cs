@@ -42,6 +42,7 @@ namespace Tests
             AndroidActivity.AdsAvailable = false;
             host.Start();
             Assert.Contains("readyVideoAdReady", AndroidActivity.Calls);   // MyAppStart.Init, at Loading
+            Assert.Equal(1, Welletec8ADS.Instance.bannerInstall.width);   // StreamingAssets/welletec8install.png
             var video = new GameObject("ShowRewardedVideo").AddComponent<ShowRewardedVideoScript>();
             host.Settle();
             LoginBonusManager.showRewordedVideoStart = true;
@@ -221,8 +222,7 @@ namespace Tests
             AdhocStandIn.AddHost("192.168.0.9", 25001);
             MasterServer.OtherServers.Add(new HostData { ip = new[] { "192.168.0.9" }, port = 25001, playerLimit = 4 });
             host.Open("Network");
-            host.Tap("Refresh Hosts");   // starts the matching client; this refresh reads the list before it is up
-            host.Tap("Refresh Hosts");
+            host.Tap("Refresh Hosts");   // starts the matching client; the list is read as it comes up
             host.Tap("192.168.0.9");
             Assert.True(Network.isClient);
             Assert.NotNull(host.Find("NetworkPlayer(Clone)"));

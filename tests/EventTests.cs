@@ -127,6 +127,9 @@ namespace Tests
             BackFromStory();
             Assert.Equal("EventMain", host.SceneName);
             Assert.Equal(50, P.Event.Stories[Route1].StoryPoint);
+            host.Tap("FAQButton");
+            host.Tap("BackButton");
+            Assert.Equal("EventMain", host.SceneName);
             host.Tap("NextButton");
             Assert.Equal("EventAffection", host.SceneName);
             Assert.Equal("100", Text("Required"));

@@ -207,7 +207,8 @@ namespace Tests
             host.Tap("ToiawaseButton");
             Assert.True(On("ToiawasePopUp"));
 
-            Load("FAQ");
+            host.Tap("Footer/MenuButton");
+            host.Tap("FAQButton");
             host.Tap("aboutGacha");
             Assert.Equal("About gacha", Text("PopUpTitle"));
             Load("EventFAQ");

@@ -57,6 +57,8 @@ namespace Tests
             Assert.Equal("4", Text("Canvas/MainOnly/Gauge"));
             Assert.Equal(q.Tips, Text("TipsText"));
             Assert.Equal(3, Player.Stories["main_story_chara_1"].MissionPoint);
+            host.Tap("Canvas/MainOnly/AdRewardButton");   // the video doubles the reward
+            Assert.False(Interactable("Canvas/MainOnly/AdRewardButton"));
 
             host.Tap("PlayMoreButton");
             Assert.Equal("MiniGameMain", host.SceneName);
@@ -79,6 +81,8 @@ namespace Tests
             Load("MiniGame");
             host.Tap("SkipButton");
             Assert.Equal(new[] { true, true, true, false, false }, Enumerable.Range(0, 5).Select(i => Interactable("Skip" + i)));
+            host.Tap("POPUP_Skip/CloseButton");
+            Assert.False(Shown("POPUP_Skip"));
         }
 
         [Fact]
@@ -88,6 +92,7 @@ namespace Tests
             NBPTMainSystem.MiniGameGaugeDec(5);
             host.Tap("StartButton");
             Assert.True(Shown("POPUP_PurchaseGems"));
+            Assert.NotEmpty(host.Find("POPUP_PurchaseGems").GetComponentsInChildren<PurchaseItem>());
             Assert.False(Shown("POPUP_Replenish"));
             Assert.Equal(0, Posts("minigame/get"));
 

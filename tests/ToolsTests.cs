@@ -61,7 +61,7 @@ namespace Tests
 
             host.Tap("Content/storyListObject_0/button_hensyu");
             Assert.Equal("Bye.", Ui<InputField>("inputfield_honbun02").text);
-            host.Type("inputfield_gouryu", "Unsaved end.");
+            host.Type("inputfield_gouryu", "[aicatch]\nUnsaved end.");   // the eye-catch plays, then the story goes on
             host.Tap("PreviewButton");
             Assert.Equal("Main", host.SceneName);
             Assert.True(ADVManager.BoolDic["StoryManager"]);
@@ -69,12 +69,12 @@ namespace Tests
             Assert.Equal(9999, ADVManager.ScenarioID["Tmp_Scenario"]);
             Assert.StartsWith("Hello.", CreateStoryManager.scenarioText);
             Assert.Contains("*honbun02|\nBye.", CreateStoryManager.scenarioText);
-            Assert.EndsWith("*gouryu|\nUnsaved end.", CreateStoryManager.scenarioText);
+            Assert.EndsWith("*gouryu|\n[aicatch]\nUnsaved end.", CreateStoryManager.scenarioText);
 
             // The story player's way back: the editor again, with what was typed.
             for (int i = 0; i < 10 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(3); }
             Assert.Equal("StoryManager", host.SceneName);
-            Assert.Equal("Unsaved end.", Ui<InputField>("inputfield_gouryu").text.TrimEnd('\n'));
+            Assert.Equal("[aicatch]\nUnsaved end.", Ui<InputField>("inputfield_gouryu").text.TrimEnd('\n'));
             Assert.Equal("First day", Ui<InputField>("inputfield_title").text);
             Assert.False(ADVManager.BoolDic["StoryManager"]);
             Assert.False(ADVManager.ScenarioID.ContainsKey("Tmp_Scenario"));

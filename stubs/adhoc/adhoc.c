@@ -15,7 +15,7 @@ typedef struct { int eventdata, message_ipaddr, optlen; void *optdata; } PluginM
 enum { MODE_HOST = 1, MODE_CLIENT = 2, EV_REQUEST = 2, EV_ESTABLISHED = 7, MAXN = 16 };
 
 static adhoc_callback callback;
-static int available = 1, init_pending, matching_ready;
+static int available = 1, init_pending, radio_on, matching_ready;
 static struct { int used, mode, port, started; } ctx[MAXN];
 static struct { int ip, mode, port, asked, joined; } peer[MAXN];
 static int peers;
@@ -49,7 +49,7 @@ int PrxAdhocInit(void) { note("init\n", 0, 0); init_pending = 1; return 1; }
 
 int PrxAdhocUpdate(void)
 {
-    if (init_pending && callback) { init_pending = 0; callback(0, available ? 0 : 1, 0, NULL); }
+    if (init_pending && callback) { init_pending = 0; radio_on = available; callback(0, available ? 0 : 1, 0, NULL); }
     for (int i = 0; i < MAXN; i++)
         if (ctx[i].used && ctx[i].started && ctx[i].mode == MODE_HOST)
             for (int p = 0; p < peers; p++)
@@ -85,14 +85,21 @@ int PrxAdhocMatchingStop(int id) { if (!valid(id)) return -1; ctx[id - 1].starte
 
 int PrxAdhocMatchingDelete(int id) { if (!valid(id)) return -1; ctx[id - 1].used = 0; note("delete %d\n", id, 0); return 0; }
 
-/* The hosts a started client hears on its port. */
+/* The hosts a started client hears on its port; before a client is started, every host the radio hears
+   once it is in ad-hoc mode (the game reads the list on the frame its client starts). The caller's
+   `out int[]` takes one element, so the first host heard comes first. */
 int PrxGetAdhocServers(int **servers, int maxservers)
 {
-    int n = 0, *list = calloc(maxservers > 0 ? maxservers : 1, sizeof(int));
+    int n = 0, client = 0, *list = calloc(maxservers > 0 ? maxservers : 1, sizeof(int));
     for (int i = 0; i < MAXN; i++)
         if (ctx[i].used && ctx[i].started && ctx[i].mode == MODE_CLIENT)
+        {
+            client = 1;
             for (int p = 0; p < peers && n < maxservers; p++)
                 if (peer[p].mode == MODE_HOST && peer[p].port == ctx[i].port) list[n++] = peer[p].ip;
+        }
+    for (int p = 0; !client && radio_on && p < peers && n < maxservers; p++)
+        if (peer[p].mode == MODE_HOST) list[n++] = peer[p].ip;
     *servers = list;
     return n;
 }
@@ -147,7 +154,7 @@ int PrxRemoveFirstMessage(void)
 
 void AdhocStandInReset(void)
 {
-    callback = NULL; available = 1; init_pending = matching_ready = peers = queued = 0;
+    callback = NULL; available = 1; init_pending = radio_on = matching_ready = peers = queued = 0;
     memset(ctx, 0, sizeof ctx); memset(peer, 0, sizeof peer); log_text[0] = 0;
 }
 
