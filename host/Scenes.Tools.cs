@@ -131,6 +131,7 @@ namespace Host
             var field = go.AddComponent<InputFieldCustom>();
             field.textComponent = Label("Text", go);
             Obj("Scrollbar", go).AddComponent<Scrollbar>();
+            field.onValueChanged.AddPersistentListener(field, "ScrollListPreUpdate");   // the line list follows the text as it changes
             return field;
         }
 

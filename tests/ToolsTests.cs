@@ -60,7 +60,7 @@ namespace Tests
             Assert.Equal(new[] { "ScenarioDataRegistration_1.json" }, Stored("Scenario"));
 
             host.Tap("Content/storyListObject_0/button_hensyu");
-            Assert.Equal("Bye.", Ui<InputField>("inputfield_honbun02").text);
+            Assert.Equal("Bye.\n", Ui<InputField>("inputfield_honbun02").text);
             host.Type("inputfield_gouryu", "[aicatch]\nUnsaved end.");   // the eye-catch plays, then the story goes on
             host.Tap("PreviewButton");
             Assert.Equal("Main", host.SceneName);
@@ -69,7 +69,7 @@ namespace Tests
             Assert.Equal(9999, ADVManager.ScenarioID["Tmp_Scenario"]);
             Assert.StartsWith("Hello.", CreateStoryManager.scenarioText);
             Assert.Contains("*honbun02|\nBye.", CreateStoryManager.scenarioText);
-            Assert.EndsWith("*gouryu|\n[aicatch]\nUnsaved end.", CreateStoryManager.scenarioText);
+            Assert.EndsWith("*gouryu|\n[aicatch]\nUnsaved end.\n", CreateStoryManager.scenarioText);
 
             // The story player's way back: the editor again, with what was typed.
             for (int i = 0; i < 10 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(3); }
@@ -106,12 +106,15 @@ namespace Tests
             host.Type("inputfield_honbun01Select01", "Went.");
             host.Type("inputfield_honbun01Select01_SelectText", "Yes");
             host.Type("inputfield_honbun01Select01_Trust", "x");
+            host.Type("inputfield_honbun01Select02", "Stayed.");
+            host.Type("inputfield_honbun01Select02_SelectText", "No");
             host.Tap("PreviewButton");
             Assert.Equal("ScenarioDataRegistration_1.json", ADVManager.scenario);
-            Assert.Contains("[seladd text=\"Yes\" target=*select01_01]\n[select]\n*select01_01|\n\nWent.\n[next target=*honbun02]\n", CreateStoryManager.scenarioText);
-            Assert.DoesNotContain("select01_02", CreateStoryManager.scenarioText);
+            // Each body's line list ends its lines (InputFieldCustom.ScrollListPreUpdate as the text changes).
+            Assert.Contains("[seladd text=\"No\" target=*select01_02]\n[select]\n*select01_01|\n\nWent.\n\n[next target=*honbun02]\n", CreateStoryManager.scenarioText);
+            Assert.DoesNotContain("select01_03", CreateStoryManager.scenarioText);
 
-            for (int i = 0; i < 10 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(3); }
+            for (int i = 0; i < 10 && host.SceneName == "Main"; i++) { host.Tap(host.Find("SelectButton0") != null ? "SelectButton0" : "TapButton"); host.Wait(3); }
             Assert.Equal("StoryManager", host.SceneName);
             Assert.Equal(1, Ui<Dropdown>("dropdown").value);
             Assert.Equal("x", Ui<InputField>("inputfield_honbun01Select01_Trust").text);
