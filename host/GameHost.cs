@@ -56,6 +56,10 @@ namespace Host
             DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataFolder);
             Application.persistentDataPath = DataFolder;
+            // The app's StreamingAssets, installed with it on the device.
+            Directory.CreateDirectory(Application.streamingAssetsPath);
+            foreach (string file in Directory.GetFiles(Path.Combine(Repo.Root, "StreamingAssets")))
+                File.Copy(file, Path.Combine(Application.streamingAssetsPath, Path.GetFileName(file)), true);
             PlayerPrefs.Reload();
         }
 

@@ -1,6 +1,6 @@
 // The start: `dotnet run --project host -- [--scene NAME] [--data DIR] [--input FILE] [STEP ...]`.
 // A step is tap:NAME, press:KEY (or press:AXIS=VALUE), type:FIELD=TEXT, wait:SECONDS, open:SCENE, restart,
-// newdevice or clock:MINUTES; after each step the loaded scene and the texts on screen are printed.
+// newdevice, clock:MINUTES or adhoc:IP; after each step the loaded scene and the texts on screen are printed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,8 +52,16 @@ namespace Host
                 case "restart": host.Restart(); break;
                 case "newdevice": host.NewDevice(); break;
                 case "clock": host.MoveServerClock(double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+                case "adhoc": AdhocDevice(arg); break;
                 default: throw new InvalidOperationException("unknown step " + step);
             }
+        }
+
+        /// <summary>Another device in range (adhoc:IP), hosting a match on NetworkManager's ad-hoc port; its server takes the connect.</summary>
+        static void AdhocDevice(string ip)
+        {
+            AdhocStandIn.AddHost(ip, 25001);
+            UnityEngine.MasterServer.OtherServers.Add(new UnityEngine.HostData { ip = new[] { ip }, port = 25001, playerLimit = 4 });
         }
     }
 }
