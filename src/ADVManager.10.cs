@@ -32,16 +32,26 @@ public partial class ADVManager : MonoBehaviour
 				scenarioText = CreateEventRoot_Scenario_Manager.scenarioText;
 			} else if (NBPTMainSystem.isSideStoryPlay) {
 				scenarioText = ConvertJsonScenarioText (NBPTMainSystem.sideStoryStart);
+				ADVManager.scenario = NBPTMainSystem.sideStoryStart.sideStoryID;
 			} else if (NBPTMainSystem.isEventStoryPlay) {
 				scenarioText = ConvertJsonScenarioText (NBPTMainSystem.eventScenarioStart);
+				ADVManager.scenario = NBPTMainSystem.eventScenarioStart.eventScenarioID;
 			} else {
 				scenarioText = ConvertJsonScenarioText (NBPTMainSystem.scenarioStart);
+				ADVManager.scenario = NBPTMainSystem.scenarioStart.scenarioID;
 			}
-			// The read marks are keyed by scenario ID, so a scenario that is not among the
-			// resources takes 9999, the ID the editors give their preview scenario.
-			if (!ADVManager.ScenarioID.ContainsKey (Path.GetFileNameWithoutExtension (name))) {
-				ADVManager.ScenarioID [Path.GetFileNameWithoutExtension (name)] = 9999;
-			}
+		}
+		//既読はシナリオIDで記録するので、どこから読んだシナリオにも名前ごとに空いているIDを振る（サーバーのシナリオはscenarioIDが名前）
+		if (!ADVManager.ScenarioID.ContainsKey (Path.GetFileNameWithoutExtension (ADVManager.scenario))) {
+			int id = ADVManager.ScenarioID.Count;
+			while (ADVManager.ScenarioID.ContainsValue (id)) id++;
+			ADVManager.ScenarioID [Path.GetFileNameWithoutExtension (ADVManager.scenario)] = id;
+		}
+		//メインストーリーはどこから読んでも、終了時に送る記録を開始したシナリオから作る
+		if (!NBPTMainSystem.isSideStoryPlay && !NBPTMainSystem.isEventStoryPlay && NBPTMainSystem.scenarioStart != null) {
+			NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinish_Post ();
+			NBPTMainSystem.scenarioFinish_Post.scenarioID = NBPTMainSystem.scenarioStart.scenarioID;
+			NBPTMainSystem.scenarioFinish_Post.route = NBPTMainSystem.scenarioStart.routeChoice;
 		}
 
 		//行ジャンプ：指定行までを読み飛ばして状態を作ってから、その行から再生する
@@ -728,6 +738,7 @@ public partial class ADVManager : MonoBehaviour
 								int pos = readLine.IndexOf (" file");
 								replayEndJump = readLine.Substring (pos, readLine.Length - pos);
 								replayEndJump = GetNameEqual (replayEndJump, 0);
+								ADVManager.AlreadyRead_Movie [Path.GetFileNameWithoutExtension (replayEndJump)] = 1;
 								ADVManager.advReturn = true;
 								ADVManager.advReturnLine = ADVManager.loadline + 1;
 								Movie.nextscene = "Main";
@@ -738,6 +749,7 @@ public partial class ADVManager : MonoBehaviour
 								int pos = readLine.IndexOf (" storage");
 								replayEndJump = readLine.Substring (pos, readLine.Length - pos);
 								replayEndJump = GetNameEqual (replayEndJump, 0);
+								ADVManager.AlreadyRead_Movie [Path.GetFileNameWithoutExtension (replayEndJump)] = 1;
 								ADVManager.advReturn = true;
 								ADVManager.advReturnLine = ADVManager.loadline + 1;
 								Movie.nextscene = "Main";

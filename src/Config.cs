@@ -41,7 +41,7 @@ public class Config : MonoBehaviour
     public static bool initConfig;
 
     /// <summary>
-    /// While true, Update ignores all input. It is set when the screen is closed without changes
+    /// While true, Update ignores all input. It is held while a dialog is open
     /// and cleared when any dialog coroutine finishes.
     /// </summary>
     public static bool upDateStop;
@@ -109,7 +109,7 @@ public class Config : MonoBehaviour
                 }
                 else
                 {
-                    upDateStop = true;
+                    commonUI.ChangeUI(commonUI.cancelUI[0]);
                 }
             }
             else if (Input.GetButtonDown("Left Shoulder") || Input.GetKeyDown(KeyCode.R))

@@ -97,6 +97,15 @@ public class CreateEventRoot_Manager : MonoBehaviour
     {
         text_id.text = static_data.id;
         inputfield_Managementid.text = static_data.management_id;
+        dropdown_type.value = static_data.type;
+        inputfield_titleName.text = static_data.titleName;
+        inputfield_root01_needPoint.text = static_data.root01_needPoint.ToString();
+        inputfield_root02_needPoint.text = static_data.root02_needPoint.ToString();
+        inputfield_root03_needPoint.text = static_data.root03_needPoint.ToString();
+        inputfield_root01_rootid.text = static_data.root01_rootid;
+        inputfield_root02_rootid.text = static_data.root02_rootid;
+        inputfield_root03_rootid.text = static_data.root03_rootid;
+        inputfield_clear_Result.text = static_data.clear_Result;
         
         // Cleared right after use so the values do not reappear the next time the scene opens.
         static_data = null;
@@ -152,11 +161,18 @@ public class CreateEventRoot_Manager : MonoBehaviour
 
         //入力欄からデータを取得
         eventRoot_RegistrationData.management_id = inputfield_Managementid.text;
+        eventRoot_RegistrationData.type = dropdown_type.value;
+        eventRoot_RegistrationData.titleName = inputfield_titleName.text;
+        int.TryParse(inputfield_root01_needPoint.text, out eventRoot_RegistrationData.root01_needPoint);
+        int.TryParse(inputfield_root02_needPoint.text, out eventRoot_RegistrationData.root02_needPoint);
+        int.TryParse(inputfield_root03_needPoint.text, out eventRoot_RegistrationData.root03_needPoint);
+        eventRoot_RegistrationData.root01_rootid = inputfield_root01_rootid.text;
+        eventRoot_RegistrationData.root02_rootid = inputfield_root02_rootid.text;
+        eventRoot_RegistrationData.root03_rootid = inputfield_root03_rootid.text;
+        eventRoot_RegistrationData.clear_Result = inputfield_clear_Result.text;
 
         //jsonファイルの作成と保存
         string jsonfileNameWithExt_ = "EventRoute_Registration_" + eventRoot_RegistrationData.id + ".json";
-        // Only id and management_id are filled in; the other fields are sent with their default
-        // values.
         string jsonstr = JsonMapper.ToJson(eventRoot_RegistrationData);
         // Unescape only makes non-ASCII text readable in the log; the escaped string is what gets
         // uploaded.

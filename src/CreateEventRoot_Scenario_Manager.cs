@@ -87,6 +87,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
     public static int dropdownValue = 0;
 
     //	バックアップ用変数
+    public static string bak_text_id = null;
     public static string bak_inputfield_title = null;
     public static string bak_inputfield_stage = null;
     public static string bak_inputfield_storyNo = null;
@@ -586,6 +587,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
         //	EventRoot_Scenarioから戻ってきたとき、入力データを戻す
         if (ADVManager.BoolDic["EventRoot_Scenario_Manager"])
         {
+            text_id.text = bak_text_id;
             inputfield_title.text = bak_inputfield_title;                             //  ファイル名
             inputfield_stage.text = bak_inputfield_stage;                              //  ステージ
             inputfield_storyNo.text = bak_inputfield_storyNo;                                //  章ナンバー
@@ -706,6 +708,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
         //	EventRoot_Scenarioから戻ってきたとき、入力データを戻す
         if (ADVManager.BoolDic["EventRoot_Scenario_Manager"])
         {
+            text_id.text = bak_text_id;
             inputfield_title.text = bak_inputfield_title;                             //  ファイル名
             inputfield_stage.text = bak_inputfield_stage;                              //  ステージ
             inputfield_storyNo.text = bak_inputfield_storyNo;                                //  章ナンバー
@@ -759,6 +762,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
     public void PreView()
     {
         // 現在のステージの情報を一旦Adv側に記憶させておく
+        bak_text_id = text_id.text;
         bak_inputfield_title = inputfield_title.text;
         bak_inputfield_stage = inputfield_stage.text;
         bak_inputfield_storyNo = inputfield_storyNo.text;
@@ -928,6 +932,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
     public void PreView(InputFieldCustom inputfield)
     {
         // 現在のステージの情報を一旦Adv側に記憶させておく
+        bak_text_id = text_id.text;
         bak_inputfield_title = inputfield_title.text;
         bak_inputfield_stage = inputfield_stage.text;
         bak_inputfield_storyNo = inputfield_storyNo.text;

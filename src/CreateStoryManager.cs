@@ -70,6 +70,7 @@ public class CreateStoryManager : MonoBehaviour
     /// Snapshot written by PreView and read back in GetScenarioData when BoolDic["StoryManager"] is
     /// true. Trust values are kept as raw text, so unparsed input comes back exactly as typed.
     /// </summary>
+    public static string bak_text_id;
     public static string bak_inputfield_title;
     public static string bak_inputfield_stage;
     public static string bak_inputfield_storyNo;
@@ -594,6 +595,7 @@ public class CreateStoryManager : MonoBehaviour
         if (ADVManager.BoolDic["StoryManager"])
         {
             // Restores the raw text the writer had, including any trust text that does not parse.
+            text_id.text = bak_text_id;
             inputfield_title.text = bak_inputfield_title;
             inputfield_stage.text = bak_inputfield_stage;
             inputfield_storyNo.text = bak_inputfield_storyNo;
@@ -683,6 +685,7 @@ public class CreateStoryManager : MonoBehaviour
         //ADVから飛んで帰ってきた場合
         if (ADVManager.BoolDic["StoryManager"])
         {
+            text_id.text = bak_text_id;
             inputfield_title.text = bak_inputfield_title;
             inputfield_stage.text = bak_inputfield_stage;
             inputfield_storyNo.text = bak_inputfield_storyNo;
@@ -723,6 +726,7 @@ public class CreateStoryManager : MonoBehaviour
     public void PreView()
     {
         //ADVから飛んで帰ってきた場合の再現用
+        bak_text_id = text_id.text;
         bak_inputfield_title = inputfield_title.text;
         bak_inputfield_stage = inputfield_stage.text;
         bak_inputfield_storyNo = inputfield_storyNo.text;
@@ -871,6 +875,7 @@ public class CreateStoryManager : MonoBehaviour
     {
 
         //ADVから飛んで帰ってきた場合の再現用
+        bak_text_id = text_id.text;
         bak_inputfield_title = inputfield_title.text;
         bak_inputfield_stage = inputfield_stage.text;
         bak_inputfield_storyNo = inputfield_storyNo.text;

@@ -114,7 +114,6 @@ public class ResourcesUpLoad : MonoBehaviour
             }
             else
             {
-                File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesDate.dat"), bytes2);
                 for (int i = 0; i < filenames.Length; i++)
                 {
                     dateUpdateList.Add(filenames[i]);
@@ -152,6 +151,7 @@ public class ResourcesUpLoad : MonoBehaviour
                 File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName(dateUpdateList[i]), request.downloadHandler.data);
                 isProcessing = false;
             }
+            File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesDate.dat"), bytes2);
 
             filenametext.gameObject.SetActive(false);
             progress.gameObject.SetActive(false);

@@ -84,8 +84,8 @@ public class Stopover : MonoBehaviour
         {
             case "MyPage":
                 {
-                    // The sync below runs once the title has led into MyPage; before that only the
-                    // shared user/status call at the end is sent.
+                    // After the first entry to MyPage from the title, none of the sync below runs;
+                    // only the shared user/status call at the end is sent.
                     if (!NBPTMainSystem.isTopToMyPageFirst)
                     {
                         break;
@@ -275,6 +275,7 @@ public class Stopover : MonoBehaviour
                         // would be wiped.
                         ChangeSceneAsync.returnSceneName.Add("MyPage");
                     }
+                    NBPTMainSystem.isTopToMyPageFirst = false;
                     break;
                 }
             case "PrologueEnd":

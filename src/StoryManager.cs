@@ -574,6 +574,8 @@ public class StoryManager : MonoBehaviour
                     ReplenishManager.type = ReplenishManager.Type.Normal;
                     break;
                 case SceneName.StorySelectRoute:
+                    PurchaseManager.type = PurchaseManager.Type.Affection;
+                    ReplenishManager.type = ReplenishManager.Type.Affection;
                     if (route == 1)
                     {
                         // The cast requires the requirement to be non-null, or

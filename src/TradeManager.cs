@@ -447,6 +447,7 @@ public class TradeManager : MonoBehaviour
 
 							// The loop breaks right after this, so i still holds the matched index
 							// when the listener runs.
+							gachaItemScript.button.onClick.RemoveAllListeners();
 							gachaItemScript.button.onClick.AddListener(() => { StartCoroutine(SideStoryScenarioStart(itemData.items[i].sideStoryID)); });
 
 

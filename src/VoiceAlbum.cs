@@ -120,7 +120,7 @@ public class VoiceAlbum : MonoBehaviour
                 // Sends the part after the first underscore of the language setting. A setting
                 // with no underscore makes the [1] index throw.
                 wwwForm.AddField("lang", Config.GetLanguage().Split('_')[1]);
-                coroutine = MyWebRequest.Post("/user/albumvoice/listen",MyWebRequest.ErrorDialogType.YESNO,wwwForm);
+                coroutine = MyWebRequest.Post("user/albumvoice/listen",MyWebRequest.ErrorDialogType.YESNO,wwwForm);
                 yield return StartCoroutine(coroutine);
                 // If the request fails, the line stays unlistened, so the next tap sends it again.
                 if (!(bool)coroutine.Current)

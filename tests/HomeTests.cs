@@ -84,9 +84,10 @@ namespace Tests
             Assert.Equal(0, UnityEngine.Object.FindObjectOfType<TabManager>().tabNo);   // chara_01's tab
 
             Stopover.nextScene = "MyPage";   // as SelectCharacter comes back
+            int before = host.Server.Requests.Length;
             host.Open("Stopover");
             Assert.Equal("MyPage", host.SceneName);
-            Assert.Equal(1, Count("user/loginbonus/get"));
+            Assert.Equal(new[] { "POST user/status 200" }, host.Server.Requests.Skip(before).Where(r => r != "POST time/get 200"));
             host.Tap("EventBanner");
             Assert.Equal("Event", host.SceneName);
         }

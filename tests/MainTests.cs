@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -203,6 +204,28 @@ namespace Tests
                 Assert.Equal(new[] { "prologue_002" }, host.Server.State.Player.Stories["prologue_story_1"].Next);
             }
             Assert.Equal("prologue_002", NBPTMainSystem.scenarioStart.scenarioID);
+            // The next server scenario keeps read and choice marks of its own.
+            host.Tap("CloseButton");
+            host.Tap("StartButton");
+            host.Wait(3);
+            Assert.Equal(": Meeting", Line);
+            Assert.NotEqual(ADVManager.ScenarioID["prologue_001"], ADVManager.ScenarioID["prologue_002"]);
+            NoErrors();
+        }
+
+        [Fact]
+        public void AMainStoryFromTheDeviceFolderPlaysItsMovieAndIsFinished()
+        {
+            File.WriteAllText(Path.Combine(host.DataFolder, ADVManager.scenario), "[movie file=movie_op.mp4]\n\nFrom the folder.\n\n");
+            host.Start();
+            host.Tap("AgreeButton");
+            host.Wait(3);
+            Assert.Equal(": From the folder.", Line);
+            Next();
+            Assert.Equal("Story", host.SceneName);
+            Assert.Contains("POST user/scenario/finish 200", host.Server.Requests);
+            host.Open("MovieRoom");
+            Assert.Equal("1", Say("Count"));   // the movie the story played
             NoErrors();
         }
 

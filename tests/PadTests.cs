@@ -127,6 +127,7 @@ namespace Tests
         public void MovieRoomPlaysAnUnlockedMovieAndComesBackToItsButton()
         {
             ADVManager.AlreadyRead_Movie["movie_op"] = 1;
+            int played = Handheld.PlayedMovies.Count;   // the engine's list runs across tests
             Open("MovieRoom");
             Assert.Equal("1", TextOf("Count"));
             Pad("Vertical=-1", "Circle");
@@ -135,7 +136,7 @@ namespace Tests
             Assert.Equal("Movie", host.SceneName);
             host.Wait(3);
             Assert.Equal("MovieRoom", host.SceneName);
-            Assert.Single(Handheld.PlayedMovies);
+            Assert.Equal(played + 1, Handheld.PlayedMovies.Count);
             Assert.Equal("Movie01", Selected);
         }
 
@@ -365,9 +366,8 @@ namespace Tests
             host.Tap("YesButton");
             host.Wait(0.5f);
             Assert.False(Config.changeParam);
-            Pad("Cross");
+            Pad("Cross");   // nothing changed: no question, the screen is left
             Assert.Null(host.Find("YesNo"));
-            host.Tap("ReturnButton");
             host.Wait(1);
             Assert.Equal("Title", host.SceneName);
             Assert.Equal(changed, (ADVManager.messageSpeed, ADVManager.autoSpeed, ADVManager.forceskip, PlayerFaceConfig.faceON, AudioManager.sysvoiceCharaNo, ADVManager.messageTransparent));

@@ -111,25 +111,31 @@ namespace Tests
         [Fact]
         public void TradeSpendsHeartsAndItsSideStoryOpensMain()
         {
-            Enter("Trade", p => p.Point = 12);
+            Enter("Trade", p => p.Point = 32);
             Assert.Equal("10個", Text("NeedPoint"));
-            Assert.Equal("12個", Text("Current"));
+            Assert.Equal("32個", Text("Current"));
             host.Tap("TradeButton");
             Assert.Equal("Ren's day off 要交易嗎？", Said("YesNo"));
             host.Tap("YesButton");
 
             Assert.Equal("Ren's day off", host.Find("POPUP").GetComponentInChildren<GachaItemScript>().titleText.text);
-            Assert.Equal("2個", Text("Current"));
-            Assert.Equal(2, Player.Point);
+            Assert.Equal("22個", Text("Current"));
+            Assert.Equal(22, Player.Point);
             Assert.Contains("shop_ss_chara_01", Player.SideOwned);
             // The limit (one) is reached: the album button replaces the trade button.
             Assert.NotNull(host.Find("CheckButton"));
             Assert.Null(host.Find("TradeButton"));
 
+            // A second trade: its "Read" starts its own story, once.
+            host.Tap("CloseButton");
+            host.Tap("Tab2");
+            host.Tap("TradeButton");
+            host.Tap("YesButton");
             host.Tap("SideStoryButton");
             Assert.Equal("Main", host.SceneName);
             Assert.Equal("ScenarioAlbum", ADVManager.returnScene);
-            Assert.Equal("shop_ss_chara_01", NBPTMainSystem.sideStoryStart.sideStoryID);
+            Assert.Equal(1, Posts("user/sidestory/start"));
+            Assert.Equal("shop_ss_chara_02", NBPTMainSystem.sideStoryStart.sideStoryID);
         }
 
         [Fact]

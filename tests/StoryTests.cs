@@ -147,6 +147,9 @@ namespace Tests
 
             host.Tap("ReplenishHappyButton");
             Assert.Equal(5, ReplenishManager.limitAffection);
+            // Each gem gives 3 affection: 3 gems would pass the 5 needed.
+            Assert.Equal((true, true, false), (Enabled("Replenish1"), Enabled("Replenish2"), Enabled("Replenish3")));
+            Assert.StartsWith(SystemTextManager.GetSystemTextAutoLanguageSelect(SystemTextManager.systemTextJson.etc.useYourGemsToEarnTheAffection), Text("ReplenishText"));
             host.Tap("Replenish2");
             Yes();
             Assert.Equal(("0", "6"), (Text("Before"), Text("Now")));

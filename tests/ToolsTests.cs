@@ -78,11 +78,26 @@ namespace Tests
             Assert.Equal("First day", Ui<InputField>("inputfield_title").text);
             Assert.False(ADVManager.BoolDic["StoryManager"]);
             Assert.False(ADVManager.ScenarioID.ContainsKey("Tmp_Scenario"));
+            host.Tap("PushButton");
+            Assert.Equal(new[] { "ScenarioDataRegistration_1.json" }, Stored("Scenario"));   // still the one record
 
-            host.Tap("ReturnButton");
             host.Tap("Content/storyListObject_0/button_delete");
             Assert.Null(host.Find("Content/storyListObject_0"));
             Assert.Empty(Stored("Scenario"));
+        }
+
+        [Fact]
+        public void PreviewsNextChoiceJumpLandsOnTheChoice()
+        {
+            OpenTools();
+            host.Tap("StoryListButton");
+            host.Tap("NewButton");
+            host.Type("inputfield_honbun01", "@seljumpregister scenario=advtest label=*choice month=4 day=1 times=0\nHello.");
+            host.Tap("PreviewButton");
+            host.Press("Horizontal=1");
+            host.Tap("YesButton");
+            host.Wait(3);
+            Assert.Equal("Where shall we go?", Shown("MainText"));
         }
 
         [Fact]
@@ -138,6 +153,8 @@ namespace Tests
                 Assert.Equal("EventRoute_List", host.SceneName);
                 host.Tap("NewButton");
                 host.Type("inputfield_Managementid", "route_" + i);
+                host.Type("inputfield_titleName", "Beach route");
+                host.Type("inputfield_root01_needPoint", "300");
                 host.Tap("PushButton");
                 host.Tap("ReturnButton");
             }
@@ -146,6 +163,9 @@ namespace Tests
 
             host.Tap("Content/eventListObject_1/button_route");
             Assert.Equal("route_1", Shown("Content/eventroot_ListObject_0/text_managementID"));
+            host.Tap("Content/eventroot_ListObject_0/button_hensyu");
+            Assert.Equal(("Beach route", "300"), (Ui<InputField>("inputfield_titleName").text, Ui<InputField>("inputfield_root01_needPoint").text));
+            host.Tap("ReturnButton");
             host.Tap("Content/eventroot_ListObject_0/button_scenario");
             host.Tap("NewButton");
             host.Type("inputfield_title", "Snow");
@@ -316,6 +336,15 @@ namespace Tests
             Assert.Equal("alpha", File.ReadAllText(Path.Combine(host.DataFolder, "a.txt")));
             File.Delete(Path.Combine(host.DataFolder, "a.txt"));
             host.Open("ResourcesUpLoad");
+            Assert.False(File.Exists(Path.Combine(host.DataFolder, "a.txt")));
+
+            // A later upload: only the new file comes down, not the ones already taken.
+            File.WriteAllText(Path.Combine(pick, "c.txt"), "gamma");
+            FileDialog.Picks.Enqueue(Path.Combine(pick, "c.txt"));
+            host.Tap("FileButton");
+            File.SetLastWriteTimeUtc(Path.Combine(host.Server.PhpFolder, "Resources", "c.txt"), System.DateTime.UtcNow.AddMinutes(1));
+            host.Open("ResourcesUpLoad");
+            Assert.Equal("gamma", File.ReadAllText(Path.Combine(host.DataFolder, "c.txt")));
             Assert.False(File.Exists(Path.Combine(host.DataFolder, "a.txt")));
         }
     }

@@ -91,7 +91,7 @@ public sealed class GameServer : IDisposable
     void Serve(HttpListenerContext ctx)
     {
         int status = 200; string type = "application/json; charset=utf-8"; byte[] body;
-        var path = Regex.Replace(ctx.Request.Url.AbsolutePath, "/{2,}", "/").TrimStart('/'); // one caller posts "/user/albumvoice/listen"
+        var path = ctx.Request.Url.AbsolutePath.Substring(1);
         try
         {
             var r = Parse(ctx.Request, path);
