@@ -64,7 +64,7 @@ namespace Tests
 
         void ToEndRoute(int coin, int storyPoint, params string[] cleared)
         {
-            ToSecondScenario(coin, p => { p.Event.Stories[Route1].StoryPoint = storyPoint; p.Event.EndsCleared.UnionWith(cleared); });
+            ToSecondScenario(coin, p => { p.Event.Stories[Route1].StoryPoint = storyPoint; p.EndsCleared.UnionWith(cleared); });
             host.Tap("ClearButton");
             BackFromStory();
             Assert.Equal("EventEndRoute", host.SceneName);
@@ -111,6 +111,10 @@ namespace Tests
             Assert.Equal("event_001_story_chara_02", P.Event.RouteStoryID);
             Assert.NotNull(host.Find("Chara2"));
             Assert.Null(host.Find("Chara1"));
+            host.Tap("NextButton");
+            BackFromStory();
+            host.Tap("NextButton");   // this route's second scenario needs mission points
+            Assert.Equal("EventMission", host.SceneName);
         }
 
         [Fact]
@@ -211,6 +215,7 @@ namespace Tests
             Assert.Equal("Event", host.SceneName);
             Assert.Null(P.Event);
             Assert.Contains("event_001", P.EventsPlayed);
+            Assert.Contains("ev001_c01_h", P.EndsCleared);   // kept for the next join's CLEAR marks
             Assert.Equal("", PlayerPrefs.GetString("nbpt_event_route_id"));
             Assert.Equal("3", Text("NeedCoin"));   // joining again now costs gems
         }
@@ -243,6 +248,24 @@ namespace Tests
         }
 
         [Fact]
+        public void AStoryEndedPastTheTimeLimitAddsNothingAndTheEventEnds()
+        {
+            OnEventMain();
+            host.Tap("NextButton");
+            EventProgress run = P.Event;
+            DateTime now = DateTime.UtcNow;
+            host.Server.State.UtcNow = () => now.AddDays(3).AddMinutes(1);
+            BackFromStory();
+
+            Assert.NotEqual("Stopover", host.SceneName);   // MyPage's sync then sends this new player on to its story
+            Assert.Equal("Summer festival", PlayerPrefs.GetString("nbpt_event_limit_over"));
+            Assert.Contains("POST event/scenario/end 200", host.Server.Requests);
+            Assert.DoesNotContain("ev001_c01_01", run.Read);
+            Assert.Equal(0, run.Stories[Route1].StoryPoint);
+            Assert.Null(P.Event);
+        }
+
+        [Fact]
         public void PastItsTimeLimitTheEventEndsAndNextGoesToMyPage()
         {
             OnEventMain();
@@ -252,7 +275,8 @@ namespace Tests
             host.Tap("NextButton");
 
             Assert.Equal("MyPage", host.SceneName);
-            Assert.Contains("「event_001」", host.Screen());   // MyPage's event-ended notice
+            host.Tap("CloseNewsView");   // the forced notice comes first
+            Assert.Contains("「Summer festival」", host.Screen());   // MyPage's event-ended notice
             Assert.Equal("", PlayerPrefs.GetString("nbpt_event_route_id"));
             Assert.Null(P.Event);
             Assert.Contains("event_001", P.EventsPlayed);

@@ -130,28 +130,27 @@ namespace Tests
         public void TheMailBoxReceivesOneAndThenAll()
         {
             Returning();
-            Server(s => P.Presents.Add(new Present { ID = P.Presents.Count + 1, TemplateID = "gem_005", Date = s.Now }));   // a gift from the operator
             host.Tap("StartButton");
             host.Tap("CloseButton");
             Assert.True(On("MailButton/icon_surprisedmark"));
 
             host.Tap("MailButton");
-            Assert.Equal(new[] { "5 gems", "5 hearts", "10 hearts" }, Rows().Select(r => r.DescriptionText.text));
+            Assert.Equal(new[] { "30 gems", "10 hearts" }, Rows().Select(r => r.DescriptionText.text));   // the registration presents
             Assert.False(On("NoUnreceivedText"));
             Tap(Rows()[0].recieveButton);
-            Assert.Equal(5, P.Coin);
-            Assert.Equal("5", Text("Gem"));
-            Assert.Equal(2, Rows().Length);
+            Assert.Equal(30, P.Coin);
+            Assert.Equal("30", Text("Gem"));
+            Assert.Single(Rows());
 
             host.Tap("ReceiveAll");
             Assert.All(P.Presents, x => Assert.Equal(0, x.Status));
-            Assert.Equal(1 + 10 + 5, P.Point);
-            Assert.Equal("16", Text("Heart"));
+            Assert.Equal(1 + 10, P.Point);
+            Assert.Equal("11", Text("Heart"));
             Assert.Empty(Rows());
             Assert.False(On("MailButton/icon_surprisedmark"));
 
             host.Tap("HistoryTab");
-            Assert.Equal(4, Rows().Length);
+            Assert.Equal(3, Rows().Length);
             Assert.All(Rows(), r => Assert.False(r.recieveButton.gameObject.activeSelf));
         }
 
@@ -162,7 +161,6 @@ namespace Tests
         public void NewsShowsAForcedNoticeOnceThenTabsWithReadMarks()
         {
             Returning();
-            Server(s => s.Infos[1] = s.Infos[1] with { Force = true });
             host.Tap("StartButton");
             host.Tap("CloseButton");
             Assert.Equal("Display bug fixed", Text("InfoTitle"));
@@ -291,16 +289,18 @@ namespace Tests
         [Fact]
         public void AfterStoryTenOfStageOneTheBirthdayIsAskedThenTheStoryGoesOn()
         {
-            AtMyPage();
-            Server(s => { var c = s.Stories.First(x => x.ID == "main_story_chara_1").Scenarios; c[0] = c[0] with { Story = 10 }; });
+            Returning();
+            Server(s => P.Stories["main_story_chara_1"].Next = new() { "c1_110" });   // as after nine plays
+            host.Tap("StartButton");
+            host.Tap("CloseButton");
             host.Tap("StoryButton");
-            Assert.Equal("c1_101", NBPTMainSystem.scenarioStart.scenarioID);
+            Assert.Equal("c1_110", NBPTMainSystem.scenarioStart.scenarioID);
             // What the story player leaves when the scenario ends, then its way out through Stopover.
-            NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinish_Post { scenarioID = "c1_101", route = 1 };
+            NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinish_Post { scenarioID = "c1_110", route = 1 };
             Stopover.nextScene = "Story";
             host.Open("Stopover");
             Assert.Equal("BirthDayRegist", host.SceneName);
-            Assert.DoesNotContain(P.Read, x => x == "c1_101");
+            Assert.DoesNotContain(P.Read, x => x == "c1_110");
 
             host.Tap("CloseButton");
             Pick("DropdownYear", 1990 - 1919);
@@ -309,9 +309,8 @@ namespace Tests
             host.Wait(0.1f);
             host.Tap("DecideButton");
             Assert.Equal("1990-05-07", P.Birthday);
-            Assert.Equal("Story", host.SceneName);
-            Assert.Contains("c1_101", P.Read);
-            Assert.Equal("c1_102", NBPTMainSystem.scenarioStart.scenarioID);
+            Assert.Equal("StorySelectEnd", host.SceneName);   // the endings come next
+            Assert.Contains("c1_110", P.Read);
             Assert.Equal(4, NBPTMainSystem.storyGauge);
         }
 
@@ -447,7 +446,8 @@ namespace Tests
             Assert.Null(P.Event);
             Assert.Contains("event_001", P.EventsPlayed);
             host.Tap("CloseButton");
-            Assert.Equal("「event_001」的時間已經結束了。", Text("Dialog/Close_SS/Text"));
+            host.Tap("CloseNewsView");   // the forced notice comes first
+            Assert.Equal("「Summer festival」的時間已經結束了。", Text("Dialog/Close_SS/Text"));
             Assert.Equal("", PlayerPrefs.GetString("nbpt_event_limit_over"));
         }
     }

@@ -91,7 +91,12 @@ namespace Tests
             host.Tap("YesButton");
             host.Wait(0.5f);
             Assert.Equal("Main", host.SceneName);
-            Assert.Equal(("pad_still", "*still01", true, false), (ADVManager.scenario, ADVManager.replayLabel, ADVManager.isStillRePlay, ADVManager.isNormalPlay));
+            Assert.Equal(("pad_still", true, false), (ADVManager.scenario, ADVManager.isStillRePlay, ADVManager.isNormalPlay));
+            host.Wait(3);
+            Assert.StartsWith("Do you remember this day", TextOf("MainText"));   // from the label *still01 on
+            Assert.NotNull(host.Find("UITransition/Chara/chara0"));
+            for (int i = 0; i < 3 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(3); }
+            Assert.Equal("CGmode", host.SceneName);   // at [stillreplayend]
         }
 
         [Fact]
@@ -208,13 +213,12 @@ namespace Tests
 
             Pad("Circle");
             Assert.Equal("Main", host.SceneName);
-            Assert.Equal(("pad_replay", "*replay_01", false), (ADVManager.scenario, ADVManager.replayLabel, ADVManager.isNormalPlay));
-            // What the story player does on [replayend].
-            Stopover.nextScene = "SceneReplayRoom";
-            Stopover.nowloading = true;
-            SceneManager.LoadScene("Stopover");
-            host.Settle();
-            Assert.Equal("SceneReplayRoom", host.SceneName);
+            Assert.Equal(("pad_replay", false), (ADVManager.scenario, ADVManager.isNormalPlay));
+            host.Wait(3);
+            Assert.StartsWith("Scene 1, ", TextOf("MainText"));   // from the label *replay_01 on
+            host.Tap("TapButton");
+            host.Wait(3);
+            Assert.Equal("SceneReplayRoom", host.SceneName);   // at [replayend]
 
             host.Tap("PageR");
             Assert.Equal(("Scene 19", "", false), (Caption("bt01"), Caption("bt03"), host.Find("bt03").GetComponent<Button>().interactable));

@@ -94,6 +94,17 @@ namespace Tests
             Assert.Equal("Main", host.SceneName);
             Assert.Equal("c1_101", NBPTMainSystem.scenarioStart.scenarioID);
             Assert.False(NBPTMainSystem.isSideStoryPlay || NBPTMainSystem.isEventStoryPlay);
+            // The story's scenario file: a background, the character with a face and a voice, then a CG.
+            host.Wait(3);
+            Assert.Equal("Episode 1", Text("MainText"));
+            Assert.Equal("bg_room", host.Find("UITransition/BG/BGImage").GetComponent<Image>().sprite.name);
+            host.Tap("TapButton");
+            host.Wait(3);
+            Assert.Equal(1, host.Find("UITransition/Chara/chara0/base/chara0_face").GetComponent<ChangeFace>().face_range);
+            Assert.Equal("voice_chara_01_01.wav", AudioManager.voicename);
+            host.Tap("TapButton");
+            host.Wait(3);
+            Assert.Equal("c_chara_01_01", host.Find("UITransition/CGImage").GetComponent<Image>().sprite.name);
         }
 
         [Fact]
@@ -271,10 +282,11 @@ namespace Tests
         [Fact]
         public void ScenarioEndGoesOnByWhatComesNext()
         {
-            Ready(at: "c1_103", missionPoint: 10);
+            Ready(at: "c1_110");
+            lock (host.Server.State.Sync) Player.Birthday = "1990-05-07";
+            Post("user/status");
             Go("Story");
             host.Tap("StartButton");
-            host.Tap("NormalRouteButton");
             BackFromMain();
             Assert.Equal("StorySelectEnd", host.SceneName);
 
@@ -300,13 +312,7 @@ namespace Tests
         [Fact]
         public void TenthStoryAsksTheBirthdayFirst()
         {
-            Ready();
-            lock (host.Server.State.Sync)
-            {
-                host.Server.State.Stories.First(x => x.ID == Story1).Scenarios.Add(new GameServer.Scenario("c1_110", Story1, "Episode 10", 1, 10, 1, new string[0]));
-                Progress.Next = new() { "c1_110" };
-            }
-            Post("user/status");
+            Ready(at: "c1_110");
             Go("Story");
             host.Tap("StartButton");
             BackFromMain();

@@ -259,12 +259,14 @@ internal sealed class GameApi
         scenarios = g.Select(c => new { scenarioID = c.ID, story = c.Story, read = p.Read.Contains(c.ID) }).ToArray() }).ToArray();
 
     static string Script(string title) => "*honbun|\n\n" + title + "\n\n";
+    // a story with a scenario file (GameState.Bodies) plays its body with the title put in
+    string Script(Scenario s, string title) => S.Bodies.TryGetValue(s.StoryID, out var body) ? body.Replace("{title}", title) : Script(title);
 
-    static Dictionary<string, object> StartJson(Scenario s, string idKey)
+    Dictionary<string, object> StartJson(Scenario s, string idKey)
     {
         var d = new Dictionary<string, object> { [idKey] = s.ID, ["storyID"] = s.StoryID, ["title"] = s.Title, ["stage"] = s.Stage, ["story"] = s.Story,
             ["requiredTicket"] = s.Ticket, ["route1RequiredStoryPoint"] = s.R1SP, ["route2RequiredStoryPoint"] = s.R2SP, ["route1RequiredMissionPoint"] = s.R1MP,
-            ["route2RequiredMissionPoint"] = 0, ["route1ScenarioData"] = Script(s.Title), ["route2ScenarioData"] = s.HasRoute2 ? Script(s.Title + " (2)") : null,
+            ["route2RequiredMissionPoint"] = 0, ["route1ScenarioData"] = Script(s, s.Title), ["route2ScenarioData"] = s.HasRoute2 ? Script(s, s.Title + " (2)") : null,
             ["afterChoiceScenarioData"] = "[p]\n" };
         for (int i = 1; i <= 3; i++)
         {
@@ -520,7 +522,7 @@ internal sealed class GameApi
     {
         var ep = p.Event?.EventID == e.ID ? p.Event : null;
         var main = e.Stories.SelectMany(s => s.Scenarios).Where(s => s.Stage < 100).ToList();
-        return new { eventID = e.ID, inTime = InTime(e), played = p.EventsPlayed.Contains(e.ID), characterIDs = e.Charas, eventMainImages = e.Images, bannerPath = e.Banner,
+        return new { eventID = e.ID, eventTitle = e.Title, inTime = InTime(e), played = p.EventsPlayed.Contains(e.ID), characterIDs = e.Charas, eventMainImages = e.Images, bannerPath = e.Banner,
             status = ep == null ? 0 : 1, limitTime = e.LimitTime, needCoin = e.NeedCoin, restTime = ep == null ? (int?)null : RestTime(p),
             progress = ep == null ? 0 : ep.EndsCleared.Count > 0 ? 100 : 100 * main.Count(s => ep.Read.Contains(s.ID)) / main.Count };
     }).ToArray() };
@@ -556,28 +558,30 @@ internal sealed class GameApi
         }).ToArray() };
     }
 
-    (GameEvent, EventProgress, Scenario, StoryProgress) EventScenario(Req r, Player p)
+    (GameEvent, EventProgress, Scenario, StoryProgress) EventScenario(Req r, Player p, bool running = true)
     {
-        var (e, ep) = Joined(r, p, true);
+        var (e, ep) = Joined(r, p, running);
         var s = e.Stories.SelectMany(x => x.Scenarios).FirstOrDefault(x => x.ID == r["scenarioID"]) ?? throw Err("scenario not found", 404);
         return (e, ep, s, ep.Stories[s.StoryID]);
     }
 
+    // past the time limit it changes nothing (Stopover starts the next one before the game's limit check)
     object EventScenarioStart(Req r, Player p)
     {
-        var (e, ep, s, sp) = EventScenario(r, p);
+        var (e, ep, s, sp) = EventScenario(r, p, false);
         if (!sp.Next.Contains(s.ID) && !ep.Read.Contains(s.ID)) throw Err("scenario locked");
-        if (s.StoryID != e.Stories[0].ID) ep.RouteStoryID = s.StoryID;
+        if (s.StoryID != e.Stories[0].ID && RestTime(p) > 0) ep.RouteStoryID = s.StoryID;
         var d = StartJson(s, "eventScenarioID"); d["eventStoryID"] = s.StoryID;
         return d;
     }
 
-    // the run's first end mails the clear present, its first happy end the special one
+    // the run's first end mails the clear present, its first happy end the special one; past the time limit it adds nothing
     object EventScenarioEnd(Req r, Player p)
     {
-        var (e, ep, s, sp) = EventScenario(r, p);
+        var (e, ep, s, sp) = EventScenario(r, p, false);
         string clear = null; var special = new List<object>(); List<object> reads = null;
-        if (sp.Next.Contains(s.ID))
+        if (RestTime(p) <= 0) { }
+        else if (sp.Next.Contains(s.ID))
         {
             if (sp.StoryPoint < s.R1SP) throw Err("short story point");
             if (sp.MissionPoint < s.R1MP) throw Err("short mission point");
@@ -588,7 +592,7 @@ internal sealed class GameApi
             {
                 if (ep.EndsCleared.Count == 0) clear = Id(Give(p, e.ClearPresent).ID);
                 if (s.Stage == 100 && ep.EndsCleared.All(x => S.FindScenario(x).Stage != 100)) special.Add(new { presentID = Id(Give(p, e.SpecialPresent).ID) });
-                ep.EndsCleared.Add(s.ID);
+                ep.EndsCleared.Add(s.ID); p.EndsCleared.Add(s.ID);
                 reads = e.Stories.First(x => x.ID == s.StoryID).Scenarios.Where(x => x.Stage >= 100 && ep.Read.Contains(x.ID))
                     .Select(x => (object)new { eventScenarioID = x.ID, thumbnail = "thumb_" + x.ID + ".png" }).ToList();
             }
@@ -600,9 +604,9 @@ internal sealed class GameApi
 
     object EventEndGet(Req r, Player p)
     {
-        var (e, ep) = Joined(r, p, false);
+        var (e, _) = Joined(r, p, false);
         return new { eventID = e.ID, eventStories = e.Stories.Select(s => new { eventStoryID = s.ID, ends = s.Scenarios.Where(c => c.Stage >= 100).Select(c => new {
-            endType = c.Stage == 100 ? "happy" : "normal", endID = "end_" + c.ID + ".png", eventScenarioID = c.ID, cleared = ep.EndsCleared.Contains(c.ID) }).ToArray() }).ToArray() };
+            endType = c.Stage == 100 ? "happy" : "normal", endID = "end_" + c.ID + ".png", eventScenarioID = c.ID, cleared = p.EndsCleared.Contains(c.ID) }).ToArray() }).ToArray() };
     }
 
     object EventRewardStatus(Req r, Player p)

@@ -19,7 +19,7 @@ public sealed record PresentTemplate(string ID, string Title, string Description
 public sealed record Gacha(string ID, string Image, string[] Charas, int Cost, string[] Presents);
 public sealed record ShopItem(string ID, string Name, string Image, string[] Charas, int Price, int? Limit, string Present);
 public sealed record StoreItem(string ID, string Present, string Image, bool Sale, int? Limit, int? Order, int? EndHour, string CloseAt);
-public sealed record GameEvent(string ID, string Images, string Banner, string[][] Charas, int LimitTime, int NeedCoin,
+public sealed record GameEvent(string ID, string Title, string Images, string Banner, string[][] Charas, int LimitTime, int NeedCoin,
     DateTime Start, DateTime End, List<Story> Stories, string ClearPresent, string SpecialPresent)
 { public string Prologue => Stories[0].First; }
 public sealed record Info(int ID, string Category, string Title, DateTime Open, DateTime Close, string Banner, bool Force = false);
@@ -46,7 +46,7 @@ public sealed class EventProgress
 {
     public string EventID, RouteStoryID; public DateTime JoinedAt;
     public Dictionary<string, StoryProgress> Stories = new();
-    public HashSet<string> Read = new(), EndsCleared = new();
+    public HashSet<string> Read = new(), EndsCleared = new(); // EndsCleared: this run's, for its rewards
 }
 
 /// <summary>One player record. A test may change any field directly ("a test's own call"), under GameState.Sync.</summary>
@@ -56,7 +56,7 @@ public sealed class Player
     public int Coin, Point, CoinFragments, LoginDay, TransferFails; // Coin = gems, Point = hearts
     public DateTime CreatedAt; public DateTime? LastLoginBonusAt, LastTransferAt, TransferLockUntil;
     public Dictionary<string, StoryProgress> Stories = new();
-    public HashSet<string> Read = new(), SideOwned = new(), SideRead = new(), GachaOwned = new(), VoicesListened = new(), Tips = new(), AddedOnce = new(), EventsPlayed = new();
+    public HashSet<string> Read = new(), EndsCleared = new(), SideOwned = new(), SideRead = new(), GachaOwned = new(), VoicesListened = new(), Tips = new(), AddedOnce = new(), EventsPlayed = new();
     public Dictionary<string, int> ShopBought = new(), StoreBought = new();
     public List<Present> Presents = new();
     public List<CheckRecord> Checks = new();
@@ -81,6 +81,8 @@ public sealed class GameState
     public List<Gacha> Gachas; public List<ShopItem> ShopItems; public List<StoreItem> StoreItems; public List<GameEvent> Events; public List<Info> Infos;
     public List<Banner> Banners; public List<HomeVoice> HomeVoices; public List<Question> Questions; public List<Still> Stills; public List<Voice> Voices;
     public List<Tip> TipsList; public List<Asset> Assets; public string[] LoginBonus, LoginLoop; public Dictionary<string, string> AppVersions;
+    /// <summary>Scenario bodies by story ID, from the files in scenario/ ("{title}" is the scenario's title); other stories play their title.</summary>
+    public Dictionary<string, string> Bodies;
     /// <summary>Stress check questions per category A..D (three each, four choices).</summary>
     public Dictionary<string, string[]> CheckQuestions;
 
@@ -113,7 +115,7 @@ public sealed class GameState
             Item Heart(int n) => new("point", n, "item_heart.png");
             Item Frag(int n) => new("fragment", n, "item_fragment.png");
             P("pre_registration_benefits001", "Pre-registration bonus", "10 hearts", Heart(10), true, true);
-            P("pre_registration_benefits002", "Pre-registration bonus", "5 hearts", Heart(5), true, true);
+            P("pre_registration_benefits002", "Pre-registration bonus", "30 gems", new Item("coin", 30, "item_gem.png"), true, true);
             P("free_reward_item001", "Video reward", "1 gem fragment", Frag(1), true);
             P("login_reward_item001", "Login bonus extra", "1 heart", Heart(1), true);
             foreach (var (id, n) in new[] { ("gem_001", 1), ("gem_005", 5), ("gem_010", 10), ("gem_sale_001", 12) })
@@ -129,9 +131,11 @@ public sealed class GameState
                     new(p + "101", sid, "Episode 1", 1, 1, 1, A(p + "102")),
                     new(p + "102", sid, "Episode 2", 1, 2, 1, A(p + "103"), R2SP: 5, HasRoute2: true, TipsID: "tips_00" + (c + 1),
                         Choices: A("Listen", "Cheer up", "Stay quiet"), ChoicePoints: new[] { 3, 1, 0 }),
-                    new(p + "103", sid, "Episode 3", 1, 3, 1, A(p + "h01", p + "n01"), R1MP: 10),
-                    new(p + "h01", sid, "Happy end", 100, 1, 1, A(), R1SP: 8),
-                    new(p + "n01", sid, "Normal end", 200, 1, 1, A()) }));
+                    new(p + "103", sid, "Episode 3", 1, 3, 1, A(p + "104"), R1MP: 10) }));
+                var chapter = Stories[^1].Scenarios;   // stage 1 reaches story 10, after which the game asks the birthday
+                for (int k = 4; k <= 10; k++) chapter.Add(new(p + (100 + k), sid, "Episode " + k, 1, k, 1, k < 10 ? A(p + (101 + k)) : A(p + "h01", p + "n01")));
+                chapter.Add(new(p + "h01", sid, "Happy end", 100, 1, 1, A(), R1SP: 8));
+                chapter.Add(new(p + "n01", sid, "Normal end", 200, 1, 1, A()));
                 TipsList.Add(new("tips_00" + (c + 1), "When tired, take a short walk."));
                 Stills.Add(new("still_" + cid + "_01", sid, p + "102", 2, A(cid)));
                 Stills.Add(new("still_" + cid + "_02", sid, p + "h01", 0, A(cid)));
@@ -160,19 +164,19 @@ public sealed class GameState
             P("event_special", "Event special reward", "1 gem fragment", Frag(1));
             Story Prologue(string ev) => new(ev + "_prologue", "chara_00", ev + "_prologue.png", new() { new(ev + "_pro_01", ev + "_prologue", "Invitation", 1, 1, 0, A()) });
             Events = new() {
-                new("event_001", "event_001_main.png;event_001_sub.png", "event_001_banner.png", new[] { A("chara_01"), A("chara_02") }, 3 * 24 * 3600, 3,
+                new("event_001", "Summer festival", "event_001_main.png;event_001_sub.png", "event_001_banner.png", new[] { A("chara_01"), A("chara_02") }, 3 * 24 * 3600, 3,
                     t0.AddDays(-1), t0.AddDays(14), new() { Prologue("event_001") }, "event_clear", "event_special"),
-                new("event_002", "event_002_main.png", "event_002_banner.png", new[] { A("chara_03") }, 3 * 24 * 3600, 3,
+                new("event_002", "Snow day", "event_002_main.png", "event_002_banner.png", new[] { A("chara_03") }, 3 * 24 * 3600, 3,
                     t0.AddDays(-60), t0.AddDays(-30), new() { Prologue("event_002") }, "event_clear", "event_special") };
             for (int c = 1; c <= 2; c++)
             {
                 string sid = "event_001_story_chara_0" + c, p = "ev001_c0" + c + "_";
                 Events[0].Stories.Add(new(sid, "chara_0" + c, "event_001_" + c + ".png", new() {
-                    new(p + "01", sid, "Meeting up", 1, 1, 0, A(p + "02")), new(p + "02", sid, "Stalls", 1, 2, 0, A(p + "h", p + "n"), R1SP: 100),
+                    new(p + "01", sid, "Meeting up", 1, 1, 0, A(p + "02")), new(p + "02", sid, "Stalls", 1, 2, 0, A(p + "h", p + "n"), R1SP: 100, R1MP: c == 2 ? 10 : 0),
                     new(p + "h", sid, "Fireworks", 100, 1, 0, A(), R1SP: 300), new(p + "n", sid, "Way home", 200, 1, 0, A(), R1MP: 100) }));
             }
             Infos = new() { new(1, "update", "Service started", t0.AddDays(-2), t0.AddDays(60), "info_open.png"),
-                new(2, "bug", "Display bug fixed", t0.AddDays(-1), t0.AddDays(30), null), new(3, "update", "Old notice", t0.AddDays(-90), t0.AddDays(-60), null) };
+                new(2, "bug", "Display bug fixed", t0.AddDays(-1), t0.AddDays(30), null, Force: true), new(3, "update", "Old notice", t0.AddDays(-90), t0.AddDays(-60), null) };
             Banners = new() { new("gacha/gacha_001/chara_01,chara_02", "banner_gacha_001.png", t0.AddDays(-1), t0.AddDays(30)),
                 new("trade/shop_001/chara_01", "banner_trade.png", t0.AddDays(-1), t0.AddDays(30)),
                 new("event/event_001/chara_01,chara_02", "event_001_banner.png", t0.AddDays(-1), t0.AddDays(14)) };
@@ -182,6 +186,9 @@ public sealed class GameState
             CheckQuestions = new[] { "A", "B", "C", "D" }.ToDictionary(c => c, c => A("Question " + c + "1", "Question " + c + "2", "Question " + c + "3"));
             AppVersions = new() { ["android"] = "1.0.7;1.0.8", ["ios"] = "1.0.8" };
             Assets = new();
+            var asm = typeof(GameState).Assembly;
+            Bodies = asm.GetManifestResourceNames().Where(n => n.StartsWith("scenario/"))
+                .ToDictionary(n => n.Substring(9), n => new System.IO.StreamReader(asm.GetManifestResourceStream(n)).ReadToEnd());
         }
     }
 }
