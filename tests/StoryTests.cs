@@ -312,7 +312,13 @@ namespace Tests
         [Fact]
         public void TenthStoryAsksTheBirthdayFirst()
         {
-            Ready(at: "c1_110");
+            Ready();
+            lock (host.Server.State.Sync)
+            {
+                host.Server.State.Stories.First(x => x.ID == Story1).Scenarios.Add(new GameServer.Scenario("c1_110", Story1, "Episode 10", 1, 10, 1, new string[0]));
+                Progress.Next = new() { "c1_110" };
+            }
+            Post("user/status");
             Go("Story");
             host.Tap("StartButton");
             BackFromMain();
