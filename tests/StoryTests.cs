@@ -98,6 +98,7 @@ namespace Tests
             host.Wait(3);
             Assert.Equal("Episode 1", Text("MainText"));
             Assert.Equal("bg_room", host.Find("UITransition/BG/BGImage").GetComponent<Image>().sprite.name);
+            Assert.Equal(1, ADVManager.AlreadyRead_Scenario["*replay_01"]);   // the scene replay room's first scene opens
             host.Tap("TapButton");
             host.Wait(3);
             Assert.Equal(1, host.Find("UITransition/Chara/chara0/base/chara0_face").GetComponent<ChangeFace>().face_range);
