@@ -580,7 +580,7 @@ internal sealed class GameApi
     {
         var (e, ep, s, sp) = EventScenario(r, p, false);
         string clear = null; var special = new List<object>(); List<object> reads = null;
-        if (RestTime(p) <= 0) { }
+        if (RestTime(p) <= 0) { }   // time over: the reply as things stand
         else if (sp.Next.Contains(s.ID))
         {
             if (sp.StoryPoint < s.R1SP) throw Err("short story point");

@@ -168,7 +168,7 @@ public sealed class GameState
                     t0.AddDays(-1), t0.AddDays(14), new() { Prologue("event_001") }, "event_clear", "event_special"),
                 new("event_002", "Snow day", "event_002_main.png", "event_002_banner.png", new[] { A("chara_03") }, 3 * 24 * 3600, 3,
                     t0.AddDays(-60), t0.AddDays(-30), new() { Prologue("event_002") }, "event_clear", "event_special") };
-            for (int c = 1; c <= 2; c++)
+            for (int c = 1; c <= 2; c++)   // the second route's Stalls also needs mission points (EventMission)
             {
                 string sid = "event_001_story_chara_0" + c, p = "ev001_c0" + c + "_";
                 Events[0].Stories.Add(new(sid, "chara_0" + c, "event_001_" + c + ".png", new() {
