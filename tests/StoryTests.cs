@@ -94,6 +94,18 @@ namespace Tests
             Assert.Equal("Main", host.SceneName);
             Assert.Equal("c1_101", NBPTMainSystem.scenarioStart.scenarioID);
             Assert.False(NBPTMainSystem.isSideStoryPlay || NBPTMainSystem.isEventStoryPlay);
+            // The story's scenario file: a background, the character with a face and a voice, then a CG.
+            host.Wait(3);
+            Assert.Equal("Episode 1", Text("MainText"));
+            Assert.Equal("bg_room", host.Find("UITransition/BG/BGImage").GetComponent<Image>().sprite.name);
+            Assert.Equal(1, ADVManager.AlreadyRead_Scenario["*replay_01"]);   // the scene replay room's first scene opens
+            host.Tap("TapButton");
+            host.Wait(3);
+            Assert.Equal(1, host.Find("UITransition/Chara/chara0/base/chara0_face").GetComponent<ChangeFace>().face_range);
+            Assert.Equal("voice_chara_01_01.wav", AudioManager.voicename);
+            host.Tap("TapButton");
+            host.Wait(3);
+            Assert.Equal("c_chara_01_01", host.Find("UITransition/CGImage").GetComponent<Image>().sprite.name);
         }
 
         [Fact]
@@ -273,10 +285,11 @@ namespace Tests
         [Fact]
         public void ScenarioEndGoesOnByWhatComesNext()
         {
-            Ready(at: "c1_103", missionPoint: 10);
+            Ready(at: "c1_110");
+            lock (host.Server.State.Sync) Player.Birthday = "1990-05-07";
+            Post("user/status");
             Go("Story");
             host.Tap("StartButton");
-            host.Tap("NormalRouteButton");
             BackFromMain();
             Assert.Equal("StorySelectEnd", host.SceneName);
 
