@@ -219,6 +219,32 @@ namespace Tests
         }
 
         [Fact]
+        public void ShopAndCommentEditorsSaveAndTheShopItemReopens()
+        {
+            PutPng(Path.Combine(host.Server.PhpFolder, "Image", "gem.png"), 600, 600);
+            OpenTools();
+            host.Tap("ShopListButton");
+            host.Tap("NewButton");
+            host.Type("inputfield_itemName", "Gem pack");
+            host.Type("inputfield_item_price", "120");
+            host.Type("inputfield_itemImageURL", "gem.png");
+            host.Tap("ImageButton");
+            Assert.Equal(new Vector2(300, 300), Ui<Image>("itemImage").rectTransform.sizeDelta);
+            host.Tap("PushButton");
+            Assert.Equal("120", Shown("Content/shopListObject_0/text_price"));
+            host.Tap("Content/shopListObject_0/button_hensyu");
+            Assert.Equal("Gem pack", Ui<InputField>("inputfield_itemName").text);
+            host.Tap("ReturnButton");
+            host.Tap("ReturnButton");
+
+            host.Tap("CommentDataCreateManagerButton");
+            host.Type("inputfield_Managementid", "comment_1");
+            host.Tap("PushButton");
+            Assert.Equal("ShopList", host.SceneName);
+            Assert.Equal(2, Stored("Shop").Length);
+        }
+
+        [Fact]
         public void AFailedRegistrationStaysInTheEditorAndCanBeSentAgain()
         {
             OpenTools();
