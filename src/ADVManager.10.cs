@@ -720,6 +720,7 @@ public partial class ADVManager : MonoBehaviour
 									Stopover.nextScene = "SceneReplayRoom";
 									Stopover.nowloading = true;
 									SceneManager.LoadScene ("Stopover");
+									yield break;
 								}
 							} else {
 								if (readLine.IndexOf ("[stillreplayend]") != -1) {
@@ -729,6 +730,7 @@ public partial class ADVManager : MonoBehaviour
 									Stopover.nextScene = "CGmode";
 									Stopover.nowloading = true;
 									SceneManager.LoadScene ("Stopover");
+									yield break;
 								}
 							}
 						}
