@@ -155,7 +155,7 @@ namespace Host
                 TabManager category = Tabs(canvas, "CategoryTab", new[] { "Story", "Intro", "Event", "Extra" });
                 GameObject[] pages = { Obj("Story", canvas), Obj("Intro", canvas), Obj("Event", canvas), Obj("Extra", canvas) };
                 category.bgList = pages.ToList();
-                TabManager chara = Tabs(pages[3], "CharaTab", new[] { "Ren", "Minato", "Yu" });
+                TabManager chara = Tabs(pages[2], "CharaTab", new[] { "Ren", "Minato", "Yu" });   // TAB2: the event's character
                 var manager = Add<ScenarioAlbunManager>(canvas, ("TAB1", category), ("TAB2", chara), ("changeSceneAsync", change));
                 Btn("BackButton", canvas, "Back").onClick.AddPersistentListener(change, "LoadReturnSceneAsync");
                 void Story(GameObject list, string sideStoryID)
@@ -169,9 +169,10 @@ namespace Host
                 {
                     string id = "chara_0" + c;
                     Story(pages[1], "intro_" + id);
-                    GameObject list = Obj("Chara" + c, pages[3]);
+                    GameObject list = Obj("Chara" + c, pages[2]);
                     chara.bgList.Add(list);
-                    foreach (string s in new[] { "shop_ss_" + id, "gacha_ss_" + id + "_01", "gacha_ss_" + id + "_02" }) Story(list, s);
+                    if (c < 3) foreach (string s in new[] { "ev001_c0" + c + "_h", "ev001_c0" + c + "_n" }) Story(list, s);   // the event's ends, once read
+                    foreach (string s in new[] { "shop_ss_" + id, "gacha_ss_" + id + "_01", "gacha_ss_" + id + "_02" }) Story(pages[3], s);
                 }
             });
 

@@ -204,6 +204,20 @@ namespace Tests
             Assert.Equal(1, PlayerPrefs.GetInt("nbpt_event_end_after_flag"));
 
             host.Tap("NextButton");
+            host.Tap("AlbumButton");   // the Event page at the route's character: its ends replay once read
+            Assert.True(host.Find("Event/Chara1/ev001_c01_h/New") != null && host.Find("Chara2") == null);
+            host.Tap("ev001_c01_n");
+            Assert.NotNull(host.Find("Dialog/YesNo"));
+            host.Tap("NoButton");
+            host.Tap("ev001_c01_h");
+            Assert.Equal("ev001_c01_h", NBPTMainSystem.sideStoryStart.sideStoryID);
+            Stopover.nextScene = ADVManager.returnScene;   // the story player's way out of a side story
+            host.Open("Stopover");
+            Assert.Equal("ScenarioAlbum", host.SceneName);
+            Assert.Contains("ev001_c01_h", P.SideRead);
+            Assert.Null(host.Find("ev001_c01_h/New"));
+            host.Tap("EventButton");
+            host.Tap("JoiningButton");
             host.Tap("DataButton");
             Assert.Equal("EventData", host.SceneName);
             Assert.Equal("Ichinose\u3000Ren", Text("Route"));

@@ -210,12 +210,12 @@ namespace Tests
         [Fact]
         public void ScenarioAlbumOpensTheCallersTabReplaysAndComesBackToItsTab()
         {
-            ScenarioAlbunManager.retTab1No = 3;
+            ScenarioAlbunManager.retTab1No = 2;
             ScenarioAlbunManager.retTab2No = 1;
             Go("ScenarioAlbum");
-            Assert.True(Shown("Extra/Chara2/shop_ss_chara_02") && !Shown("Chara1") && !Shown("Intro"));
+            Assert.True(Shown("Event/Chara2/ev001_c02_h") && !Shown("Chara1") && !Shown("Intro"));
             Assert.Equal(0, ScenarioAlbunManager.retTab1No + ScenarioAlbunManager.retTab2No);
-            host.Tap("shop_ss_chara_02");
+            host.Tap("ev001_c02_h");
             Assert.True(Shown("Dialog/YesNo") && NBPTMainSystem.eventSystemObj.activeSelf);
             host.Tap("NoButton");
             Assert.Equal("ScenarioAlbum", host.SceneName);
@@ -229,7 +229,7 @@ namespace Tests
             Assert.True(NBPTMainSystem.isSideStoryPlay);
 
             host.Open("ScenarioAlbum");
-            Assert.True(Shown("Intro/intro_chara_02") && !Shown("Extra"));
+            Assert.True(Shown("Intro/intro_chara_02") && !Shown("Event"));
             Assert.Equal(1, Object.FindObjectOfType<ScenarioAlbunManager>().TAB2.tabNo);
         }
 

@@ -175,7 +175,8 @@ namespace Tests
             host.Tap("CheckButton");
             Assert.Equal("ScenarioAlbum", host.SceneName);
             var album = UnityEngine.Object.FindObjectOfType<ScenarioAlbunManager>();
-            Assert.Equal((3, 1), (album.TAB1.tabNo, album.TAB2.tabNo));   // opened at the traded item's tabs
+            Assert.Equal(3, album.TAB1.tabNo);   // the Extra page, which lists every character's
+            Assert.NotNull(host.Find("Extra/shop_ss_chara_02"));
         }
 
         // ---- gem shop ----

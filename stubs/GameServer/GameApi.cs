@@ -592,7 +592,7 @@ internal sealed class GameApi
             {
                 if (ep.EndsCleared.Count == 0) clear = Id(Give(p, e.ClearPresent).ID);
                 if (s.Stage == 100 && ep.EndsCleared.All(x => S.FindScenario(x).Stage != 100)) special.Add(new { presentID = Id(Give(p, e.SpecialPresent).ID) });
-                ep.EndsCleared.Add(s.ID); p.EndsCleared.Add(s.ID);
+                ep.EndsCleared.Add(s.ID); p.EndsCleared.Add(s.ID); p.SideOwned.Add(s.ID);   // the "story replay" reward (clearReadScenarios)
                 reads = e.Stories.First(x => x.ID == s.StoryID).Scenarios.Where(x => x.Stage >= 100 && ep.Read.Contains(x.ID))
                     .Select(x => (object)new { eventScenarioID = x.ID, thumbnail = "thumb_" + x.ID + ".png" }).ToList();
             }

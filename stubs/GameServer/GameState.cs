@@ -174,6 +174,7 @@ public sealed class GameState
                 Events[0].Stories.Add(new(sid, "chara_0" + c, "event_001_" + c + ".png", new() {
                     new(p + "01", sid, "Meeting up", 1, 1, 0, A(p + "02")), new(p + "02", sid, "Stalls", 1, 2, 0, A(p + "h", p + "n"), R1SP: 100, R1MP: c == 2 ? 10 : 0),
                     new(p + "h", sid, "Fireworks", 100, 1, 0, A(), R1SP: 300), new(p + "n", sid, "Way home", 200, 1, 0, A(), R1MP: 100) }));
+                foreach (var end in Events[0].Stories[^1].Scenarios.Where(x => x.Stage >= 100)) SideStories.Add(new(end.ID, end.Title, "chara_0" + c, false));   // replays, owned once read
             }
             Infos = new() { new(1, "update", "Service started", t0.AddDays(-2), t0.AddDays(60), "info_open.png"),
                 new(2, "bug", "Display bug fixed", t0.AddDays(-1), t0.AddDays(30), null, Force: true), new(3, "update", "Old notice", t0.AddDays(-90), t0.AddDays(-60), null) };
