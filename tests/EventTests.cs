@@ -113,8 +113,13 @@ namespace Tests
             Assert.Null(host.Find("Chara1"));
             host.Tap("NextButton");
             BackFromStory();
+            Server(p => p.Event.Stories["event_001_story_chara_02"].MissionPoint = 10);
             host.Tap("NextButton");   // this route's second scenario needs mission points
             Assert.Equal("EventMission", host.SceneName);
+            host.Tap("ClearButton");
+            BackFromStory();
+            Assert.Equal("EventEndRoute", host.SceneName);
+            Assert.Contains("ev001_c02_02", P.Event.Read);
         }
 
         [Fact]

@@ -168,11 +168,11 @@ public sealed class GameState
                     t0.AddDays(-1), t0.AddDays(14), new() { Prologue("event_001") }, "event_clear", "event_special"),
                 new("event_002", "Snow day", "event_002_main.png", "event_002_banner.png", new[] { A("chara_03") }, 3 * 24 * 3600, 3,
                     t0.AddDays(-60), t0.AddDays(-30), new() { Prologue("event_002") }, "event_clear", "event_special") };
-            for (int c = 1; c <= 2; c++)   // the second route's Stalls also needs mission points (EventMission)
+            for (int c = 1; c <= 2; c++)   // the second route's Stalls needs mission points instead of story points (EventMission)
             {
                 string sid = "event_001_story_chara_0" + c, p = "ev001_c0" + c + "_";
                 Events[0].Stories.Add(new(sid, "chara_0" + c, "event_001_" + c + ".png", new() {
-                    new(p + "01", sid, "Meeting up", 1, 1, 0, A(p + "02")), new(p + "02", sid, "Stalls", 1, 2, 0, A(p + "h", p + "n"), R1SP: 100, R1MP: c == 2 ? 10 : 0),
+                    new(p + "01", sid, "Meeting up", 1, 1, 0, A(p + "02")), new(p + "02", sid, "Stalls", 1, 2, 0, A(p + "h", p + "n"), R1SP: c == 2 ? 0 : 100, R1MP: c == 2 ? 10 : 0),
                     new(p + "h", sid, "Fireworks", 100, 1, 0, A(), R1SP: 300), new(p + "n", sid, "Way home", 200, 1, 0, A(), R1MP: 100) }));
                 foreach (var end in Events[0].Stories[^1].Scenarios.Where(x => x.Stage >= 100)) SideStories.Add(new(end.ID, end.Title, "chara_0" + c, false));   // replays, owned once read
             }
