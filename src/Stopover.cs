@@ -298,6 +298,7 @@ public class Stopover : MonoBehaviour
                         {
                             ScenarioAlbunManager.scenarioAlbumButton_ret.isReaded = true;
                         }
+                        NBPTMainSystem.isSideStoryPlay = false;
                     }
 
                     ie = MyWebRequest.Post("user/story/get", MyWebRequest.ErrorDialogType.OK_RETRY);

@@ -221,6 +221,7 @@ namespace Tests
             Assert.Equal("ScenarioAlbum", host.SceneName);
             Assert.Contains("ev001_c01_h", P.SideRead);
             Assert.Null(host.Find("ev001_c01_h/New"));
+            Assert.False(NBPTMainSystem.isSideStoryPlay);   // the next event story is not taken for a side story
             host.Tap("EventButton");
             host.Tap("JoiningButton");
             host.Tap("DataButton");
