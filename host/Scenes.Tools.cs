@@ -128,6 +128,7 @@ namespace Host
         static InputFieldCustom TextArea(string name, GameObject parent)
         {
             GameObject go = Obj(name, parent);
+            go.AddComponent<Image>();
             var field = go.AddComponent<InputFieldCustom>();
             field.textComponent = Label("Text", go);
             Obj("Scrollbar", go).AddComponent<Scrollbar>();

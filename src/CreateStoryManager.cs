@@ -313,6 +313,8 @@ public class CreateStoryManager : MonoBehaviour
         {
             yield break;
         }
+        //アップロードする画像をサーバーから取得する
+        yield return TestGetImage();
         isProcessing = true;
         string fileName = @"test.png";
 

@@ -219,6 +219,20 @@ namespace Tests
         }
 
         [Fact]
+        public void StoryEditorUploadsTheImageItShows()
+        {
+            string png = Path.Combine(host.Server.PhpFolder, "Image", "test.png");
+            PutPng(png, 40, 30);
+            OpenTools();
+            host.Tap("StoryListButton");
+            host.Tap("NewButton");
+            File.SetLastWriteTimeUtc(png, new System.DateTime(2000, 1, 1));
+            host.Tap("UploadImageButton");
+            Assert.Equal(new Vector2(40, 30), Ui<Image>("inputfield_honbun01").rectTransform.sizeDelta);
+            Assert.True(File.GetLastWriteTimeUtc(png).Year > 2000);   // sent back as test.png
+        }
+
+        [Fact]
         public void ShopAndCommentEditorsSaveAndTheShopItemReopens()
         {
             PutPng(Path.Combine(host.Server.PhpFolder, "Image", "gem.png"), 600, 600);
