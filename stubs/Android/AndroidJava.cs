@@ -99,6 +99,7 @@ namespace UnityEngine
         static object Invoke(string method, object[] args)
         {
             Calls.Add(method);
+            Debug.Log("[Android] " + method);
             switch (method)
             {
                 case "getWelletec8Info": return ChannelInfo;
