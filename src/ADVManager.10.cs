@@ -24,6 +24,7 @@ public partial class ADVManager : MonoBehaviour
 				scenarioText = textAsset.text;
 			}
 		}
+		bool fromFile = scenarioText != null;
 		if (scenarioText == null) {
 			bool preview = false;
 			if (ADVManager.BoolDic.TryGetValue ("StoryManager", out preview) && preview) {
@@ -47,8 +48,8 @@ public partial class ADVManager : MonoBehaviour
 			while (ADVManager.ScenarioID.ContainsValue (id)) id++;
 			ADVManager.ScenarioID [Path.GetFileNameWithoutExtension (ADVManager.scenario)] = id;
 		}
-		//メインストーリーはどこから読んでも、終了時に送る記録を開始したシナリオから作る
-		if (!NBPTMainSystem.isSideStoryPlay && !NBPTMainSystem.isEventStoryPlay && NBPTMainSystem.scenarioStart != null) {
+		//フォルダやResourcesから読んだメインストーリーも、終了時に送る記録を開始したシナリオから作る（サーバーのシナリオは変換時に作る）
+		if (fromFile && !NBPTMainSystem.isSideStoryPlay && !NBPTMainSystem.isEventStoryPlay && NBPTMainSystem.scenarioStart != null) {
 			NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinish_Post ();
 			NBPTMainSystem.scenarioFinish_Post.scenarioID = NBPTMainSystem.scenarioStart.scenarioID;
 			NBPTMainSystem.scenarioFinish_Post.route = NBPTMainSystem.scenarioStart.routeChoice;

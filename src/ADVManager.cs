@@ -705,6 +705,12 @@ public partial class ADVManager : MonoBehaviour
         str += "*gouryu|" + "\n\n";
         str += sd.afterChoiceScenarioData + "\n";
 
+        // A new finish record is built here for every converted scenario. It records the scenario
+        // ID and the route that was played.
+        NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinish_Post();
+        NBPTMainSystem.scenarioFinish_Post.scenarioID = sd.scenarioID;
+        NBPTMainSystem.scenarioFinish_Post.route = sd.routeChoice;
+
         bool boundFlag = false;
         // Once the scenario has been read, choices are no longer treated as present. The text
         // still contains the seladd and [select] tags.
