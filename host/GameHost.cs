@@ -86,6 +86,13 @@ namespace Host
             Server.State.UtcNow = () => now().AddMinutes(minutes);
         }
 
+        /// <summary>Another device in range (adhoc:IP), hosting a match on NetworkManager's ad-hoc port; its server takes the connect.</summary>
+        public void AddAdhocDevice(string ip)
+        {
+            AdhocStandIn.AddHost(ip, 25001);
+            MasterServer.OtherServers.Add(new HostData { ip = new[] { ip }, port = 25001, playerLimit = 4 });
+        }
+
         /// <summary>Starts the game as the device does: the first scene of the build.</summary>
         public void Start() => Open(Scenes.BuildOrder[0]);
 

@@ -52,16 +52,9 @@ namespace Host
                 case "restart": host.Restart(); break;
                 case "newdevice": host.NewDevice(); break;
                 case "clock": host.MoveServerClock(double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
-                case "adhoc": AdhocDevice(arg); break;
+                case "adhoc": host.AddAdhocDevice(arg); break;
                 default: throw new InvalidOperationException("unknown step " + step);
             }
-        }
-
-        /// <summary>Another device in range (adhoc:IP), hosting a match on NetworkManager's ad-hoc port; its server takes the connect.</summary>
-        static void AdhocDevice(string ip)
-        {
-            AdhocStandIn.AddHost(ip, 25001);
-            UnityEngine.MasterServer.OtherServers.Add(new UnityEngine.HostData { ip = new[] { ip }, port = 25001, playerLimit = 4 });
         }
     }
 }

@@ -199,8 +199,7 @@ namespace Tests
         public void NetworkManagerJoinsAnAdhocHostItHearsAndConnectsToIt()
         {
             AdhocStandIn.Reset();
-            AdhocStandIn.AddHost("127.0.0.9", 25001);
-            MasterServer.OtherServers.Add(new HostData { ip = new[] { "127.0.0.9" }, port = 25001, playerLimit = 4 });
+            host.AddAdhocDevice("127.0.0.9");
             host.Open("Network");
             host.Tap("Refresh Hosts");   // starts the matching client; the list is read as it comes up
             host.Tap("127.0.0.9");
