@@ -337,7 +337,7 @@ public partial class ADVManager : MonoBehaviour
                                 if (line.Substring(0, 1) == "@") { continue; }
                                 if (line.Substring(0, 1) == "[") { continue; }
                                 loadblock++;
-                                quick_loadblock = loadblock;
+                                quick_loadblock = (loadblock + 1);
                                 _loadblock = quick_loadblock - 1;
                                 while ((line = reader.ReadLine()) != null)
                                 {

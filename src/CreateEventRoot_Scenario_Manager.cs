@@ -812,8 +812,8 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
 
         //	scenarioText作成
 
-        scenarioText += "*honbun01|\n";
-        scenarioText = inputfield_honbun01.text;
+        scenarioText = "*honbun01|\n";
+        scenarioText += inputfield_honbun01.text;
 
         //  本文01内の選択肢が有効になっているとき
         if (dropdown_honbun01Select.value == 1)
@@ -863,7 +863,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
 
         // The *honbun02 label is always written, so the jumps above always have a target even when
         // honbun02 is empty.
-        scenarioText += "*honbun02|\n";
+        scenarioText += "\n*honbun02|\n";
         scenarioText += inputfield_honbun02.text;
 
         //  本文02内の選択肢が有効になっているとき
@@ -908,7 +908,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
             }
         }
 
-        scenarioText += "*gouryu|\n";
+        scenarioText += "\n*gouryu|\n";
         scenarioText += inputfield_gouryu.text;
 
         // The preview runs under the selected file name. With no file selected, it uses

@@ -761,8 +761,8 @@ public class CreateStoryManager : MonoBehaviour
         // Remembered so GetScenarioList can reselect the same scenario after the return.
         dropdownValue = dropdown.value;
 
-        scenarioText += "*honbun01|\n";
-        scenarioText = inputfield_honbun01.text;
+        scenarioText = "*honbun01|\n";
+        scenarioText += inputfield_honbun01.text;
         // With choices on, each non-empty choice body adds a seladd line pointing at its label,
         // then one [select]. Each label's text then jumps on to *honbun02. Empty choice bodies
         // produce neither a button nor a label, so the targets always match.
@@ -808,7 +808,7 @@ public class CreateStoryManager : MonoBehaviour
             }
 
         }
-        scenarioText += "*honbun02|\n";
+        scenarioText += "\n*honbun02|\n";
         scenarioText += inputfield_honbun02.text;
         // Same layout as body 1, but every branch rejoins at *gouryu.
         if (dropdown_honbun02Select.value == 1)
@@ -850,7 +850,7 @@ public class CreateStoryManager : MonoBehaviour
                 scenarioText += "[next target=*gouryu]\n";
             }
         }
-        scenarioText += "*gouryu|\n";
+        scenarioText += "\n*gouryu|\n";
         scenarioText += inputfield_gouryu.text;
 
         ADVManager.scenario = dropdown.captionText.text;

@@ -1163,6 +1163,7 @@ public static class NBPTMainSystem
     public class SideStoryData
     {
         public string sideStoryID;
+        public bool have;
         public bool read;
     }
 

@@ -1,7 +1,8 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// シナリオアルバムのサイドストーリー1話分のボタン。既読なら NEW アイコンを消す。
+/// シナリオアルバムのサイドストーリー1話分のボタン。既読なら NEW アイコンを消し、持っていなければ押せない。
 /// </summary>
 public class ScenarioAlbumButton : MonoBehaviour
 {
@@ -15,6 +16,7 @@ public class ScenarioAlbumButton : MonoBehaviour
         if (data != null)
         {
             isReaded = data.read;
+            GetComponent<Button>().interactable = data.have;
         }
     }
 

@@ -282,6 +282,8 @@ public class Stopover : MonoBehaviour
                 {
                     break;
                 }
+            case "Gacha":
+            case "CharacterIntroduction":
             case "ScenarioAlbum":
                 {
                     //サイドストーリーが終わった時
@@ -292,8 +294,8 @@ public class Stopover : MonoBehaviour
                         data.AddField("lang", Config.GetLanguage().Split('_')[1]);
                         ie = MyWebRequest.Post("user/sidestory/finish", MyWebRequest.ErrorDialogType.OK_RETRY, data);
                         yield return StartCoroutine(ie);
-                        // The album button may be null when the album was not opened through a
-                        // button, so it is only marked as read when it is present.
+                        // The album button is null (or gone) when the side story was not opened
+                        // from the album, so it is only marked as read when it is present.
                         if (ScenarioAlbunManager.scenarioAlbumButton_ret != null)
                         {
                             ScenarioAlbunManager.scenarioAlbumButton_ret.isReaded = true;

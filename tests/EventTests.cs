@@ -211,9 +211,6 @@ namespace Tests
             host.Tap("NextButton");
             host.Tap("AlbumButton");   // the Event page at the route's character: its ends replay once read
             Assert.True(host.Find("Event/Chara1/ev001_c01_h/New") != null && host.Find("Chara2") == null);
-            host.Tap("ev001_c01_n");
-            Assert.NotNull(host.Find("Dialog/YesNo"));
-            host.Tap("NoButton");
             host.Tap("ev001_c01_h");
             Assert.Equal("ev001_c01_h", NBPTMainSystem.sideStoryStart.sideStoryID);
             Stopover.nextScene = ADVManager.returnScene;   // the story player's way out of a side story

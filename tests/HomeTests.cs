@@ -374,6 +374,25 @@ namespace Tests
         }
 
         [Fact]
+        public void CharacterIntroductionsSideStoryIsFinishedSoAnEventJoinPlaysThePrologue()
+        {
+            AtMyPage();
+            host.Tap("MenuButton");
+            host.Tap("CharacterIntroductionButton");
+            host.Tap("ReadButton");
+            host.Wait(1);
+            host.Tap("TapButton");
+            Assert.Equal("CharacterIntroduction", host.SceneName);
+            Assert.Contains("intro_chara_01", P.SideRead);
+
+            host.Tap("EventButton");
+            host.Tap("JoinButton");
+            host.Wait(1);
+            host.Tap("TapButton");
+            Assert.Equal("EventRoute", host.SceneName);
+        }
+
+        [Fact]
         public void DataTransferSetsAPasswordThenShowsAndCopiesTheCode()
         {
             AtMyPage();

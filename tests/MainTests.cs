@@ -230,6 +230,21 @@ namespace Tests
         }
 
         [Fact]
+        public void NextChoiceJumpInAStoryFromTheDeviceFolderLandsOnTheChoice()
+        {
+            File.WriteAllText(Path.Combine(host.DataFolder, ADVManager.scenario),
+                "@seljumpregister scenario=" + ADVManager.scenario + " label=*choice month=4 day=1 times=0\n\nFirst.\n\nSecond.\n\n*choice|\nWhere?\n\n");
+            host.Start();
+            host.Tap("AgreeButton");
+            host.Wait(3);
+            host.Press("Horizontal=1");
+            host.Tap("YesButton");
+            host.Wait(3);
+            Assert.Equal(": Where?", Line);
+            NoErrors();
+        }
+
+        [Fact]
         public void ReplayModeReturnsToTheReplayRoomOnReplayend()
         {
             ADVManager.isNormalPlay = false;   // as SceneReplayRoom.ReplayStart sets it

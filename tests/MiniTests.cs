@@ -215,10 +215,6 @@ namespace Tests
             Go("ScenarioAlbum");
             Assert.True(Shown("Event/Chara2/ev001_c02_h") && !Shown("Chara1") && !Shown("Intro"));
             Assert.Equal(0, ScenarioAlbunManager.retTab1No + ScenarioAlbunManager.retTab2No);
-            host.Tap("ev001_c02_h");
-            Assert.True(Shown("Dialog/YesNo") && NBPTMainSystem.eventSystemObj.activeSelf);
-            host.Tap("NoButton");
-            Assert.Equal("ScenarioAlbum", host.SceneName);
 
             host.Tap("CategoryTab1");
             Assert.True(Shown("Intro/intro_chara_02/New"));
@@ -231,6 +227,18 @@ namespace Tests
             host.Open("ScenarioAlbum");
             Assert.True(Shown("Intro/intro_chara_02") && !Shown("Event"));
             Assert.Equal(1, Object.FindObjectOfType<ScenarioAlbunManager>().TAB2.tabNo);
+        }
+
+        [Fact]
+        public void ScenarioAlbumOffersOnlyTheSideStoriesThePlayerHas()
+        {
+            Go("ScenarioAlbum", p => p.SideOwned.Add("ev001_c01_h"));
+            host.Tap("CategoryTab2");
+            Assert.False(Interactable("ev001_c01_n"));
+            host.Tap("ev001_c01_n");
+            Assert.Equal(0, Posts("user/sidestory/start"));
+            host.Tap("ev001_c01_h");
+            Assert.Equal("Main", host.SceneName);
         }
 
         [Fact]

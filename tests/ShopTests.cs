@@ -76,6 +76,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AGachaPrizesSideStoryIsFinishedBackInTheGacha()
+        {
+            Enter("Gacha", p => p.Coin = 3);
+            host.Tap("OneDrawButton");
+            host.Tap("EnableGachaItem(Clone)");
+            host.Wait(1);
+            host.Tap("TapButton");
+            Assert.Equal("Gacha", host.SceneName);
+            Assert.Contains(NBPTMainSystem.sideStoryStart.sideStoryID, Player.SideRead);
+            Assert.False(NBPTMainSystem.isSideStoryPlay);
+        }
+
+        [Fact]
         public void GachaWithTooFewGemsOpensTheGemShopInstead()
         {
             Enter("Gacha", p => p.Coin = 2);

@@ -313,6 +313,27 @@ namespace Tests
         }
 
         [Fact]
+        public void AfterTheEndNoKeepsTheAffectionAndARereadResetsIt()
+        {
+            Ready(storyPoint: 14);
+            lock (host.Server.State.Sync)
+            {
+                foreach (var s in host.Server.State.Stories.First(x => x.ID == Story1).Scenarios) Player.Read.Add(s.ID);
+                Progress.Next.Clear();
+            }
+            Post("user/status");
+            Go("Story");
+            host.Tap("StartButton");
+            host.Tap("NoButton");
+            Assert.Equal(14, Progress.StoryPoint);
+
+            host.Tap("StartButton");
+            Yes();
+            BackFromMain();
+            Assert.Equal(1, Progress.StoryPoint);
+        }
+
+        [Fact]
         public void SideStoryEndIsFinishedByItsID()
         {
             Ready();

@@ -67,7 +67,7 @@ namespace Tests
             Assert.True(ADVManager.BoolDic["StoryManager"]);
             Assert.Equal("Tmp_Scenario", ADVManager.scenario);
             Assert.Equal(9999, ADVManager.ScenarioID["Tmp_Scenario"]);
-            Assert.StartsWith("Hello.", CreateStoryManager.scenarioText);
+            Assert.StartsWith("*honbun01|\nHello.", CreateStoryManager.scenarioText);
             Assert.Contains("*honbun02|\nBye.", CreateStoryManager.scenarioText);
             Assert.EndsWith("*gouryu|\n[aicatch]\nUnsaved end.\n", CreateStoryManager.scenarioText);
 
@@ -98,6 +98,22 @@ namespace Tests
             host.Tap("YesButton");
             host.Wait(3);
             Assert.Equal("Where shall we go?", Shown("MainText"));
+        }
+
+        [Fact]
+        public void PreviewShowsEachBodyAndNoLabelAsText()
+        {
+            OpenTools();
+            host.Tap("StoryListButton");
+            host.Tap("NewButton");
+            host.Type("inputfield_honbun01", "Hello.");
+            host.Type("inputfield_honbun02", "Bye.");
+            host.Tap("PreviewButton");
+            host.Wait(3);
+            Assert.Equal("Hello.", Shown("MainText"));
+            host.Tap("TapButton");
+            host.Wait(3);
+            Assert.Equal("Bye.", Shown("MainText"));
         }
 
         [Fact]
@@ -182,7 +198,7 @@ namespace Tests
             host.Tap("PreviewButton");
             Assert.Equal("Main", host.SceneName);
             Assert.True(ADVManager.BoolDic["EventRoot_Scenario_Manager"]);
-            Assert.StartsWith("Cold.", CreateEventRoot_Scenario_Manager.scenarioText);
+            Assert.StartsWith("*honbun01|\nCold.\n\n*honbun02|\n", CreateEventRoot_Scenario_Manager.scenarioText);
             for (int i = 0; i < 10 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(3); }
             Assert.Equal("EventRoute_Scenario_Manager", host.SceneName);   // the preview's way back
             Assert.Equal("Snow", Ui<InputField>("inputfield_title").text);

@@ -283,19 +283,20 @@ internal sealed class GameApi
         return (s, sp, S.Stories.First(x => x.ID == s.StoryID));
     }
 
-    // a next or read scenario; the first one of a finished story starts it over (affection reset)
+    // a next or read scenario
     object ScenarioStart(Req r, Player p)
     {
-        var (s, sp, story) = Main(r, p);
-        if (sp.Next.Count == 0 && s.ID == story.First) { sp.StoryPoint = 0; sp.Next.Add(s.ID); sp.CurrentScenarioID = s.ID; }
-        else if (!sp.Next.Contains(s.ID) && !p.Read.Contains(s.ID)) throw Err("scenario locked");
+        var (s, sp, _) = Main(r, p);
+        if (!sp.Next.Contains(s.ID) && !p.Read.Contains(s.ID)) throw Err("scenario locked");
         return StartJson(s, "scenarioID");
     }
 
-    // checks requirements, spends mission points, adds story points (1 + choice), marks read (with route), moves on; a read one changes nothing
+    // checks requirements, spends mission points, adds story points (1 + choice), marks read (with route), moves on; a read one changes nothing;
+    // the first one of a finished story, read again, starts it over (affection reset)
     object ScenarioFinish(Req r, Player p)
     {
         var (s, sp, story) = Main(r, p);
+        if (sp.Next.Count == 0 && s.ID == story.First) { sp.StoryPoint = 0; sp.Next.Add(s.ID); sp.CurrentScenarioID = s.ID; }
         object tips = null; var checks = new List<string>();
         if (sp.Next.Contains(s.ID))
         {
