@@ -16,6 +16,7 @@ namespace Host
     {
         public GameServer.GameServer Server { get; }
         public string DataFolder { get; private set; }
+        readonly List<string> made = new List<string>();   // the data folders this host made (not a --data one), removed at the end
 
         /// <param name="dataFolder">The device's data folder (PlayerPrefs, cache); kept between runs when given.</param>
         public GameHost(string dataFolder = null)
@@ -54,6 +55,7 @@ namespace Host
         void UseDevice(string dataFolder)
         {
             DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
+            if (dataFolder == null) made.Add(DataFolder);
             Directory.CreateDirectory(DataFolder);
             Application.persistentDataPath = DataFolder;
             // The app's StreamingAssets, installed with it on the device.
@@ -105,8 +107,13 @@ namespace Host
 
         public string SceneName => SceneManager.GetActiveScene().name;
 
-        /// <summary>Runs frames until no request or load is pending.</summary>
-        public void Settle(int maxFrames = 3000) => EngineLoop.RunUntilIdle(maxFrames);
+        /// <summary>Runs frames until no request or load is pending, and the game's dialog is done fading in or out (a few frames).</summary>
+        public void Settle(int maxFrames = 3000)
+        {
+            EngineLoop.RunUntilIdle(maxFrames);
+            if (DialogShows() && FileManager.myDialog.gameObject.GetComponentsInChildren<AlphaMotion>().Any(m => m.motiontype is 1 or 2 && !m.GetAnimationEnd()))
+                EngineLoop.RunUntilIdle(maxFrames);   // it opened or closed as the loop went idle, at alpha 0 or on its way there
+        }
 
         /// <summary>Runs the player loop for the given seconds of the stand-in clock.</summary>
         public void Wait(float seconds)
@@ -146,7 +153,8 @@ namespace Host
         /// <summary>
         /// Taps an object: mouse button 0 goes down at it for that frame, with pointer down, up and click, as
         /// a finger on the screen does (or an OnGUI button, by its label). While the game has switched input
-        /// off (its event system object inactive), the tap does nothing.
+        /// off (its event system object inactive), the tap does nothing; while the game's dialog shows, which
+        /// covers the screen, it reaches only the dialog.
         /// </summary>
         public void Tap(string name)
         {
@@ -155,6 +163,8 @@ namespace Host
             if (go == null) throw new InvalidOperationException($"nothing named '{name}' is on screen");
             if (NBPTMainSystem.eventSystemObj != null && !NBPTMainSystem.eventSystemObj.activeInHierarchy)
                 throw new InvalidOperationException("input is off (the event system object is inactive): the tap does nothing");
+            if (DialogShows() && go.GetComponentInParent<MyDialog>() != FileManager.myDialog)
+                throw new InvalidOperationException("the game's dialog covers the screen: the tap reaches only its buttons");
             Input.mousePosition = go.transform.position;
             Input.Press("mouse0");
             var data = new PointerEventData(EventSystem.current) { pointerPress = go, pointerEnter = go };
@@ -165,6 +175,9 @@ namespace Host
             Input.Clear();
             Settle();
         }
+
+        // The game's shared dialog (FileManager's, kept across loads) shows one of its pop-ups.
+        static bool DialogShows() => FileManager.myDialog != null && FileManager.myDialog.transform.Cast<Transform>().Any(t => t.gameObject.activeInHierarchy);
 
         /// <summary>Presses a key, pad button or axis ("Circle", "Return", "Horizontal=-1") for one frame.</summary>
         public void Press(string key)
@@ -191,23 +204,27 @@ namespace Host
             Settle();
         }
 
-        /// <summary>The loaded scene and the texts now on screen, one a line.</summary>
+        /// <summary>The loaded scene and the texts now on screen (not under a canvas group at alpha 0), one a line.</summary>
         public string Screen()
         {
             var lines = new List<string> { "[" + string.Join(" + ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)) + "]" };
             foreach (GameObject root in Roots())
                 foreach (Text t in root.GetComponentsInChildren<Text>())
-                    if (t.enabled && !string.IsNullOrWhiteSpace(t.text)) lines.Add($"  {t.name}: {t.text.Replace("\n", " / ")}");
+                    if (t.enabled && !string.IsNullOrWhiteSpace(t.text) && !Faded(t.transform)) lines.Add($"  {t.name}: {t.text.Replace("\n", " / ")}");
             foreach (string t in GUI.Texts) lines.Add("  " + t.Replace("\n", " / "));
             foreach (string b in GUI.Buttons) lines.Add("  [" + b + "]");
             return string.Join(Environment.NewLine, lines);
         }
+
+        // Under a canvas group faded out to alpha 0, which the player can't see.
+        static bool Faded(Transform t) => t != null && (t.GetComponent<CanvasGroup>() is CanvasGroup g && g.enabled && g.alpha == 0 || Faded(t.parent));
 
         public void Dispose()
         {
             PlayerPrefs.Save();   // the app quits: Unity writes the prefs out
             EngineLoop.Reset();
             Server.Dispose();
+            foreach (string folder in made.SelectMany(f => new[] { f, f + "-php" }).Where(Directory.Exists)) Directory.Delete(folder, true);
         }
     }
 

@@ -93,6 +93,7 @@ namespace Host
                 Btn("HistoryButton", canvas, "History").onClick.AddPersistentListener(manager, "CheckHistory");
                 manager.inputField.onEndEdit.AddPersistentListener(manager, "SetMemoText", manager.inputField);
                 Btn("SendMemoButton", history, "Save").onClick.AddPersistentListener(manager, "SendMemoText", manager.inputField);
+                Btn("CloseButton", history, "Close").onClick.AddPersistentListener(history, "SetActive", false);
             });
 
             Scene("StressCheckMain", () =>

@@ -131,7 +131,7 @@ namespace Host
             go.AddComponent<Image>();
             var field = go.AddComponent<InputFieldCustom>();
             field.textComponent = Label("Text", go);
-            Obj("Scrollbar", go).AddComponent<Scrollbar>();
+            Obj("Scrollbar", go).AddComponent<Scrollbar>().onValueChanged.AddPersistentListener(field, "ScrollUpdate");   // the text follows the scrollbar
             field.onValueChanged.AddPersistentListener(field, "ScrollListPreUpdate");   // the line list follows the text as it changes
             return field;
         }

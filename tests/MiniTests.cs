@@ -176,6 +176,7 @@ namespace Tests
             Assert.Equal("StressCheckResult", host.SceneName);
             Assert.Equal(new[] { "A", "B", "C", "D", "all" }, Player.Checks.Single().Comments.Keys.OrderBy(k => k, System.StringComparer.Ordinal));
 
+            for (int i = 0; i < 2; i++) host.Tap("CloseButton");   // the result's notice, then its hearts
             Load("StressCheckTop");
             host.Tap("CategoryB");
             host.Tap("StartButton");
