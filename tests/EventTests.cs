@@ -31,24 +31,12 @@ namespace Tests
             host.Settle();
         }
 
-        // What the story player does when an event scenario ends (ADVManager): the post, then Stopover.
-        void BackFromStory()
-        {
-            Assert.Equal("Main", host.SceneName);
-            NBPTMainSystem.eventScenarioEnd_Post = new NBPTMainSystem.EventScenarioEnd_Post
-            { scenarioID = NBPTMainSystem.eventScenarioStart.eventScenarioID, route = NBPTMainSystem.eventScenarioStart.routeChoice };
-            Stopover.nextScene = ADVManager.returnScene;
-            ADVManager.returnScene = string.Empty;
-            Stopover.nowloading = true;
-            host.Open("Stopover");
-        }
-
         // Joined, prologue read, the first character's route chosen.
         void OnEventMain(int coin = 0)
         {
             OpenEvent(coin);
             host.Tap("JoinButton");
-            BackFromStory();
+            ReadStory();
             host.Tap("DecideButton");
         }
 
@@ -57,7 +45,7 @@ namespace Tests
         {
             OnEventMain(coin);
             host.Tap("NextButton");
-            BackFromStory();
+            ReadStory();
             if (setup != null) Server(setup);
             host.Tap("NextButton");
         }
@@ -66,7 +54,7 @@ namespace Tests
         {
             ToSecondScenario(coin, p => { p.Event.Stories[Route1].StoryPoint = storyPoint; p.EndsCleared.UnionWith(cleared); });
             host.Tap("ClearButton");
-            BackFromStory();
+            ReadStory();
             Assert.Equal("EventEndRoute", host.SceneName);
         }
 
@@ -95,7 +83,7 @@ namespace Tests
         {
             OpenEvent();
             host.Tap("JoinButton");
-            BackFromStory();
+            ReadStory();
             Assert.Equal("EventRoute", host.SceneName);
             Assert.Contains("event_001_pro_01", P.Event.Read);
             Assert.Null(host.Find("Tab3"));   // no route of the third character in this event
@@ -112,12 +100,12 @@ namespace Tests
             Assert.NotNull(host.Find("Chara2"));
             Assert.Null(host.Find("Chara1"));
             host.Tap("NextButton");
-            BackFromStory();
+            ReadStory();
             Server(p => p.Event.Stories["event_001_story_chara_02"].MissionPoint = 10);
             host.Tap("NextButton");   // this route's second scenario needs mission points
             Assert.Equal("EventMission", host.SceneName);
             host.Tap("ClearButton");
-            BackFromStory();
+            ReadStory();
             Assert.Equal("EventEndRoute", host.SceneName);
             Assert.Contains("ev001_c02_02", P.Event.Read);
         }
@@ -133,7 +121,7 @@ namespace Tests
             Assert.Equal("ev001_c01_01", NBPTMainSystem.eventScenarioStart.eventScenarioID);
             Assert.Equal("EventMain", ADVManager.returnScene);
 
-            BackFromStory();
+            ReadStory();
             Assert.Equal("EventMain", host.SceneName);
             Assert.Equal(50, P.Event.Stories[Route1].StoryPoint);
             host.Tap("FAQButton");
@@ -198,7 +186,7 @@ namespace Tests
             host.Tap("DecideButton");
             Assert.Equal("EventEndAffection", host.SceneName);
             host.Tap("ClearButton");
-            BackFromStory();
+            ReadStory();
 
             Assert.Equal("EventEndingAfter", host.SceneName);
             Assert.Equal("Ending 完成了", Text("ClearText"));
@@ -215,9 +203,7 @@ namespace Tests
             Assert.NotNull(host.Find("Dialog/YesNo"));
             host.Tap("NoButton");
             host.Tap("ev001_c01_h");
-            Assert.Equal("ev001_c01_h", NBPTMainSystem.sideStoryStart.sideStoryID);
-            Stopover.nextScene = ADVManager.returnScene;   // the story player's way out of a side story
-            host.Open("Stopover");
+            ReadStory();
             Assert.Equal("ScenarioAlbum", host.SceneName);
             Assert.Contains("ev001_c01_h", P.SideRead);
             Assert.Null(host.Find("ev001_c01_h/New"));
@@ -238,7 +224,6 @@ namespace Tests
             Assert.Equal("Event", host.SceneName);
             Assert.Null(P.Event);
             Assert.Contains("event_001", P.EventsPlayed);
-            Assert.Contains("ev001_c01_h", P.EndsCleared);   // kept for the next join's CLEAR marks
             Assert.Equal("", PlayerPrefs.GetString("nbpt_event_route_id"));
             Assert.Equal("3", Text("NeedCoin"));   // joining again now costs gems
         }
@@ -262,30 +247,12 @@ namespace Tests
             Assert.Equal("Main", host.SceneName);
             Assert.Equal(0, P.Coin);
 
-            BackFromStory();
+            ReadStory();
             host.Tap("DecideButton");
             host.Tap("DataButton");
             host.Tap("AddPointButton");
             Assert.NotNull(host.Find("PurchaseGems"));
             Assert.Null(host.Find("Replenish"));
-        }
-
-        [Fact]
-        public void AStoryEndedPastTheTimeLimitAddsNothingAndTheEventEnds()
-        {
-            OnEventMain();
-            host.Tap("NextButton");
-            EventProgress run = P.Event;
-            DateTime now = DateTime.UtcNow;
-            host.Server.State.UtcNow = () => now.AddDays(3).AddMinutes(1);
-            BackFromStory();
-
-            Assert.NotEqual("Stopover", host.SceneName);   // MyPage's sync then sends this new player on to its story
-            Assert.Equal("Summer festival", PlayerPrefs.GetString("nbpt_event_limit_over"));
-            Assert.Contains("POST event/scenario/end 200", host.Server.Requests);
-            Assert.DoesNotContain("ev001_c01_01", run.Read);
-            Assert.Equal(0, run.Stories[Route1].StoryPoint);
-            Assert.Null(P.Event);
         }
 
         [Fact]

@@ -296,11 +296,9 @@ namespace Tests
             host.Tap("StartButton");
             host.Tap("CloseButton");
             host.Tap("StoryButton");
-            Assert.Equal("c1_110", NBPTMainSystem.scenarioStart.scenarioID);
-            // What the story player leaves when the scenario ends, then its way out through Stopover.
-            NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinish_Post { scenarioID = "c1_110", route = 1 };
-            Stopover.nextScene = "Story";
-            host.Open("Stopover");
+            Assert.Equal("Episode 10", Text("NextStory"));
+            host.Tap("StartButton");
+            ReadStory();
             Assert.Equal("BirthDayRegist", host.SceneName);
             Assert.DoesNotContain(P.Read, x => x == "c1_110");
 

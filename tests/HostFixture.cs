@@ -18,6 +18,8 @@ namespace Tests
         }
         /// <summary>Closes the game and starts it again, as a new process on the same device.</summary>
         protected void Restart() => host.Restart();
+        /// <summary>Taps through the story player's lines, as a reader does, until the scene changes.</summary>
+        protected void ReadStory() { for (int i = 0; i < 20 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(1); } }
         public void Dispose() => host.Dispose();
     }
 }

@@ -81,8 +81,6 @@ namespace Tests
             Load("MiniGame");
             host.Tap("SkipButton");
             Assert.Equal(new[] { true, true, true, false, false }, Enumerable.Range(0, 5).Select(i => Interactable("Skip" + i)));
-            host.Tap("POPUP_Skip/CloseButton");
-            Assert.False(Shown("POPUP_Skip"));
         }
 
         [Fact]

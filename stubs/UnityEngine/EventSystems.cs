@@ -32,9 +32,7 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDestroy() { }
     }
 
-    public class AbstractEventData { public bool used { get; private set; } public void Reset() { used = false; } }
-
-    public class BaseEventData : AbstractEventData
+    public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { currentInputModule = null; }
         public BaseInputModule currentInputModule { get; }
@@ -91,7 +89,6 @@ namespace UnityEngine.EventSystems
                     var axis = new AxisEventData(EventSystem.current) { moveVector = move, moveDir = move.magnitude < 0.6f ? MoveDirection.None
                         : Math.Abs(move.x) > Math.Abs(move.y) ? (move.x > 0 ? MoveDirection.Right : MoveDirection.Left) : (move.y > 0 ? MoveDirection.Up : MoveDirection.Down) };
                     ExecuteEvents.Execute(selected, axis, ExecuteEvents.moveHandler);
-                    if (axis.used) return;
                 }
             }
             var data = new BaseEventData(EventSystem.current);
