@@ -14,22 +14,8 @@ namespace Tests
         void Server(Action<Player> change) { lock (host.Server.State.Sync) change(P); }
         string Text(string name) => host.Find(name).GetComponent<Text>().text;
 
-        // The home screen (another area) has the characters and opens Event from its footer.
-        void OpenEvent(int coin = 0, bool played = false)
-        {
-            host.Start();
-            Server(p => { p.Coin = coin; if (played) p.EventsPlayed.Add("event_001"); });
-            var change = host.Find("ChangeSceneAsync").GetComponent<ChangeSceneAsync>();
-            change.StartCoroutine(MyWebRequest.Post("character/get", MyWebRequest.ErrorDialogType.OK_RETRY));
-            host.Settle();
-            Go("Event");
-        }
-
-        void Go(string scene)
-        {
-            host.Find("ChangeSceneAsync").GetComponent<ChangeSceneAsync>().LoadSceneAsync(scene);
-            host.Settle();
-        }
+        // A new player's first run, then Event from the footer.
+        void OpenEvent(int coin = 0, bool played = false) => FirstRun(p => { p.Coin = coin; if (played) p.EventsPlayed.Add("event_001"); }, "EventButton");
 
         // Joined, prologue read, the first character's route chosen.
         void OnEventMain(int coin = 0)
@@ -87,7 +73,7 @@ namespace Tests
             Assert.Equal("EventRoute", host.SceneName);
             Assert.Contains("event_001_pro_01", P.Event.Read);
             Assert.Null(host.Find("Tab3"));   // no route of the third character in this event
-            Go("Event");
+            host.Tap("EventButton");
             Assert.Equal("參加中：離結束還有2日23小時", Text("Limit"));
             host.Tap("JoiningButton");   // no route chosen yet: back to the routes
             Assert.Equal("EventRoute", host.SceneName);
@@ -125,6 +111,9 @@ namespace Tests
             Assert.Equal("EventMain", host.SceneName);
             Assert.Equal(50, P.Event.Stories[Route1].StoryPoint);
             host.Tap("FAQButton");
+            Assert.Equal("What is an event", Text("List/whatIsAnEvent/Title"));
+            host.Tap("aboutTheEventBenefit");
+            Assert.Equal("About the event benefit", Text("PopUpText"));
             host.Tap("BackButton");
             Assert.Equal("EventMain", host.SceneName);
             host.Tap("NextButton");

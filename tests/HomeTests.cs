@@ -41,14 +41,6 @@ namespace Tests
             Assert.Equal("MyPage", host.SceneName);
         }
 
-        // What another scene's button does: ChangeSceneAsync.LoadSceneAsync.
-        void Load(string scene)
-        {
-            UnityEngine.Object.FindObjectOfType<ChangeSceneAsync>().LoadSceneAsync(scene);
-            host.Settle();
-            Assert.Equal(scene, host.SceneName);
-        }
-
         [Fact]
         public void TopLeadsIntoTheHomeScreenWithThePlayersData()
         {
@@ -188,13 +180,13 @@ namespace Tests
             Assert.Equal("Display bug fixed", host.Find("NewsScroll").GetComponentInChildren<Text>().text.Split('\n')[0]);
 
             // Back on the home screen the forced notice is not shown again.
-            Load("Menu");
-            Load("MyPage");
+            host.Tap("MenuButton");
+            host.Tap("MyPageButton");
             Assert.False(On("NewsViewCanvas"));
         }
 
         [Fact]
-        public void HelpFaqAndEventFaqOpenTheirTexts()
+        public void HelpAndFaqOpenTheirTexts()
         {
             AtMyPage();
             host.Tap("MenuButton");
@@ -210,10 +202,6 @@ namespace Tests
             host.Tap("FAQButton");
             host.Tap("aboutGacha");
             Assert.Equal("About gacha", Text("PopUpTitle"));
-            Load("EventFAQ");
-            Assert.Equal("What is an event", Text("List/whatIsAnEvent/Title"));
-            host.Tap("aboutTheEventBenefit");
-            Assert.Equal("About the event benefit", Text("PopUpText"));
         }
 
         [Fact]
@@ -238,14 +226,14 @@ namespace Tests
         {
             AtMyPage();
             Server(s => P.CoinFragments = 4);
-            Load("FREE");
+            host.Tap("FREEButton");
             host.Tap("WatchButton");
             Assert.Equal((1, 0), (P.Coin, P.CoinFragments));
             Assert.True(On("PopUp_L") && !On("PopUp_SS"));
             Assert.Equal(("0", "1"), (Text("PopUp_L/Left"), Text("PopUp_L/Right")));
 
-            Load("Menu");
-            Load("FREE");
+            host.Tap("MenuButton");
+            host.Tap("FREEButton");
             Assert.Equal("cm_chara_01_cooltime", AudioManager.voicename);
             Assert.False(On("WatchButton"));
             Assert.True(On("TimeFrame"));
@@ -342,7 +330,9 @@ namespace Tests
         public void ChoosingARouteCharacterSavesItAndStartsItsStory()
         {
             AtMyPage();
-            Load("SelectCharacter");
+            // Nothing here leads a player past the prologue back to SelectCharacter: the scene change a screen's button would make.
+            UnityEngine.Object.FindObjectOfType<ChangeSceneAsync>().LoadSceneAsync("SelectCharacter");
+            host.Settle();
             host.Tap("CloseButton");   // the first visit's notice
             host.Tap("Chara2");
             host.Tap("YesButton");

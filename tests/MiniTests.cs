@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,30 +7,15 @@ namespace Tests
 {
     public class MiniTests : HostTest
     {
-        // Past the start, then on as from MyPage: the way there posts character/get and user/status
-        // (Stopover), then a MyPage button opens the scene. state changes the server's player first.
+        // A new player's first run, then MyPage's menu opens the scene; state changes the server's player first.
         void Go(string scene, System.Action<GameServer.Player> state = null)
         {
-            host.Start();
-            FromMyPage(scene, state);
-        }
-
-        void FromMyPage(string scene, System.Action<GameServer.Player> state = null)
-        {
-            if (state != null) lock (host.Server.State.Sync) state(Player);
-            Change().StartCoroutine(MyPageData());
-            host.Settle();
+            FirstRun(state);
             Load(scene);
         }
 
-        static IEnumerator MyPageData()
-        {
-            yield return MyWebRequest.Post("character/get", MyWebRequest.ErrorDialogType.OK_RETRY);
-            yield return MyWebRequest.Post("user/status", MyWebRequest.ErrorDialogType.OK_RETRY);
-        }
-
-        ChangeSceneAsync Change() => host.Find("ChangeSceneAsync").GetComponent<ChangeSceneAsync>();
-        void Load(string scene) { Change().LoadSceneAsync(scene); host.Settle(); }
+        // MyPage (which fetches the status), then its menu's button.
+        void Load(string scene) { foreach (string b in new[] { "MyPageButton", "MenuButton", scene + "Button" }) host.Tap(b); }
         string Text(string path) => host.Find(path).GetComponent<Text>().text;
         bool Shown(string path) => host.Find(path) != null;
         bool Interactable(string path) => host.Find(path).GetComponent<Button>().interactable;
@@ -87,14 +71,18 @@ namespace Tests
         public void EmptyGaugeOffersGemsWithoutGemsAndARefillWithThem()
         {
             Go("MiniGame");
-            NBPTMainSystem.MiniGameGaugeDec(5);
+            host.Tap("SkipButton");
+            host.Tap("Skip4");   // the whole gauge
+            host.Tap("SkipDecideButton");
+            Load("MiniGame");
             host.Tap("StartButton");
             Assert.True(Shown("POPUP_PurchaseGems"));
             Assert.NotEmpty(host.Find("POPUP_PurchaseGems").GetComponentsInChildren<PurchaseItem>());
             Assert.False(Shown("POPUP_Replenish"));
             Assert.Equal(0, Posts("minigame/get"));
 
-            FromMyPage("MiniGame", p => p.Coin = 2);
+            lock (host.Server.State.Sync) Player.Coin = 2;
+            Load("MiniGame");
             host.Tap("SkipButton");
             Assert.True(Shown("POPUP_Replenish") && !Shown("POPUP_Skip"));
             Assert.Contains("2", Text("POPUP_Replenish/Text"));
@@ -174,6 +162,8 @@ namespace Tests
             Assert.Equal("StressCheckResult", host.SceneName);
             Assert.Equal(new[] { "A", "B", "C", "D", "all" }, Player.Checks.Single().Comments.Keys.OrderBy(k => k, System.StringComparer.Ordinal));
 
+            host.Tap("CloseButton");   // the first result's notice, then the hearts earned
+            host.Tap("CloseButton");
             Load("StressCheckTop");
             host.Tap("CategoryB");
             host.Tap("StartButton");
@@ -221,12 +211,12 @@ namespace Tests
             host.Tap("CategoryTab1");
             Assert.True(Shown("Intro/intro_chara_02/New"));
             host.Tap("intro_chara_02");
-            Assert.Equal(1, Posts("user/sidestory/start"));
+            Assert.Equal(2, Posts("user/sidestory/start"));   // the first run's "The story so far", then this
             Assert.Equal("Main", host.SceneName);
             Assert.Equal("ScenarioAlbum", ADVManager.returnScene);
             Assert.True(NBPTMainSystem.isSideStoryPlay);
 
-            host.Open("ScenarioAlbum");
+            ReadStory();
             Assert.True(Shown("Intro/intro_chara_02") && !Shown("Event"));
             Assert.Equal(1, Object.FindObjectOfType<ScenarioAlbunManager>().TAB2.tabNo);
         }

@@ -95,7 +95,7 @@ namespace Tests
             host.Wait(3);
             Assert.StartsWith("Do you remember this day", TextOf("MainText"));   // from the label *still01 on
             Assert.NotNull(host.Find("UITransition/Chara/chara0"));
-            for (int i = 0; i < 3 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(3); }
+            ReadStory();
             Assert.Equal("CGmode", host.SceneName);   // at [stillreplayend]
         }
 

@@ -12,20 +12,16 @@ namespace Tests
     {
         int entered;
 
-        // The way in from the home screen: on the way to MyPage, Stopover fetches the characters and
-        // the status; MyPage's menu (or a banner) then loads the scene.
+        // A new player's first run, then MyPage (which fetches the status) and its footer's Gacha or its trade banner.
         void Enter(string scene, Action<Player> setup = null)
         {
-            host.Start();
-            lock (host.Server.State.Sync) setup?.Invoke(host.Server.State.Player);
-            var change = UnityEngine.Object.FindObjectOfType<ChangeSceneAsync>();
-            foreach (string url in new[] { "character/get", "user/status" })
+            FirstRun(setup, "MyPageButton");
+            if (scene == "Trade")
             {
-                change.StartCoroutine(MyWebRequest.Post(url, MyWebRequest.ErrorDialogType.OK_RETRY));
-                host.Settle();
+                host.Tap("Banner/Next");
+                host.Wait(1.1f);   // the slide
             }
-            change.LoadSceneAsync(scene);
-            host.Settle();
+            host.Tap(scene == "Trade" ? "Banner" : "GachaButton");
             Assert.Equal(scene, host.SceneName);
             entered = host.Server.Requests.Length;
         }
@@ -161,12 +157,11 @@ namespace Tests
             Assert.Equal(0, Posts("shopitem/get"));
         }
 
-        // A trade banner opens the scene at its character's tab and item, as the home banner does.
+        // A trade banner opens the scene at its character's tab and item.
         [Fact]
         public void TradeItemAtItsLimitOffersTheAlbum()
         {
-            NBPTMainSystem.bannerJumpCharaID = "chara_02";
-            NBPTMainSystem.bannerJumpID = "shop_004";
+            lock (host.Server.State.Sync) host.Server.State.Banners[1] = host.Server.State.Banners[1] with { Scene = "trade/shop_004/chara_02" };
             Enter("Trade", p => { p.Point = 50; p.ShopBought["shop_004"] = 3; });
             Assert.Equal(1, UnityEngine.Object.FindObjectOfType<TabManager>().tabNo);
             Assert.Equal("5個", Text("NeedPoint"));

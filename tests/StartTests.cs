@@ -28,24 +28,28 @@ namespace Tests
             Assert.Equal("Main", host.SceneName);   // the prologue is unplayed
         }
 
-        // The whole first run: the prologue, its skip, the route choice, and the first home visit's sync,
-        // which sends the player on to the story so far.
+        // The whole first run: the prologue read to its end, the route choice, and the first home visit's sync, which
+        // plays "The story so far" and then asks the name.
         [Fact]
         public void AfterThePrologueTheRouteChoiceLeadsHomeThroughTheFirstSync()
         {
             host.Start();
             host.Tap("AgreeButton");
-            for (int i = 0; i < 20 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(2); }
+            ReadStory();
             Assert.Equal("Story", host.SceneName);
             host.Tap("CloseButton");
             host.Tap("CloseButton");
-            host.Tap("SkipButton");
+            host.Tap("StartButton");
+            ReadStory();
             Assert.Equal("SelectCharacter", host.SceneName);
             host.Tap("CloseButton");
             host.Tap("Chara1");
             host.Tap("YesButton");
             Assert.Equal("Main", host.SceneName);
             Assert.Contains(host.Server.Requests, r => r.StartsWith("POST user/sidestory/start"));
+            ReadStory();
+            Assert.Equal("ChangeName", host.SceneName);
+            Assert.Contains("main_digest_01", host.Server.State.Player.SideRead);
         }
 
         [Fact]

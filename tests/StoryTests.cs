@@ -12,20 +12,17 @@ namespace Tests
         GameServer.Player Player => host.Server.State.Player;
         GameServer.StoryProgress Progress => Player.Stories[Story1];
 
-        // Registered and past the prologue and the common story (server state), then the game's own
-        // fetches of the characters and the status, as the home screen leaves them.
-        void Ready(int gems = 0, string at = null, int storyPoint = 0, int missionPoint = 0)
+        // A player's first run by taps and the next start (the first run's session stays in the prologue: Story offers its
+        // skip, a story's end goes to the route choice); the server's player (gems, the next scenarios, their points); Top,
+        // the common story skipped, the route, the day's login bonus, and Story from MyPage's footer.
+        void Ready(int gems = 0, string at = null, int storyPoint = 0, int missionPoint = 0, string birthday = null)
         {
-            host.Start();
-            host.Tap("AgreeButton");
+            FirstRun(null);
+            Restart();
             lock (host.Server.State.Sync)
             {
                 Player.Coin = gems;
-                foreach (string id in new[] { "prologue_story_1", "main_story_common" })
-                {
-                    foreach (var s in host.Server.State.Stories.First(x => x.ID == id).Scenarios) Player.Read.Add(s.ID);
-                    Player.Stories[id].Next.Clear();
-                }
+                Player.Birthday = birthday;
                 if (at != null)
                 {
                     var story = host.Server.State.Stories.First(x => x.ID == Story1).Scenarios;
@@ -35,39 +32,7 @@ namespace Tests
                 Progress.StoryPoint = storyPoint;
                 Progress.MissionPoint = missionPoint;
             }
-            NBPTMainSystem.isPrologue = false;
-            Post("character/get");
-            Post("user/status");
-        }
-
-        void Post(string url, WWWForm form = null)
-        {
-            new GameObject("request").AddComponent<MyWebRequest>().StartCoroutine(MyWebRequest.Post(url, MyWebRequest.ErrorDialogType.OK, form));
-            host.Settle();
-        }
-
-        void Gems(int n)
-        {
-            lock (host.Server.State.Sync) Player.Coin = n;
-            Post("user/status");
-        }
-
-        // A screen button's call (MyPage's story button, SelectCharacter).
-        void Go(string scene)
-        {
-            new GameObject("button").AddComponent<ChangeSceneAsync>().LoadSceneAsync(scene);
-            host.Settle();
-        }
-
-        // The story player's end: the finish record it made when it started, then Stopover.
-        void BackFromMain(int? choice = null)
-        {
-            Assert.Equal("Main", host.SceneName);
-            NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinish_Post
-            { scenarioID = NBPTMainSystem.scenarioStart.scenarioID, route = NBPTMainSystem.scenarioStart.routeChoice, choice = choice };
-            Stopover.nextScene = "Story";
-            Stopover.nowloading = true;
-            host.Open("Stopover");
+            foreach (string b in new[] { "StartButton", "SkipButton", "Chara1", "YesButton", "CloseButton", "StoryButton" }) host.Tap(b);
         }
 
         string Text(string name) => host.Find(name).GetComponent<Text>().text;
@@ -84,7 +49,6 @@ namespace Tests
         public void StorySelectShowsTheNextStoryAndPlaysIt()
         {
             Ready(at: "c1_101", storyPoint: 2, missionPoint: 3);
-            Go("Story");
             Assert.Equal("Episode 1", Text("NextStory"));
             Assert.Equal("2", Text("Trust"));
             Assert.Equal("3", Text("Point"));
@@ -112,7 +76,6 @@ namespace Tests
         public void WithoutGemsTheGemStoreOpensInstead()
         {
             Ready(at: "c1_h01,c1_n01");
-            Go("Story");
             host.Tap("ReplenishHappyButton");
             Assert.True(Shown("PurchaseGemsCanvas"));
             Assert.False(Shown("ReplenishCanvas"));
@@ -131,7 +94,6 @@ namespace Tests
         {
             Ready(gems: 2);
             NBPTMainSystem.StoryGaugeDec(5);
-            Go("Story");
             host.Tap("StartButton");
             Assert.Equal("所持鑽石：2個", Text("ReplenishText"));
             // Button n spends n gems for n gauge: more gems than held, or past the gauge's top, is refused.
@@ -150,7 +112,6 @@ namespace Tests
         public void RouteSelectOpensTheHappyRouteWithGemsSpentOnAffection()
         {
             Ready(gems: 3, at: "c1_102");
-            Go("Story");
             host.Tap("StartButton");
             Assert.Equal("StorySelectRoute", host.SceneName);
             Assert.Equal(("5", "0", "0"), (Text("RequiredHappy"), Text("RequiredNormal"), Text("Current")));
@@ -180,7 +141,6 @@ namespace Tests
         public void MissionPointsBoughtWithGemsOpenTheMissionStory()
         {
             Ready(gems: 1, at: "c1_103", missionPoint: 2);
-            Go("Story");
             host.Tap("StartButton");
             Assert.Equal("StoryMission", host.SceneName);
             Assert.Equal(("10", "2"), (Text("RequiredNormal"), Text("Current")));
@@ -205,7 +165,6 @@ namespace Tests
         public void AffectionGateOpensBeforeTheStory()
         {
             Ready(gems: 1, at: "c1_h01", storyPoint: 7);
-            Go("Story");
             host.Tap("StartButton");
             Assert.Equal("StoryMissionAffection", host.SceneName);
             Assert.Equal(("8", "7"), (Text("RequiredNormal"), Text("Current")));
@@ -224,7 +183,6 @@ namespace Tests
         public void EndingSelectStartsTheChosenEnding()
         {
             Ready(gems: 5, at: "c1_h01,c1_n01", storyPoint: 4);
-            Go("Story");
             Assert.Equal("StorySelectEnd", host.SceneName);
             Assert.Equal(("8", "0", "4"), (Text("RequiredHappy"), Text("RequiredNormal"), Text("Current")));
             Assert.True(Shown("NormalRouteButton") && Shown("ReplenishHappyButton") && !Shown("HappyRouteButton"));
@@ -242,21 +200,11 @@ namespace Tests
         [Fact]
         public void PrologueSkipFinishesTheCommonStory()
         {
-            host.Start();
-            host.Tap("AgreeButton");
-            lock (host.Server.State.Sync)
-            {
-                Player.SideRead.Add("main_digest_01");
-                foreach (var s in host.Server.State.Stories[0].Scenarios) Player.Read.Add(s.ID);
-                Player.Stories["prologue_story_1"].Next.Clear();
-            }
-            // The home screen's first sync sends a player with the common story unread to it.
-            NBPTMainSystem.isTopToMyPageFirst = true;
-            Stopover.nextScene = "MyPage";
-            host.Open("Stopover");
-            Assert.Equal("Story", host.SceneName);
+            FirstRun(null);
+            Restart();
+            host.Tap("StartButton");
+            Assert.Equal("Story", host.SceneName);   // the home screen's first sync sends a player with the common story unread to it
             Assert.Equal("New job", Text("NextStory"));
-            host.Tap("CloseButton");
             host.Tap("SkipButton");
             Assert.Equal("SelectCharacter", host.SceneName);
             Assert.Empty(Player.Stories["main_story_common"].Next);
@@ -268,10 +216,9 @@ namespace Tests
         public void BackFromMainFinishesTheStoryAndShowsTheNext()
         {
             Ready(at: "c1_102");
-            Go("Story");
             host.Tap("StartButton");
             host.Tap("NormalRouteButton");
-            BackFromMain(choice: 1);
+            ReadStory();   // its choice: the first answer
             Assert.Equal("Story", host.SceneName);
             Assert.Equal("Episode 3", Text("NextStory"));
             Assert.Contains("c1_102#1", Player.Read);
@@ -285,42 +232,18 @@ namespace Tests
         [Fact]
         public void ScenarioEndGoesOnByWhatComesNext()
         {
-            Ready(at: "c1_110");
-            lock (host.Server.State.Sync) Player.Birthday = "1990-05-07";
-            Post("user/status");
-            Go("Story");
+            Ready(at: "c1_110", birthday: "1990-05-07");
             host.Tap("StartButton");
-            BackFromMain();
+            ReadStory();
             Assert.Equal("StorySelectEnd", host.SceneName);
 
             host.Tap("NormalRouteButton");
-            BackFromMain();
+            ReadStory();
             Assert.Equal("MyPage", host.SceneName);
             Assert.Contains("The story greeted the ending", host.Screen());   // MyPage's end pop-up
             host.Tap("CloseButton");
             Assert.Contains("獲得愛心", host.Screen());   // the stress checks that now earn hearts
             host.Tap("RecoveryCloseButton");
-
-            // The prologue's last story goes on to the character choice.
-            lock (host.Server.State.Sync) Player.Stories["main_story_common"].Next = new() { "common_002" };
-            NBPTMainSystem.isPrologue = true;
-            var form = new WWWForm();
-            form.AddField("scenarioID", "common_002");
-            Post("user/scenario/start", form);
-            host.Open("Main");
-            BackFromMain();
-            Assert.Equal("SelectCharacter", host.SceneName);
-        }
-
-        [Fact]
-        public void SideStoryEndIsFinishedByItsID()
-        {
-            Ready();
-            NBPTMainSystem.isSideStoryPlay = true;
-            NBPTMainSystem.sideStoryFinish_Post.sideStoryID = "intro_chara_01";
-            Stopover.nextScene = "Story";
-            host.Open("Stopover");
-            Assert.Contains("intro_chara_01", Player.SideRead);
         }
     }
 }

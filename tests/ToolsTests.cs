@@ -72,7 +72,7 @@ namespace Tests
             Assert.EndsWith("*gouryu|\n[aicatch]\nUnsaved end.\n", CreateStoryManager.scenarioText);
 
             // The story player's way back: the editor again, with what was typed.
-            for (int i = 0; i < 10 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(3); }
+            ReadStory();
             Assert.Equal("StoryManager", host.SceneName);
             Assert.Equal("[aicatch]\nUnsaved end.", Ui<InputField>("inputfield_gouryu").text.TrimEnd('\n'));
             Assert.Equal("First day", Ui<InputField>("inputfield_title").text);
@@ -129,7 +129,7 @@ namespace Tests
             Assert.Contains("[seladd text=\"No\" target=*select01_02]\n[select]\n*select01_01|\n\nWent.\n\n[next target=*honbun02]\n", CreateStoryManager.scenarioText);
             Assert.DoesNotContain("select01_03", CreateStoryManager.scenarioText);
 
-            for (int i = 0; i < 10 && host.SceneName == "Main"; i++) { host.Tap(host.Find("SelectButton0") != null ? "SelectButton0" : "TapButton"); host.Wait(3); }
+            ReadStory();
             Assert.Equal("StoryManager", host.SceneName);
             Assert.Equal(1, Ui<Dropdown>("dropdown").value);
             Assert.Equal("x", Ui<InputField>("inputfield_honbun01Select01_Trust").text);
@@ -183,7 +183,7 @@ namespace Tests
             Assert.Equal("Main", host.SceneName);
             Assert.True(ADVManager.BoolDic["EventRoot_Scenario_Manager"]);
             Assert.StartsWith("Cold.", CreateEventRoot_Scenario_Manager.scenarioText);
-            for (int i = 0; i < 10 && host.SceneName == "Main"; i++) { host.Tap("TapButton"); host.Wait(3); }
+            ReadStory();
             Assert.Equal("EventRoute_Scenario_Manager", host.SceneName);   // the preview's way back
             Assert.Equal("Snow", Ui<InputField>("inputfield_title").text);
             Assert.False(ADVManager.BoolDic["EventRoot_Scenario_Manager"]);
