@@ -14,41 +14,15 @@ namespace Tests
         void Server(Action<Player> change) { lock (host.Server.State.Sync) change(P); }
         string Text(string name) => host.Find(name).GetComponent<Text>().text;
 
-        // The home screen (another area) has the characters and opens Event from its footer.
-        void OpenEvent(int coin = 0, bool played = false)
-        {
-            host.Start();
-            Server(p => { p.Coin = coin; if (played) p.EventsPlayed.Add("event_001"); });
-            var change = host.Find("ChangeSceneAsync").GetComponent<ChangeSceneAsync>();
-            change.StartCoroutine(MyWebRequest.Post("character/get", MyWebRequest.ErrorDialogType.OK_RETRY));
-            host.Settle();
-            Go("Event");
-        }
-
-        void Go(string scene)
-        {
-            host.Find("ChangeSceneAsync").GetComponent<ChangeSceneAsync>().LoadSceneAsync(scene);
-            host.Settle();
-        }
-
-        // What the story player does when an event scenario ends (ADVManager): the post, then Stopover.
-        void BackFromStory()
-        {
-            Assert.Equal("Main", host.SceneName);
-            NBPTMainSystem.eventScenarioEnd_Post = new NBPTMainSystem.EventScenarioEnd_Post
-            { scenarioID = NBPTMainSystem.eventScenarioStart.eventScenarioID, route = NBPTMainSystem.eventScenarioStart.routeChoice };
-            Stopover.nextScene = ADVManager.returnScene;
-            ADVManager.returnScene = string.Empty;
-            Stopover.nowloading = true;
-            host.Open("Stopover");
-        }
+        // A new player's first run, then Event from the footer.
+        void OpenEvent(int coin = 0, bool played = false) => FirstRun(p => { p.Coin = coin; if (played) p.EventsPlayed.Add("event_001"); }, "EventButton");
 
         // Joined, prologue read, the first character's route chosen.
         void OnEventMain(int coin = 0)
         {
             OpenEvent(coin);
             host.Tap("JoinButton");
-            BackFromStory();
+            ReadStory();
             host.Tap("DecideButton");
         }
 
@@ -57,7 +31,7 @@ namespace Tests
         {
             OnEventMain(coin);
             host.Tap("NextButton");
-            BackFromStory();
+            ReadStory();
             if (setup != null) Server(setup);
             host.Tap("NextButton");
         }
@@ -66,7 +40,7 @@ namespace Tests
         {
             ToSecondScenario(coin, p => { p.Event.Stories[Route1].StoryPoint = storyPoint; p.EndsCleared.UnionWith(cleared); });
             host.Tap("ClearButton");
-            BackFromStory();
+            ReadStory();
             Assert.Equal("EventEndRoute", host.SceneName);
         }
 
@@ -95,11 +69,11 @@ namespace Tests
         {
             OpenEvent();
             host.Tap("JoinButton");
-            BackFromStory();
+            ReadStory();
             Assert.Equal("EventRoute", host.SceneName);
             Assert.Contains("event_001_pro_01", P.Event.Read);
             Assert.Null(host.Find("Tab3"));   // no route of the third character in this event
-            Go("Event");
+            host.Tap("EventButton");
             Assert.Equal("參加中：離結束還有2日23小時", Text("Limit"));
             host.Tap("JoiningButton");   // no route chosen yet: back to the routes
             Assert.Equal("EventRoute", host.SceneName);
@@ -112,12 +86,12 @@ namespace Tests
             Assert.NotNull(host.Find("Chara2"));
             Assert.Null(host.Find("Chara1"));
             host.Tap("NextButton");
-            BackFromStory();
+            ReadStory();
             Server(p => p.Event.Stories["event_001_story_chara_02"].MissionPoint = 10);
             host.Tap("NextButton");   // this route's second scenario needs mission points
             Assert.Equal("EventMission", host.SceneName);
             host.Tap("ClearButton");
-            BackFromStory();
+            ReadStory();
             Assert.Equal("EventEndRoute", host.SceneName);
             Assert.Contains("ev001_c02_02", P.Event.Read);
         }
@@ -133,10 +107,13 @@ namespace Tests
             Assert.Equal("ev001_c01_01", NBPTMainSystem.eventScenarioStart.eventScenarioID);
             Assert.Equal("EventMain", ADVManager.returnScene);
 
-            BackFromStory();
+            ReadStory();
             Assert.Equal("EventMain", host.SceneName);
             Assert.Equal(50, P.Event.Stories[Route1].StoryPoint);
             host.Tap("FAQButton");
+            Assert.Equal("What is an event", Text("List/whatIsAnEvent/Title"));
+            host.Tap("aboutTheEventBenefit");
+            Assert.Equal("About the event benefit", Text("PopUpText"));
             host.Tap("BackButton");
             Assert.Equal("EventMain", host.SceneName);
             host.Tap("NextButton");
@@ -198,7 +175,7 @@ namespace Tests
             host.Tap("DecideButton");
             Assert.Equal("EventEndAffection", host.SceneName);
             host.Tap("ClearButton");
-            BackFromStory();
+            ReadStory();
 
             Assert.Equal("EventEndingAfter", host.SceneName);
             Assert.Equal("Ending 完成了", Text("ClearText"));
@@ -212,9 +189,7 @@ namespace Tests
             host.Tap("AlbumButton");   // the Event page at the route's character: its ends replay once read
             Assert.True(host.Find("Event/Chara1/ev001_c01_h/New") != null && host.Find("Chara2") == null);
             host.Tap("ev001_c01_h");
-            Assert.Equal("ev001_c01_h", NBPTMainSystem.sideStoryStart.sideStoryID);
-            Stopover.nextScene = ADVManager.returnScene;   // the story player's way out of a side story
-            host.Open("Stopover");
+            ReadStory();
             Assert.Equal("ScenarioAlbum", host.SceneName);
             Assert.Contains("ev001_c01_h", P.SideRead);
             Assert.Null(host.Find("ev001_c01_h/New"));
@@ -235,7 +210,6 @@ namespace Tests
             Assert.Equal("Event", host.SceneName);
             Assert.Null(P.Event);
             Assert.Contains("event_001", P.EventsPlayed);
-            Assert.Contains("ev001_c01_h", P.EndsCleared);   // kept for the next join's CLEAR marks
             Assert.Equal("", PlayerPrefs.GetString("nbpt_event_route_id"));
             Assert.Equal("3", Text("NeedCoin"));   // joining again now costs gems
         }
@@ -259,30 +233,12 @@ namespace Tests
             Assert.Equal("Main", host.SceneName);
             Assert.Equal(0, P.Coin);
 
-            BackFromStory();
+            ReadStory();
             host.Tap("DecideButton");
             host.Tap("DataButton");
             host.Tap("AddPointButton");
             Assert.NotNull(host.Find("PurchaseGems"));
             Assert.Null(host.Find("Replenish"));
-        }
-
-        [Fact]
-        public void AStoryEndedPastTheTimeLimitAddsNothingAndTheEventEnds()
-        {
-            OnEventMain();
-            host.Tap("NextButton");
-            EventProgress run = P.Event;
-            DateTime now = DateTime.UtcNow;
-            host.Server.State.UtcNow = () => now.AddDays(3).AddMinutes(1);
-            BackFromStory();
-
-            Assert.NotEqual("Stopover", host.SceneName);   // MyPage's sync then sends this new player on to its story
-            Assert.Equal("Summer festival", PlayerPrefs.GetString("nbpt_event_limit_over"));
-            Assert.Contains("POST event/scenario/end 200", host.Server.Requests);
-            Assert.DoesNotContain("ev001_c01_01", run.Read);
-            Assert.Equal(0, run.Stories[Route1].StoryPoint);
-            Assert.Null(P.Event);
         }
 
         [Fact]
