@@ -131,7 +131,9 @@ namespace Host
             go.AddComponent<Image>();
             var field = go.AddComponent<InputFieldCustom>();
             field.textComponent = Label("Text", go);
-            Obj("Scrollbar", go).AddComponent<Scrollbar>().onValueChanged.AddPersistentListener(field, "ScrollUpdate");   // the text follows the scrollbar
+            var bar = Obj("Scrollbar", go).AddComponent<Scrollbar>();
+            bar.value = 1;   // at the top, where the text starts
+            bar.onValueChanged.AddPersistentListener(field, "ScrollUpdate");   // the text follows the scrollbar
             field.onValueChanged.AddPersistentListener(field, "ScrollListPreUpdate");   // the line list follows the text as it changes
             return field;
         }
