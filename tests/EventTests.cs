@@ -188,6 +188,7 @@ namespace Tests
             host.Tap("NextButton");
             host.Tap("AlbumButton");   // the Event page at the route's character: its ends replay once read
             Assert.True(host.Find("Event/Chara1/ev001_c01_h/New") != null && host.Find("Chara2") == null);
+            Assert.Equal(0, ScenarioAlbunManager.retTab1No + ScenarioAlbunManager.retTab2No);   // used: the next visit opens the first tab
             host.Tap("ev001_c01_h");
             ReadStory();
             Assert.Equal("ScenarioAlbum", host.SceneName);

@@ -75,11 +75,14 @@ namespace Tests
             Assert.Equal("Trade", host.SceneName);
             Assert.Equal(0, UnityEngine.Object.FindObjectOfType<TabManager>().tabNo);   // chara_01's tab
 
-            Stopover.nextScene = "MyPage";   // as SelectCharacter comes back
-            int before = host.Server.Requests.Length;
-            host.Open("Stopover");
+            // An event story read past the event's time: Stopover ends the event and goes on to MyPage, a later visit.
+            host.Tap("EventButton");
+            host.Tap("JoinButton");
+            host.MoveServerClock(3 * 1440 + 1);
+            ReadStory();
             Assert.Equal("MyPage", host.SceneName);
-            Assert.Equal(new[] { "POST user/status 200" }, host.Server.Requests.Skip(before).Where(r => r != "POST time/get 200"));
+            Assert.Equal(new[] { "POST event/end 200", "POST time/get 200", "POST user/status 200" }, host.Server.Requests.TakeLast(3));
+            host.Tap("CloseButton");   // the event's end notice
             host.Tap("EventBanner");
             Assert.Equal("Event", host.SceneName);
         }
@@ -157,7 +160,7 @@ namespace Tests
             host.Tap("StartButton");
             host.Tap("CloseButton");
             Assert.Equal("Display bug fixed", Text("InfoTitle"));
-            host.Find("DontDisplay").GetComponent<Toggle>().isOn = true;
+            host.Tap("DontDisplay");
             host.Tap("CloseNewsView");
             Assert.False(On("NewsViewCanvas"));
             Assert.Equal(1, PlayerPrefs.GetInt("nbpt_info_id_2"));
@@ -274,10 +277,8 @@ namespace Tests
             Assert.Equal("ChangeName", host.SceneName);
         }
 
-        void Pick(string dropdown, int index) => host.Find(dropdown).GetComponent<Dropdown>().value = index;
-
         [Fact]
-        public void AfterStoryTenOfStageOneTheBirthdayIsAskedThenTheStoryGoesOn()
+        public void AfterStoryTenOfStageOneTheBirthdayIsAskedWithLeapYearDaysThenTheStoryGoesOn()
         {
             Returning();
             Server(s => P.Stories["main_story_chara_1"].Next = new() { "c1_110" });   // as after nine plays
@@ -291,39 +292,27 @@ namespace Tests
             Assert.DoesNotContain(P.Read, x => x == "c1_110");
 
             host.Tap("CloseButton");
-            Pick("DropdownYear", 1990 - 1919);
-            Pick("DropdownMonth", 5);
-            Pick("DropdownDay", 7);
+            int Days() => host.Find("DropdownDay").GetComponent<Dropdown>().options.Count - 1;
+            Assert.Equal(DateTime.Now.Year - 1920, host.Find("DropdownYear").GetComponent<Dropdown>().options.Count - 1);
+            host.Type("DropdownYear", "2000年");
+            Assert.Equal(0, Days());
+            host.Type("DropdownMonth", "2月");
+            Assert.Equal(29, Days());
+            host.Type("DropdownYear", "1999年");
+            Assert.Equal(28, Days());
+            host.Type("DropdownMonth", "4月");
+            Assert.Equal(30, Days());
+            host.Wait(0.1f);
+            Assert.False(host.Find("DecideButton").GetComponent<Button>().interactable);
+            host.Type("DropdownYear", "1990年");
+            host.Type("DropdownMonth", "5月");
+            host.Type("DropdownDay", "7日");
             host.Wait(0.1f);
             host.Tap("DecideButton");
             Assert.Equal("1990-05-07", P.Birthday);
             Assert.Equal("StorySelectEnd", host.SceneName);   // the endings come next
             Assert.Contains("c1_110", P.Read);
             Assert.Equal(4, NBPTMainSystem.storyGauge);
-        }
-
-        [Fact]
-        public void BirthdayDaysFollowTheMonthAndLeapYears()
-        {
-            AtMyPage();
-            Stopover.nextScene = "BirthDayRegist";
-            host.Open("Stopover");
-            host.Tap("CloseButton");
-            int Days() => host.Find("DropdownDay").GetComponent<Dropdown>().options.Count - 1;
-            Assert.Equal(DateTime.Now.Year - 1920, host.Find("DropdownYear").GetComponent<Dropdown>().options.Count - 1);
-            Pick("DropdownYear", 2000 - 1919);
-            Assert.Equal(0, Days());
-            Pick("DropdownMonth", 2);
-            Assert.Equal(29, Days());
-            Pick("DropdownYear", 1999 - 1919);
-            Assert.Equal(28, Days());
-            Pick("DropdownMonth", 4);
-            Assert.Equal(30, Days());
-            host.Wait(0.1f);
-            Assert.False(host.Find("DecideButton").GetComponent<Button>().interactable);
-            Pick("DropdownDay", 30);
-            host.Wait(0.1f);
-            Assert.True(host.Find("DecideButton").GetComponent<Button>().interactable);
         }
 
         [Fact]

@@ -15,14 +15,13 @@ namespace Tests
         public MainTests() { UnityEngine.Debug.Sink = log.Add; }
         void IDisposable.Dispose() { UnityEngine.Debug.Sink = Console.WriteLine; Dispose(); }
 
-        // A scenario reached as the replay room and the script tools reach it: ADVManager.scenario set, Main through Stopover.
-        void Open(string scenario = "advtest")
+        // advtest as the first story in the device's scenario folder, which a second start (the prologue unplayed) plays in Main.
+        void Open()
         {
+            File.WriteAllText(Path.Combine(host.DataFolder, ADVManager.scenario), Resources.Load<TextAsset>("scenario/advtest").text);
             host.Start();
             lock (host.Server.State.Sync) host.Server.State.Player.FirstName = "Aki";
-            ADVManager.scenario = scenario;
-            Stopover.nextScene = "Main";
-            host.Open("Stopover");
+            Restart();
             host.Wait(3);
         }
 
@@ -64,7 +63,7 @@ namespace Tests
             host.Tap("SelectButton0");
             host.Wait(3);
             Assert.Equal("Ren: Let's walk.", Line);
-            Assert.Equal(1, ADVManager.AlreadyRead_Select[ADVManager.ScenarioID["advtest"] + "_*walk"]);
+            Assert.Equal(1, ADVManager.AlreadyRead_Select[ADVManager.ScenarioID[ADVManager.scenario] + "_*walk"]);
             Assert.Null(host.Find("Select0"));
             Next();
             Assert.Equal(": The end.", Line);
@@ -126,11 +125,18 @@ namespace Tests
             host.Tap("MenuButton");
             Assert.NotNull(host.Find("SystemMenu/SystemMenuPanel/TitleButton"));
             Assert.False(MessageWindow.show);
+            // The config's skip mode (its System tab's fourth row) on and kept: skip unread text too; then the menu closed.
+            host.Tap("ConfigButton");
+            host.Wait(0.5f);
+            foreach (string k in new[] { "Right Shoulder", "Vertical=-1", "Vertical=-1", "Vertical=-1", "Horizontal=-1", "Circle" }) host.Press(k);
+            host.Tap("YesButton");
+            host.Wait(0.5f);
+            host.Press("Cross");
+            host.Wait(0.5f);
             host.Press("Cross");
             Assert.Null(host.Find("SystemMenuPanel"));
             Assert.True(MessageWindow.active);
 
-            ADVManager.forceskip = true;   // the config screen's skip mode: skip unread text too
             host.Tap("SkipButton");
             host.Wait(1);
             Assert.True(ADVManager.skip);
@@ -241,26 +247,6 @@ namespace Tests
             host.Tap("YesButton");
             host.Wait(3);
             Assert.Equal(": Where?", Line);
-            NoErrors();
-        }
-
-        [Fact]
-        public void ReplayModeReturnsToTheReplayRoomOnReplayend()
-        {
-            ADVManager.isNormalPlay = false;   // as SceneReplayRoom.ReplayStart sets it
-            ADVManager.replayLabel = "*choice|";
-            ADVManager.initbacklog = true;
-            Open();
-            Assert.Equal("Ren: Where shall we go?", Line);
-            host.Press("Left Shoulder");
-            Assert.Null(host.Find("YesButton"));   // no quick save in a replay
-            Next();
-            host.Tap("SelectButton1");
-            host.Wait(3);
-            Assert.Equal("Ren: Let's stay.", Line);
-            Next(2);
-            Assert.Equal("SceneReplayRoom", host.SceneName);
-            Assert.DoesNotContain("POST user/scenario/finish 200", host.Server.Requests);
             NoErrors();
         }
     }

@@ -195,14 +195,11 @@ namespace Tests
         }
 
         [Fact]
-        public void ScenarioAlbumOpensTheCallersTabReplaysAndComesBackToItsTab()
+        public void ScenarioAlbumReplaysAndComesBackToItsTabs()
         {
-            ScenarioAlbunManager.retTab1No = 2;
-            ScenarioAlbunManager.retTab2No = 1;
             Go("ScenarioAlbum");
-            Assert.True(Shown("Event/Chara2/ev001_c02_h") && !Shown("Chara1") && !Shown("Intro"));
-            Assert.Equal(0, ScenarioAlbunManager.retTab1No + ScenarioAlbunManager.retTab2No);
-
+            host.Tap("CategoryTab2");
+            host.Tap("CharaTab1");
             host.Tap("CategoryTab1");
             Assert.True(Shown("Intro/intro_chara_02/New"));
             host.Tap("intro_chara_02");
@@ -241,9 +238,10 @@ namespace Tests
             Assert.Contains("voice_chara_01_01", Player.VoicesListened);
             Assert.Equal("voice_chara_01_01", AudioManager.voicename);
             Assert.False(Shown(list + "VoiceFrame(Clone)/Button/Icon") || Shown("CharaTabs/CharaTab0/Icon"));
-            AudioManager.voicename = null;
+            host.Wait(1.5f);   // the line played to its end
+            Assert.False(AudioManager.Instance.GetVoiceisPlay(0));
             host.Tap(list + "VoiceFrame(Clone)/Button");
-            Assert.Equal("voice_chara_01_01", AudioManager.voicename);
+            Assert.True(AudioManager.Instance.GetVoiceisPlay(0));
             Assert.Equal(1, Posts("user/albumvoice/listen"));
 
             host.Tap(list + "LockedVoiceFrame(Clone)/Button");

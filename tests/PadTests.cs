@@ -217,9 +217,12 @@ namespace Tests
             Assert.Equal(("pad_replay", false), (ADVManager.scenario, ADVManager.isNormalPlay));
             host.Wait(3);
             Assert.StartsWith("Scene 1, ", TextOf("MainText"));   // from the label *replay_01 on
+            Pad("Left Shoulder");
+            Assert.Null(host.Find("YesButton"));   // no quick save in a replay
             host.Tap("TapButton");
             host.Wait(3);
             Assert.Equal("SceneReplayRoom", host.SceneName);   // at [replayend]
+            Assert.DoesNotContain("POST user/scenario/finish 200", host.Server.Requests);
 
             host.Tap("PageR");
             Assert.Equal(("Scene 19", "", false), (Caption("bt01"), Caption("bt03"), host.Find("bt03").GetComponent<Button>().interactable));
@@ -262,23 +265,25 @@ namespace Tests
             Assert.Equal("らんたん", NameInput.name);
         }
 
-        // The story player on a scenario, reached through Stopover as the replay room reaches it.
-        void OpenMain()
-        {
-            ADVManager.scenario = "advtest";
-            Stopover.nextScene = "Main";
-            host.Open("Stopover");
-            host.Wait(3);
-        }
-
         // The story player's menu button (ADVManager.Button_SystemMenuShow).
         void OpenMenu() => host.Tap("MenuButton");
+
+        // In a replay, after a line: its menu's way back, asked.
+        void BackToTheRoom()
+        {
+            host.Wait(3);
+            OpenMenu();
+            host.Tap("ReplayRoomButton");
+            host.Tap("YesButton");
+            host.Wait(0.5f);
+        }
 
         [Fact]
         public void SystemMenuOpensClosesOpensConfigAndGoesBackToTheTitleAfterAsking()
         {
             host.Start();
-            OpenMain();
+            host.Tap("AgreeButton");   // the prologue
+            host.Wait(3);
             OpenMenu();
             Assert.NotNull(host.Find("TextBOX_ON"));
             Pad("Cross");
@@ -308,21 +313,20 @@ namespace Tests
         [Fact]
         public void SystemMenuInAReplayGoesBackToTheReplayRoomOrFromAStillReplayToTheGallery()
         {
-            host.Start();
-            ADVManager.isNormalPlay = false;
-            OpenMain();
-            OpenMenu();
-            host.Tap("ReplayRoomButton");
-            host.Tap("YesButton");
-            host.Wait(0.5f);
+            ADVManager.AlreadyRead_Scenario["*replay_01"] = 1;
+            ADVManager.AlreadyRead_CG["cg_01"] = 1;
+            Open("SceneReplayRoom");
+            Pad("Circle");
+            BackToTheRoom();
             Assert.Equal("SceneReplayRoom", host.SceneName);
 
-            ADVManager.isStillRePlay = true;
-            OpenMain();
-            OpenMenu();
-            host.Tap("ReplayRoomButton");
+            host.Open("CGmode");
+            host.Wait(1);
+            Pad("Circle");
+            host.Wait(1.5f);
+            Pad("Triangle");
             host.Tap("YesButton");
-            host.Wait(0.5f);
+            BackToTheRoom();
             Assert.Equal(("CGmode", false), (host.SceneName, ADVManager.isStillRePlay));
         }
 

@@ -14,8 +14,9 @@ namespace Tests
 
         // A player's first run by taps and the next start (the first run's session stays in the prologue: Story offers its
         // skip, a story's end goes to the route choice); the server's player (gems, the next scenarios, their points); Top,
-        // the common story skipped, the route, the day's login bonus, and Story from MyPage's footer.
-        void Ready(int gems = 0, string at = null, int storyPoint = 0, int missionPoint = 0, string birthday = null)
+        // the common story skipped, the route, the day's login bonus, and Story from MyPage's footer. With a cost of 5 (the
+        // server's), the story at `at` is read through: the game spends the whole story gauge.
+        void Ready(int gems = 0, string at = null, int storyPoint = 0, int missionPoint = 0, string birthday = null, int cost = 1)
         {
             FirstRun(null);
             Restart();
@@ -28,11 +29,16 @@ namespace Tests
                     var story = host.Server.State.Stories.First(x => x.ID == Story1).Scenarios;
                     foreach (var s in story.TakeWhile(s => !at.Split(',').Contains(s.ID))) Player.Read.Add(s.ID);
                     Progress.Next = at.Split(',').ToList();
+                    int i = story.FindIndex(s => s.ID == at);
+                    if (i >= 0) story[i] = story[i] with { Ticket = cost };
                 }
                 Progress.StoryPoint = storyPoint;
                 Progress.MissionPoint = missionPoint;
             }
             foreach (string b in new[] { "StartButton", "SkipButton", "Chara1", "YesButton", "CloseButton", "StoryButton" }) host.Tap(b);
+            if (cost == 1) return;
+            host.Tap("StartButton");
+            ReadStory();
         }
 
         string Text(string name) => host.Find(name).GetComponent<Text>().text;
@@ -75,14 +81,13 @@ namespace Tests
         [Fact]
         public void WithoutGemsTheGemStoreOpensInstead()
         {
-            Ready(at: "c1_h01,c1_n01");
+            Ready(at: "c1_110", birthday: "1990-05-07", cost: 5);
             host.Tap("ReplenishHappyButton");
             Assert.True(Shown("PurchaseGemsCanvas"));
             Assert.False(Shown("ReplenishCanvas"));
             Assert.Equal(4, host.Find("PurchaseGemsCanvas").GetComponentsInChildren<PurchaseItem>().Length);
             host.Tap("PurchaseGemsCanvas/CloseButton");
 
-            NBPTMainSystem.StoryGaugeDec(5);
             host.Tap("NormalRouteButton");
             Assert.Equal("StorySelectEnd", host.SceneName);
             Assert.True(Shown("PurchaseGemsCanvas"));
@@ -92,8 +97,7 @@ namespace Tests
         [Fact]
         public void GemsRefillTheStoryGauge()
         {
-            Ready(gems: 2);
-            NBPTMainSystem.StoryGaugeDec(5);
+            Ready(gems: 2, at: "c1_104", cost: 5);
             host.Tap("StartButton");
             Assert.Equal("所持鑽石：2個", Text("ReplenishText"));
             // Button n spends n gems for n gauge: more gems than held, or past the gauge's top, is refused.
