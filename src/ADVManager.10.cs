@@ -1169,6 +1169,7 @@ public partial class ADVManager : MonoBehaviour
 						}
 						StateInitScenarioList.Add (JsonMapper.ToJson (tempBustUpInitScenarioList));
 
+						StateInitScenarioList.Add (stagetime);
 						StateInitScenarioList.Add (loadbg);
 						StateInitScenarioList.Add (loadcg);
 						StateInitScenarioList.Add (loadbgmConvert);
@@ -2311,7 +2312,7 @@ public partial class ADVManager : MonoBehaviour
 						}
 					}
 
-					if (chara_names [i] == windowface) {
+					if (charaPrefab.name == windowface) {
 						charaPrefab.transform.SetParent (_windowCharaLayer.transform, false);
 					} else {
 						charaPrefab.transform.SetParent (_CharaLayer.transform, false);
