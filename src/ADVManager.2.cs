@@ -282,8 +282,8 @@ public partial class ADVManager : MonoBehaviour
                 {
 					// The name is cut out of the tag step by step. With [macro name="foo"],
 					// splitting on '=' gives "\"foo\"]", and cutting at ' ' and ']' leaves
-					// "\"foo\"". Splitting that on '"' puts an empty string first, so a quoted
-					// name comes out empty and only an unquoted name=foo matches.
+					// "\"foo\"". The outer quotes are trimmed before splitting on '"', so both a
+					// quoted name and an unquoted name=foo match.
 					int length = line.IndexOf("name=");
 					str = line.Substring(length, line.Length - length);
 					split = str.Split('=');
@@ -292,7 +292,7 @@ public partial class ADVManager : MonoBehaviour
 					str = split[0];
 					split = str.Split(']');
 					str = split[0];
-					split = str.Split('"');
+					split = str.Trim('"').Split('"');
 					str = split[0];
 
 					if (str == macro)
