@@ -129,14 +129,14 @@ public partial class ADVManager : MonoBehaviour {
                      // スキップの場合は
                      string bodyFile = GetBustUpFileName (i);
                      string faceFile = GetBustUpFaceFileName (i);
-                     if (bodyFile != null) {
+                     if (bodyFile != null && Path.GetExtension (bodyFile).ToUpper () == ".PREFAB") {
                         // With no face file given, the face name is derived from the body:
                         // "a.prefab" becomes "a_face.prefab".
                         if (faceFile == null || faceFile == string.Empty) {
                            faceFile = Path.GetFileNameWithoutExtension (bodyFile) + "_face" + Path.GetExtension (bodyFile);
                         }
-                        // Only prefab files are handled in this branch; for any other extension
-                        // newChara stays null and the SetParent call below throws.
+                        // Only prefab files reach this branch; any other extension uses the
+                        // preloaded objects in the else branch below.
                         if (Path.GetExtension (bodyFile).ToUpper () == ".PREFAB") {
                            GameObject bodyPrefab = null;
                            GameObject facePrefab = null;
