@@ -186,6 +186,7 @@ public partial class ADVManager : MonoBehaviour
                 }
                 backup = string.Empty;
                 splitlines = null;
+                macro_change = false;
 
                 // A hide option, matched as a whole word followed by a space or "]", clears the
                 // record so the next appearance reloads.
@@ -397,7 +398,10 @@ public partial class ADVManager : MonoBehaviour
                             changeobj.face_range = facestate.face;
                             obj2.transform.Find("cheek").GetComponent<ChangeCheek>().cheek_range = facestate.cheek;
 
-                            obj2.transform.SetParent(obj.transform.Find("base").transform, false);
+                            if (obj != null)
+                            {
+                                obj2.transform.SetParent(obj.transform.Find("base").transform, false);
+                            }
                         }
                         obj2.SetActive(false);
                         PreLoadCharaFaceObjectList[i].Add(obj2);
