@@ -91,6 +91,11 @@ public class AlphaMotion : MonoBehaviour
         SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
+    void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     void OnDisable()
     {
         //Disable時にAnimationEnd切ってあげないと画面戻った時とかにAnimationがとまる
@@ -150,11 +155,12 @@ public class AlphaMotion : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Disabling does not stop this Update. The rest of the method still runs this frame, and
-        // OnDisable clears the stop flag again.
+        // Disabling does not stop this Update, so it returns here. OnDisable clears the stop flag
+        // again.
         if (animationend && endDisable)
         {
             this.enabled = false;
+            return;
         }
 
         // Delay counts frames since the last enable. Fading starts on the frame where
