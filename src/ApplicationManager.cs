@@ -119,7 +119,7 @@ public class ApplicationManager : MonoBehaviour
         int hour = int.Parse(NBPTMainSystem.timeGet.time.date.Split(' ')[1].Split(':')[0]);
         int minute = int.Parse(NBPTMainSystem.timeGet.time.date.Split(' ')[1].Split(':')[1]);
         // Seconds may carry a fraction, e.g. "07.5" becomes 7.
-        int second = (int)float.Parse(NBPTMainSystem.timeGet.time.date.Split(' ')[1].Split(':')[2]);
+        int second = (int)float.Parse(NBPTMainSystem.timeGet.time.date.Split(' ')[1].Split(':')[2], System.Globalization.CultureInfo.InvariantCulture);
         DateTime serverTime = new DateTime(year, month, date, hour, minute, second);
         // Compared as UTC, so the server string is assumed to be UTC too.
         DateTime deviceTime = DateTimeOffset.Now.UtcDateTime;
