@@ -544,7 +544,6 @@ public class AudioManager : MonoBehaviour
 				voiceArray[channel].volume = 1.0f;
 				voiceArray[channel].clip = www.GetAudioClip();
 				voiceArray[channel].outputAudioMixerGroup = AudioManager.Mixer.FindMatchingGroups(Mixer)[0];
-				voiceArray[channel].Play();
 				voicename = voicedata;
 				www.Dispose();
 				yield break;
@@ -589,8 +588,8 @@ public class AudioManager : MonoBehaviour
 	public IEnumerator PlayVoice(int channel = 0){
 		voiceArray[channel].Play();
 		// Playback start can lag a frame, so callers that yield on this resume only once time has
-		// moved past 0.
-		while (voiceArray[channel].time == 0.0f) {
+		// moved past 0, or once the voice is stopped or paused.
+		while (voiceArray[channel].isPlaying && voiceArray[channel].time == 0.0f) {
 			yield return null;
 		}
 	}
@@ -714,9 +713,9 @@ public class AudioManager : MonoBehaviour
 		
 		voicename = voicedata;
 
-        // Returns only once audio has actually started, so callers waiting on this coroutine can
-        // sync to the voice.
-        while (voiceArray[channel].time == 0.0f)
+        // Returns only once audio has actually started, or has been stopped or paused, so callers
+        // waiting on this coroutine can sync to the voice.
+        while (voiceArray[channel].isPlaying && voiceArray[channel].time == 0.0f)
         {
             yield return null;
         }
