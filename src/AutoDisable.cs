@@ -43,6 +43,8 @@ public class AutoDisable : MonoBehaviour
         if (framecount >= time / 1000f * Application.targetFrameRate)
         {
             gameObject.SetActive(false);
+            countstart = false;
+            framecount = 0;
         }
         if (countstart)
         {
