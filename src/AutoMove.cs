@@ -268,7 +268,7 @@ public class AutoMove : MonoBehaviour
 		}else{
             // loopDelayCount goes up once per finished leg; once it reaches loopDelayTiming the
             // loop pause starts.
-            if (loopDelayCount >= loopDelayTiming)
+            if (isLoopDelay && loopDelayCount >= loopDelayTiming)
             {
                 isLoopDelaying = true;
             }
@@ -457,11 +457,11 @@ public class AutoMove : MonoBehaviour
             {
                 if (calculationFrameRate)
                 {
-                    transform.SetLocalPosition(Mathf.SmoothDamp(endposx, transform.localPosition.x, ref xVelocity, 0.25f * time / 60), Mathf.SmoothDamp(endposy, transform.localPosition.y, ref yVelocity, 0.25f * time / 60), transform.localPosition.z); //コントローラーキャラみたいな動き
+                    transform.SetLocalPosition(Mathf.SmoothDamp(transform.localPosition.x, initpos.x, ref xVelocity, 0.25f * time / 60), Mathf.SmoothDamp(transform.localPosition.y, initpos.y, ref yVelocity, 0.25f * time / 60), transform.localPosition.z); //コントローラーキャラみたいな動き
                 }
                 else
                 {
-                    transform.SetLocalPosition(Mathf.SmoothDamp(endposx, transform.localPosition.x, ref xVelocity, 0.25f * time / 1000), Mathf.SmoothDamp(endposy, transform.localPosition.y, ref yVelocity, 0.25f * time / 1000), transform.localPosition.z); //コントローラーキャラみたいな動き
+                    transform.SetLocalPosition(Mathf.SmoothDamp(transform.localPosition.x, initpos.x, ref xVelocity, 0.25f * time / 1000), Mathf.SmoothDamp(transform.localPosition.y, initpos.y, ref yVelocity, 0.25f * time / 1000), transform.localPosition.z); //コントローラーキャラみたいな動き
                 }
             }
             else
@@ -661,6 +661,7 @@ public class AutoMove : MonoBehaviour
     public void StartAutoMove(Vector3 vec)
     {
         moveposend = false;
+        _reverse = false;
         framecount = 0;
         transform.localPosition = vec;
         initpos = vec;
