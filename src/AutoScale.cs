@@ -92,9 +92,12 @@ public class AutoScale : MonoBehaviour
     }
     void OnDisable()
     {
-        // Clearing this on disable lets scaling run again on the next enable even when
-        // noStartScale is set, without step values being recomputed.
-        changescaleend = false;
+        // Clearing this on disable lets scaling run again on the next enable; with
+        // noStartScale it is kept, so only scaling begun by StartAutoScale carries on.
+        if (!noStartScale)
+        {
+            changescaleend = false;
+        }
     }
 
     void OnEnable()
