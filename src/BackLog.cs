@@ -35,6 +35,10 @@ public class BackLog : MonoBehaviour
         List<string> messageList = advmanager.GetBackLogText();
         List<string> nameList = advmanager.GetBackLogName();
         List<string[]> voiceList = advmanager.GetBackLogVoice();
+        foreach (Transform child in root.transform)
+        {
+            Destroy(child.gameObject);
+        }
         // nameList and voiceList must be at least as long as messageList, and each voiceList entry
         // needs an element 0.
         for (int i = 0; i < messageList.Count; i++)
