@@ -72,6 +72,7 @@ namespace Host
                 {
                     panels[i] = Btn("BackLogPanel" + i, log).gameObject;
                     Add<BackLogOnMoveAction>(panels[i], ("advmanager", adv), ("top", i == 0), ("bottom", i == 2));
+                    Add<BypassButtonEvent>(panels[i], ("target", Obj("BackLogFocus" + i, log).AddComponent<Button>()));
                     Label("BackName", panels[i]);
                     Label("BackMessage", panels[i]);
                     Obj("Voice", panels[i], false);

@@ -50,7 +50,8 @@ public class BackLogOnMoveAction : MonoBehaviour, IPointerClickHandler, ISubmitH
     public void OnMove(AxisEventData eventData)
     {
         Vector2 vec = new Vector2();
-
+        vec.x = Input.GetAxisRaw(m_HorizontalAxis);
+        vec.y = Input.GetAxisRaw(m_VerticalAxis);
 
         // デジタル対応↑　ボタンの上下左右を最上層のみ無効化させたいため
         if (Input.GetButton("Dleft"))
