@@ -66,15 +66,16 @@ public class ByPassScrollView : MonoBehaviour
         targetScrollRect = targetScrollViewObj.GetComponent<ScrollRect>();
         thisScrollRect = this.GetComponent<ScrollRect>();
 
-        // Both fields look for the same child named Scrollbar, so one scrollbar receives first the
-        // vertical and then the horizontal values, and the horizontal values win.
+        // The child named Scrollbar is assigned to the vertical or the horizontal field according
+        // to its direction.
         if (targetScrollViewObj.transform.Find("Scrollbar") != null)
         {
             targetVerticalScrollbar = targetScrollViewObj.transform.Find("Scrollbar").GetComponent<Scrollbar>();
         }
-        if (targetScrollViewObj.transform.Find("Scrollbar") != null)
+        if (targetVerticalScrollbar != null && (targetVerticalScrollbar.direction == Scrollbar.Direction.LeftToRight || targetVerticalScrollbar.direction == Scrollbar.Direction.RightToLeft))
         {
-            targetHorizontalScrollbar = targetScrollViewObj.transform.Find("Scrollbar").GetComponent<Scrollbar>();
+            targetHorizontalScrollbar = targetVerticalScrollbar;
+            targetVerticalScrollbar = null;
         }
         targetContentSizeFitter = targetScrollRect.content.GetComponent<ContentSizeFitter>();
         thisContentSizeFitter = thisScrollRect.content.GetComponent<ContentSizeFitter>();
@@ -166,7 +167,7 @@ public class ByPassScrollView : MonoBehaviour
             targetVerticalScrollbar.value = thisScrollRect.verticalScrollbar.value;
             targetVerticalScrollbar.size = thisScrollRect.verticalScrollbar.size;
         }
-        if(targetHorizontalScrollbar != null && thisScrollRect != null)
+        if(targetHorizontalScrollbar != null && thisScrollRect != null && thisScrollRect.horizontalScrollbar != null)
         {
             targetHorizontalScrollbar.value = thisScrollRect.horizontalScrollbar.value;
             targetHorizontalScrollbar.size = thisScrollRect.horizontalScrollbar.size;

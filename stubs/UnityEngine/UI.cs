@@ -195,6 +195,8 @@ namespace UnityEngine.UI
 
     public partial class Scrollbar : Selectable
     {
+        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+        public Direction direction { get; set; }
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
         float current;
         public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
