@@ -283,7 +283,7 @@ public class CGmode : MonoBehaviour
                 else if (Input.GetButtonDown("Left Shoulder") || Input.GetKeyDown(KeyCode.R))
                 {
                     buttonNo--;
-                    if (buttonNo < 0) buttonNo = P1files.Length - 1;
+                    if (buttonNo < 0) buttonNo = new string[][] { P1files, P2files, P3files, P4files, P5files, P6files }[pageNo].Length - 1;
                     // Stopping all coroutines interrupts the running view coroutine mid-fade.
                     // CGShowStart then starts a new one, and the new image fades in over whatever
                     // alpha was left.
@@ -327,7 +327,7 @@ public class CGmode : MonoBehaviour
                 else if (Input.GetButtonDown("Right Shoulder") || Input.GetKeyDown(KeyCode.T))
                 {
                     buttonNo++;
-                    if (buttonNo >= P1files.Length) buttonNo = 0;
+                    if (buttonNo >= new string[][] { P1files, P2files, P3files, P4files, P5files, P6files }[pageNo].Length) buttonNo = 0;
                     StopAllCoroutines();
                     switch (pageNo)
                     {
@@ -506,6 +506,8 @@ public class CGmode : MonoBehaviour
         }
         cgimage.sprite = null;
         cgimage_prev.enabled = false;
+        // Releases the textures and sprites the view created from files.
+        Resources.UnloadUnusedAssets();
         yield break;
     }
 
