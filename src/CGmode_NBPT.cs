@@ -68,6 +68,9 @@ public class CGmode_NBPT : MonoBehaviour
     private int framecount;     //sethalfalpha用
     private bool isProcessing;
 
+    private Sprite createdSprite;
+    private Texture2D createdTexture;
+
     [Serializable]
     public class StillDataList
     {
@@ -131,19 +134,19 @@ public class CGmode_NBPT : MonoBehaviour
                             data.fileName = NBPTMainSystem.stillGet.stills[stillno].imagePath;
                             data.enable = NBPTMainSystem.stillGet.stills[stillno].enable;
                             data.stillID = NBPTMainSystem.stillGet.stills[stillno].stillID;
-                            stillDataList[0].stilldatas.Add(data);
-                            stillDataList[1].stilldatas.Add(data);
-                            stillDataList[2].stilldatas.Add(data);
-                            stillDataList[3].stilldatas.Add(data);
-                            stillDataList[4].stilldatas.Add(data);
-                            stillDataList[5].stilldatas.Add(data);
+                            AddStillData(0, data);
+                            AddStillData(1, data);
+                            AddStillData(2, data);
+                            AddStillData(3, data);
+                            AddStillData(4, data);
+                            AddStillData(5, data);
                         }
                         else
                         {
                             data.fileName = NBPTMainSystem.stillGet.stills[stillno].imagePath;
                             data.enable = NBPTMainSystem.stillGet.stills[stillno].enable;
                             data.stillID = NBPTMainSystem.stillGet.stills[stillno].stillID;
-                            stillDataList[chNum - 1].stilldatas.Add(data);
+                            AddStillData(chNum - 1, data);
                         }
                     }
                 }
@@ -152,6 +155,14 @@ public class CGmode_NBPT : MonoBehaviour
 
         // The gallery opens on list 0, which holds the still matches of every character.
         SetStillLine(0);
+    }
+
+    private void AddStillData(int listNo, StillData data)
+    {
+        if (!stillDataList[listNo].stilldatas.Contains(data))
+        {
+            stillDataList[listNo].stilldatas.Add(data);
+        }
     }
 
     public void SetStillLine(int no)
@@ -410,6 +421,10 @@ public class CGmode_NBPT : MonoBehaviour
         {
 
             //最初に今表示してる絵を退避
+            Sprite oldSprite = createdSprite;
+            Texture2D oldTexture = createdTexture;
+            createdSprite = null;
+            createdTexture = null;
             cgimage_prev.enabled = true;
             cgimage_prev.sprite = cgimage.sprite;
             cgimage_prev.color = cgimage.color;
@@ -421,6 +436,8 @@ public class CGmode_NBPT : MonoBehaviour
                 cgimage.sprite = Sprite.Create(
                     texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.zero
                 );
+                createdSprite = cgimage.sprite;
+                createdTexture = texture;
             }
             else if (sprite != null)
             {
@@ -441,6 +458,7 @@ public class CGmode_NBPT : MonoBehaviour
             cgimage.color = new Color(1f, 1f, 1f, 1f);
             cgimage_prev.sprite = null;
             cgimage_prev.enabled = false;
+            ReleaseCreatedImage(oldSprite, oldTexture);
         }
     }
 
@@ -454,6 +472,15 @@ public class CGmode_NBPT : MonoBehaviour
         }
         cgimage.sprite = null;
         cgimage_prev.enabled = false;
+        ReleaseCreatedImage(createdSprite, createdTexture);
+        createdSprite = null;
+        createdTexture = null;
+    }
+
+    private void ReleaseCreatedImage(Sprite s, Texture2D t)
+    {
+        if (s != null) Destroy(s);
+        if (t != null) Destroy(t);
     }
 
     public void SetButtonNo(int no)
