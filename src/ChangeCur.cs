@@ -32,9 +32,9 @@ public class ChangeCur : MonoBehaviour {
 			// item.
 			focus = inheritanceChangeCur.focus;
 		} 
-		// firstfocus is used only when focus is negative, so a freshly created cursor starts at 0,
-		// not at firstfocus.
-		if (focus < 0) focus = firstfocus;
+		// Without inheritance a freshly created cursor starts at firstfocus; with inheritance
+		// firstfocus is used only when the inherited focus is negative.
+		if (!inheritance || focus < 0) focus = firstfocus;
 		prev_focus = focus;
 		
 		foreach(GameObject cur in _curobject){
