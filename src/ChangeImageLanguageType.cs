@@ -17,17 +17,30 @@ public class ChangeImageLanguageType : MonoBehaviour {
 	Image image;
 	[SerializeField]
 	string baseFileName = string.Empty;
+	bool isLoading = false;
 
 	void Awake(){
-		// Every instance resets the shared count in Awake, before any Start, so the counter starts
-		// at zero for the scene.
-		count = 0;
+		// The shared count is reset in Awake, before any Start, only while no loader is running,
+		// so the counter starts at zero for the scene.
+		if (!isProcessing) {
+			count = 0;
+		}
     	filemanager = FileManager.Instance;
 		image = GetComponent<Image> ();
 	}
 
 	void Start () {
 		StartCoroutine (ProcessCoroutine());
+	}
+
+	void OnDestroy(){
+		if (isLoading) {
+			isLoading = false;
+			count--;
+			if (count == 0) {
+				isProcessing = false;
+			}
+		}
 	}
 
 	void Process(){
@@ -50,6 +63,7 @@ public class ChangeImageLanguageType : MonoBehaviour {
 
 	IEnumerator ProcessCoroutine(){
 		count++;
+		isLoading = true;
 		string tmpfilename = Encrypt_Decrypt.EncryptionString (
 								Path.GetFileNameWithoutExtension(baseFileName) 
 								+ Config.GetLanguage () 
@@ -87,6 +101,7 @@ public class ChangeImageLanguageType : MonoBehaviour {
 			image.SetNativeSize();
 
 			StopCoroutine (processcheck);
+			isLoading = false;
 			count--;
 			// Only the last loader still running clears the flag, which lets
 			// CanvasGroupAutoLoadSceneAlpha show the screen.
@@ -96,6 +111,7 @@ public class ChangeImageLanguageType : MonoBehaviour {
 			yield break;
 		}else{
 			// ファイルが存在しない場合
+			isLoading = false;
 			count--;
 			yield break;
 		}
