@@ -255,12 +255,14 @@ public class ChangeSceneAsync : MonoBehaviour
 				coroutine = MyWebRequest.Post("user/present/use", MyWebRequest.ErrorDialogType.OK_RETRY, form);
 				yield return StartCoroutine(coroutine);
 				if (!(bool)coroutine.Current) {
+					isProcessing = false;
 					NBPTMainSystem.eventSystemObj.SetActive(true);
 					yield break;
 				}
 				coroutine = MyWebRequest.Post("user/status", MyWebRequest.ErrorDialogType.OK_RETRY);
 				yield return StartCoroutine(coroutine);
 				if (!(bool)coroutine.Current) {
+					isProcessing = false;
 					NBPTMainSystem.eventSystemObj.SetActive(true);
 					yield break;
 				}
@@ -397,6 +399,12 @@ public class ChangeSceneAsync : MonoBehaviour
 					yield break;
 				}
 			}
+			if (eventJoinItem == null) {
+				// 次のシーンに遷移しない処理を行う
+				isProcessing = false;
+				NBPTMainSystem.eventSystemObj.SetActive(true);
+				yield break;
+			}
 			form = new WWWForm();
 			form.AddField("eventID", NBPTMainSystem.GetJoiningEvent().eventID);
 			form.AddField("lang", Config.GetLanguage().Split('_')[1]);
@@ -416,6 +424,12 @@ public class ChangeSceneAsync : MonoBehaviour
 			if (PlayerPrefs.GetString("nbpt_event_route_id", string.Empty) == string.Empty) {
 				isProcessing = false;
 				LoadSceneAsync("EventRoute");
+				yield break;
+			}
+			if (NBPTMainSystem.GetJoiningEvent() == null) {
+				// 次のシーンに遷移しない処理を行う
+				isProcessing = false;
+				NBPTMainSystem.eventSystemObj.SetActive(true);
 				yield break;
 			}
 			form = new WWWForm();
