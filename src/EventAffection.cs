@@ -70,8 +70,8 @@ public class EventAffection : MonoBehaviour
 		{
 			if (NBPTMainSystem.nextScenarioID == nextScenarios[i].eventScenarioID)
 			{
-				// The matching scenario must have a required point, because .Value on null throws.
-				requiredValueText.text = nextScenarios[i].route1RequiredStoryPoint.Value.ToString();
+				// A null required point shows as empty text.
+				requiredValueText.text = nextScenarios[i].route1RequiredStoryPoint.ToString();
 				break;
 			}
 		}
@@ -87,7 +87,8 @@ public class EventAffection : MonoBehaviour
 			if (NBPTMainSystem.nextScenarioID == nextScenarios[i].eventScenarioID)
 			{
 				// The limit is set before the refill canvas opens, so that screen knows its cap.
-				ReplenishManager.limitEventAffection = nextScenarios[i].route1RequiredStoryPoint.Value;
+				if (nextScenarios[i].route1RequiredStoryPoint != null)
+					ReplenishManager.limitEventAffection = nextScenarios[i].route1RequiredStoryPoint.Value;
 				break;
 			}
 		}
