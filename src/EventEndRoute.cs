@@ -239,7 +239,7 @@ public class EventEndRoute : MonoBehaviour
     public void DecideEnd()
     {
         // Turning the event system off blocks all touches while the request runs. It is turned
-        // back on only when the request fails; on success the scene changes.
+        // back on when there is no route or the request fails; on success the scene changes.
         NBPTMainSystem.eventSystemObj.SetActive(false);
         StartCoroutine(DecideEndCoroutine());
     }
@@ -250,6 +250,11 @@ public class EventEndRoute : MonoBehaviour
     /// <returns>なし</returns>
     private IEnumerator DecideEndCoroutine()
     {
+        if (nextscenarioList.Count == 0)
+        {
+            NBPTMainSystem.eventSystemObj.SetActive(true);
+            yield break;
+        }
         if (nextscenarioList.Count != 0)
         {
             Debug.Log(thumnailMyScroll.GetNum());
