@@ -250,8 +250,13 @@ public class EventMain : MonoBehaviour
     public void SetItemText()
     {
         int currentNum = thumnailMyScroll.GetNum();
-        // The index is assumed to be a reward entry. Scroll positions beyond the reward count,
-        // which land on read items, have no entry in rewardResultList.
+        // Scroll positions beyond the reward count, which land on read items, have no entry in
+        // rewardResultList, so the text is left empty for them.
+        if (currentNum < 0 || currentNum >= rewardResultList.Count)
+        {
+            itemText.text = string.Empty;
+            return;
+        }
         if (rewardResultList[currentNum].rewardStatus == "cleard")
         {
             itemText.text = "已獲得";
