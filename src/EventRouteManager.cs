@@ -97,7 +97,7 @@ public class EventRouteManager : MonoBehaviour {
               }
             }
           }
-          if (samp.characterIDs[j] == NBPTMainSystem.characterGet.characters[charaNo].characterID) {
+          if (charaNo != -1 && samp.characterIDs[j] == NBPTMainSystem.characterGet.characters[charaNo].characterID) {
             // Prologue scenarios are left out, since the prologue is played when the player joins.
             if (NBPTMainSystem.eventStatus.scenarioStatus[i].eventStoryID.IndexOf("prologue") == -1) {
               isThisGameObject = true;
@@ -139,10 +139,10 @@ public class EventRouteManager : MonoBehaviour {
 
       this.eventRouteThumnailMyScroll.SetNum(0);
       this.prevMyScrollNum = 0;
-      // selectableStoriesList is never filled here, so whenever eventStart is set the maximum is
-      // -1.
+      // selectableStoriesList is never filled here, so the scenario list sets the maximum when it
+      // is empty.
       if (NBPTMainSystem.eventStart != null) {
-        this.eventRouteThumnailMyScroll.SetMax(this.selectableStoriesList.Count - 1);
+        this.eventRouteThumnailMyScroll.SetMax((this.selectableStoriesList.Count != 0 ? this.selectableStoriesList.Count : this.scenarioStatusList.Count) - 1);
       } else {
         this.eventRouteThumnailMyScroll.SetMax(this.scenarioStatusList.Count - 1);
       }
