@@ -113,7 +113,7 @@ public class FileManager : MonoBehaviour
 
       string[] s = str.Split(new char[] { '\t' });
       Sprite _sprite=Resources.Load<Sprite>(s[1]+"/"+s[0]);
-      spriteDic[s[1]]=_sprite;
+      spriteDic[s[0]]=_sprite;
       spritelist.Add(_sprite);
     }
     yield return null;
@@ -134,8 +134,10 @@ public class FileManager : MonoBehaviour
       while (!resReq.isDone) {
         yield return 0;
       }
-      spriteDic [s [1]] = resReq.asset as Sprite;
-      spritelist.Add(resReq.asset as Sprite); 
+      if (resReq.asset is Sprite) {
+        spriteDic [s [1]] = resReq.asset as Sprite;
+        spritelist.Add(resReq.asset as Sprite); 
+      }
       if(s[2]=="TRUE"){
         alwaysobjlist.Add (resReq.asset as GameObject);
       }else{
@@ -253,6 +255,8 @@ public class FileManager : MonoBehaviour
       Debug.Log("loadDelegate:"+loadDelegate);
       Debug.Log("www:"+www.text);
       Debug.Log ("フリーズ・・？");
+      www.Dispose();
+      yield break;
     }
     // キャッシュする場合は
 		// 永続データのパスに保存(上書き)
@@ -284,6 +288,7 @@ IEnumerator Load(string url, FileManagerProgress progressDelegate, bool cache = 
         UnityEngine.SceneManagement.Scene _sceneadv=UnityEngine.SceneManagement.SceneManager.GetActiveScene();
         if(_sceneadv.name != "Download" && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "DownloadLite"){
     www.Dispose();
+    yield break;
         }
     progressDelegate(url, Mathf.Ceil(www.progress * 100), false);
     yield return null;
@@ -309,7 +314,7 @@ IEnumerator Load(string url, FileManagerProgress progressDelegate, bool cache = 
   #if UNITY_EDITOR || UNITY_STANDALONE
   Debug.LogFormat("Finish Download: {0}", url);
   #endif
-  if (cache) {
+  if (cache && string.IsNullOrEmpty(www.error)) {
     string path = FilePath(url);
     File.WriteAllBytes(path, www.bytes);
     #if UNITY_EDITOR || UNITY_STANDALONE
