@@ -43,6 +43,7 @@ public class GachapageController : MonoBehaviour
 		if (!WebTest.jrc.isConnecting() && WebTest.jrc.getRecievedJson() != null)
 		{
 			string text = WebTest.jrc.getRecievedJson();
+			isProcessing = false;
 			Debug.Log("text : " + text);
 			GachaResult jsonResult;
 
