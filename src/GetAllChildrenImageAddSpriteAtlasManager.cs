@@ -45,9 +45,9 @@ public class GetAllChildrenImageAddSpriteAtlasManager : MonoBehaviour
                         Button button = child.GetComponent<Button>();
                         if (button.transition == Selectable.Transition.SpriteSwap)
                         {
-                            spriteAtlasManager.highlightedSpriteFileName = button.spriteState.highlightedSprite.name;
-                            spriteAtlasManager.pressedSpriteFileName = button.spriteState.pressedSprite.name;
-                            spriteAtlasManager.disabledSpriteFileName = button.spriteState.disabledSprite.name;
+                            spriteAtlasManager.highlightedSpriteFileName = button.spriteState.highlightedSprite != null ? button.spriteState.highlightedSprite.name : string.Empty;
+                            spriteAtlasManager.pressedSpriteFileName = button.spriteState.pressedSprite != null ? button.spriteState.pressedSprite.name : string.Empty;
+                            spriteAtlasManager.disabledSpriteFileName = button.spriteState.disabledSprite != null ? button.spriteState.disabledSprite.name : string.Empty;
                         }
                     }
                 }
@@ -64,9 +64,9 @@ public class GetAllChildrenImageAddSpriteAtlasManager : MonoBehaviour
                         Button button = child.GetComponent<Button>();
                         if (button.transition == Selectable.Transition.SpriteSwap)
                         {
-                            spriteAtlasManager.highlightedSpriteFileName = button.spriteState.highlightedSprite.name;
-                            spriteAtlasManager.pressedSpriteFileName = button.spriteState.pressedSprite.name;
-                            spriteAtlasManager.disabledSpriteFileName = button.spriteState.disabledSprite.name;
+                            spriteAtlasManager.highlightedSpriteFileName = button.spriteState.highlightedSprite != null ? button.spriteState.highlightedSprite.name : string.Empty;
+                            spriteAtlasManager.pressedSpriteFileName = button.spriteState.pressedSprite != null ? button.spriteState.pressedSprite.name : string.Empty;
+                            spriteAtlasManager.disabledSpriteFileName = button.spriteState.disabledSprite != null ? button.spriteState.disabledSprite.name : string.Empty;
                         }
                     }
                 }
