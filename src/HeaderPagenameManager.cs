@@ -67,6 +67,11 @@ public class HeaderPagenameManager : MonoBehaviour
 		sceneName = SceneManager.GetActiveScene ().name;
 	}
 
+	void OnDestroy ()
+	{
+		SceneManager.sceneLoaded -= OnSceneLoaded;
+	}
+
 	/// <summary>
 	/// The step is per frame, not per second, so scroll speed follows the frame rate. At 0.01 per
 	/// frame, each phase lasts about 100 frames: a hold at the top (2 to 1), a scroll down (1 to
