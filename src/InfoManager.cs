@@ -61,7 +61,7 @@ public class InfoManager : MonoBehaviour
 		infoSurprisedmark.SetActive(false);
 		for (int i = 0; i < NBPTMainSystem.infoGet.info.Count; i++)
 		{
-			if (PlayerPrefs.GetInt("nbpt_readed_update_info_id_" + NBPTMainSystem.infoGet.info[i].id, 0) == 1 || PlayerPrefs.GetInt("nbpt_readed_bug_info_id_" + NBPTMainSystem.infoGet.info[i].id, 0) == 1)
+			if (NBPTMainSystem.infoGet.info[i].enable != 1 || PlayerPrefs.GetInt("nbpt_readed_update_info_id_" + NBPTMainSystem.infoGet.info[i].id, 0) == 1 || PlayerPrefs.GetInt("nbpt_readed_bug_info_id_" + NBPTMainSystem.infoGet.info[i].id, 0) == 1)
 			{
 				Debug.Log("NBPTMainSystem.infoGet.info[i].id : " + NBPTMainSystem.infoGet.info[i].id);
 			}
@@ -88,11 +88,11 @@ public class InfoManager : MonoBehaviour
 		bugSurprisedmark.SetActive(false);
 		for (int i = 0; i < NBPTMainSystem.infoGet.info.Count; i++)
 		{
-			if (NBPTMainSystem.infoGet.info[i].category == "update" && PlayerPrefs.GetInt("nbpt_readed_update_info_id_" + NBPTMainSystem.infoGet.info[i].id, 0) == 0)
+			if (NBPTMainSystem.infoGet.info[i].enable == 1 && NBPTMainSystem.infoGet.info[i].category == "update" && PlayerPrefs.GetInt("nbpt_readed_update_info_id_" + NBPTMainSystem.infoGet.info[i].id, 0) == 0)
 			{
 				upDateSurprisedmark.SetActive(true);
 			}
-			if (NBPTMainSystem.infoGet.info[i].category == "bug" && PlayerPrefs.GetInt("nbpt_readed_bug_info_id_" + NBPTMainSystem.infoGet.info[i].id, 0) == 0)
+			if (NBPTMainSystem.infoGet.info[i].enable == 1 && NBPTMainSystem.infoGet.info[i].category == "bug" && PlayerPrefs.GetInt("nbpt_readed_bug_info_id_" + NBPTMainSystem.infoGet.info[i].id, 0) == 0)
 			{
 				bugSurprisedmark.SetActive(true);
 			}
