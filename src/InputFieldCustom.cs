@@ -26,7 +26,8 @@ public class InputFieldCustom : InputField
 	int ScrollListUpdateWaiting = 0;
 	string bakText = "";
 	/// <summary>
-	/// Coroutines requested while the object was inactive are queued here and started from Start.
+	/// Coroutines requested while the object was inactive are queued here and started from Start
+	/// or on the next enable.
 	/// </summary>
 	List<IEnumerator> coroutineList = new List<IEnumerator>();
 
@@ -50,6 +51,18 @@ public class InputFieldCustom : InputField
 
 			coroutineList.Clear();
 		}
+	}
+	protected override void OnEnable()
+	{
+		base.OnEnable();
+
+		// 再有効化時に待ちコルーチン開始
+		for (int i = 0; i < coroutineList.Count; i++)
+		{
+			StartCoroutine(coroutineList[i]);
+		}
+
+		coroutineList.Clear();
 	}
     protected override void LateUpdate()
     {
