@@ -100,7 +100,15 @@ public class JsonRequestController : MonoBehaviour
         {
             Debug.Log("recievedJsonString:" + recievedJsonString);
 
-            recievedData = JsonUtility.FromJson<Apiret>(recievedJsonString);
+            try
+            {
+                recievedData = JsonUtility.FromJson<Apiret>(recievedJsonString);
+            }
+            catch (Exception e)
+            {
+                Debug.Log("DoConnection:" + e.Message);
+                recievedData = null;
+            }
             //ここまでの処理はエラーをはかない前提で作ってます
 
             //recievedDataに帰ってきたデータが入っている
