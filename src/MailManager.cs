@@ -133,8 +133,8 @@ public class MailManager : MonoBehaviour
         {
             // A copy of the loop index, so each button's delegate keeps its own gift.
             int index = i;
-            // A gift whose status is null throws here, because .Value is read directly.
-            if (NBPTMainSystem.presentGet.presents[i].status.Value != status)
+            // A gift whose status is null matches no status, so it is skipped here.
+            if (NBPTMainSystem.presentGet.presents[i].status != status)
             {
                 continue;
             }
@@ -164,7 +164,7 @@ public class MailManager : MonoBehaviour
                 int day = int.Parse(NBPTMainSystem.presentGet.presents[i].receivedDate.Split(' ')[0].Split('-')[2]);
                 int hour = int.Parse(NBPTMainSystem.presentGet.presents[i].receivedDate.Split(' ')[1].Split(':')[0]);
                 int minute = int.Parse(NBPTMainSystem.presentGet.presents[i].receivedDate.Split(' ')[1].Split(':')[1]);
-                int sencond = (int)float.Parse(NBPTMainSystem.presentGet.presents[i].receivedDate.Split(' ')[1].Split(':')[2]);
+                int sencond = (int)float.Parse(NBPTMainSystem.presentGet.presents[i].receivedDate.Split(' ')[1].Split(':')[2], System.Globalization.CultureInfo.InvariantCulture);
                 var utcTime = new System.DateTime(year, month, day, hour, minute, sencond);
                 utcTime = System.DateTime.SpecifyKind(utcTime, System.DateTimeKind.Utc);
                 // Casting from a Utc-kind DateTime gives a zero offset. ToLocalTime then shifts it
@@ -179,7 +179,7 @@ public class MailManager : MonoBehaviour
                 int day = int.Parse(NBPTMainSystem.presentGet.presents[i].presentDate.Split(' ')[0].Split('-')[2]);
                 int hour = int.Parse(NBPTMainSystem.presentGet.presents[i].presentDate.Split(' ')[1].Split(':')[0]);
                 int minute = int.Parse(NBPTMainSystem.presentGet.presents[i].presentDate.Split(' ')[1].Split(':')[1]);
-                int sencond = (int)float.Parse(NBPTMainSystem.presentGet.presents[i].presentDate.Split(' ')[1].Split(':')[2]);
+                int sencond = (int)float.Parse(NBPTMainSystem.presentGet.presents[i].presentDate.Split(' ')[1].Split(':')[2], System.Globalization.CultureInfo.InvariantCulture);
                 var utcTime = new System.DateTime(year, month, day, hour, minute, sencond);
                 utcTime = System.DateTime.SpecifyKind(utcTime, System.DateTimeKind.Utc);
                 var localTime = (System.DateTimeOffset)utcTime;
