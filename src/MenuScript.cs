@@ -72,9 +72,10 @@ public class MenuScript : MonoBehaviour
             string.Empty, MyDialog.POPSIZE.M, 24, 1, 36, 1);
         if (FileManager.myDialog.GetReturnYESNO())
         {
-            // Directory.Delete throws DirectoryNotFoundException when the Cache folder does not
-            // exist.
-            System.IO.Directory.Delete(Application.persistentDataPath + "/Cache", true);
+            // A missing Cache folder (a fresh install, or a second clear in a row) is skipped, as
+            // Directory.Delete would throw on it.
+            if (System.IO.Directory.Exists(Application.persistentDataPath + "/Cache"))
+                System.IO.Directory.Delete(Application.persistentDataPath + "/Cache", true);
             PlayerPrefs.DeleteKey("nbpt_timestamp_ja");
             PlayerPrefs.DeleteKey("nbpt_timestamp_en");
             PlayerPrefs.DeleteKey("nbpt_timestamp_de");
