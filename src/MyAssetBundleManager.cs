@@ -163,11 +163,14 @@ public class MyAssetBundleManager : MonoBehaviour
         var myLoadedAssetBundle = AssetBundle.LoadFromFileAsync(fileManager.FilePath(Bundle));//Streaming All
         yield return myLoadedAssetBundle;
 
-        // The index setter replaces any package already stored under this name.
-        // assetBundleNameList, however, gets the name again on each call, so CacheClear may visit
-        // the same key more than once.
-        assetBundleDic[BundleName] = myLoadedAssetBundle.assetBundle;
-        assetBundleNameList.Add(BundleName);
+        // A package already stored under this name is kept when the open fails.
+        // assetBundleNameList, however, gets the name again on each successful open, so CacheClear
+        // may visit the same key more than once.
+        if (myLoadedAssetBundle.assetBundle != null)
+        {
+            assetBundleDic[BundleName] = myLoadedAssetBundle.assetBundle;
+            assetBundleNameList.Add(BundleName);
+        }
         Debug.Log(BundleName);
 
         yield return null;
@@ -830,7 +833,7 @@ public class MyAssetBundleManager : MonoBehaviour
                         var cor = AssetBundle.LoadFromFileAsync(fileManager.FilePath(BundleName));
                         yield return cor;
 
-                        if (cor == null)
+                        if (cor.assetBundle == null)
                             yield break;
 
                         // loadAssetsの第2引数をSpriteにし、キャッシュしておかないと、
@@ -1019,7 +1022,7 @@ public class MyAssetBundleManager : MonoBehaviour
                         var cor2 = AssetBundle.LoadFromFileAsync(fileManager.FilePath(BundleName));
                         yield return cor2;
 
-                        if (cor2 == null)
+                        if (cor2.assetBundle == null)
                             yield break;
 
                         // loadAssetsの第2引数をSpriteにし、キャッシュしておかないと、
@@ -1408,6 +1411,9 @@ public class MyAssetBundleManager : MonoBehaviour
             var cor2 = AssetBundle.LoadFromFileAsync(fileManager.FilePath(BundleName));
             yield return cor2;
 
+            if (cor2.assetBundle == null)
+                continue;
+
             List<string> strList = new List<string>();
 
             assetBundleManifestDic_BANNER.TryGetValue(bundleName_BANNER[Num], out strList);
@@ -1522,7 +1528,7 @@ public class MyAssetBundleManager : MonoBehaviour
                         var cor2 = AssetBundle.LoadFromFileAsync(fileManager.FilePath(BundleName));
                         yield return cor2;
 
-                        if (cor2 == null)
+                        if (cor2.assetBundle == null)
                             yield break;
 
 
@@ -1717,7 +1723,7 @@ public class MyAssetBundleManager : MonoBehaviour
                         var cor2 = AssetBundle.LoadFromFileAsync(fileManager.FilePath(BundleName));
                         yield return cor2;
 
-                        if (cor2 == null)
+                        if (cor2.assetBundle == null)
                             yield break;
 
 
@@ -1905,7 +1911,7 @@ public class MyAssetBundleManager : MonoBehaviour
                         var cor2 = AssetBundle.LoadFromFileAsync(fileManager.FilePath(BundleName));
                         yield return cor2;
 
-                        if (cor2 == null)
+                        if (cor2.assetBundle == null)
                             yield break;
 
          
