@@ -92,7 +92,7 @@ public class MyWebRequest : MonoBehaviour
                 // so this fires only on a device that already holds a saved token. It shows its
                 // own message and leaves the loop with result still true. errorDialogType is not
                 // consulted for this case.
-                if (PlayerPrefs.GetString("nbpt_user_token", null) != null && NBPTMainSystem.apiError.errors == "auth error")
+                if (PlayerPrefs.GetString("nbpt_user_token", null) != null && NBPTMainSystem.apiError != null && NBPTMainSystem.apiError.errors == "auth error")
                 {
                     NBPTMainSystem.eventSystemObj.SetActive(true);
                     dialogText = SystemTextManager.GetSystemTextAutoLanguageSelect(SystemTextManager.systemTextJson.etc.youCanNotLogInBecauseItIsAHandedOverAccount);
@@ -108,7 +108,7 @@ public class MyWebRequest : MonoBehaviour
                         if (eventSystemActiveChange)
                             NBPTMainSystem.eventSystemObj.SetActive(true);
                         
-                        if (PlayerPrefs.GetString("nbpt_user_token", null) != null && NBPTMainSystem.apiError.errors == "auth error")
+                        if (PlayerPrefs.GetString("nbpt_user_token", null) != null && NBPTMainSystem.apiError != null && NBPTMainSystem.apiError.errors == "auth error")
                         {
                             dialogText = SystemTextManager.GetSystemTextAutoLanguageSelect(SystemTextManager.systemTextJson.etc.youCanNotLogInBecauseItIsAHandedOverAccount);
                         }
@@ -188,7 +188,7 @@ public class MyWebRequest : MonoBehaviour
     }
     
     /// <summary>
-    /// Returns true only for an HTTP error whose body parses as APIError and that is not excepted
+    /// Returns true for an HTTP error, including status 429, unless it is excepted
     /// below. On success it stores the reply through the matching API_ handler and returns false. A
     /// URL not listed here gets no handler and still counts as success.
     /// </summary>
@@ -200,7 +200,7 @@ public class MyWebRequest : MonoBehaviour
             Debug.Log(request.responseCode);
             Debug.Log(request.downloadHandler.text);
             Debug.Log("錯誤");
-            return false;
+            return true;
         }
         
         if(request.isHttpError == false)
@@ -332,8 +332,8 @@ public class MyWebRequest : MonoBehaviour
         }
         else
         {
-            // If the error body is not valid APIError JSON, input is turned back on and false is
-            // returned. Post then ends as if the call succeeded, with apiError null.
+            // If the error body is not valid APIError JSON, input is turned back on and true is
+            // returned. Post then applies its error policy, with apiError null.
             try
             {
                 NBPTMainSystem.apiError = JsonMapper.ToObject<NBPTMainSystem.APIError>(request.downloadHandler.text);
@@ -342,7 +342,7 @@ public class MyWebRequest : MonoBehaviour
             {
                 NBPTMainSystem.eventSystemObj.SetActive(true);
 
-                return false;
+                return true;
             }
 
             // Every case except transfer/do only breaks out of the switch. Those URLs all fall
