@@ -127,9 +127,9 @@ public class NameInputCursor2 : MonoBehaviour
                             this.audiomanager.PlaySysSEStart("sysse_select");
                             this.posx += (int) direction.x;
                         }
-                        // Stepping left into the last column moves one more step back. From the
-                        // right edge the cursor can only get there if moveposx has length 1.
-                        if (this.posx == (this.moveposx.Length - 1))
+                        // Stepping left into the last column moves one more step back, but never
+                        // past the first column.
+                        if ((this.posx > 0) && (this.posx == (this.moveposx.Length - 1)))
                         {
                             this.audiomanager.PlaySysSEStart("sysse_select");
                             this.posx--;
