@@ -102,7 +102,7 @@ public class SceneReplayRoom : MonoBehaviour
                 if( bcanplay) {
                     // args is declared inside the loop, so each closure keeps its own row, not the
                     // last one.
-                    buttons[i].onClick.AddListener( () => ReplayStart( args[0], args[2]));
+                    buttons[i].onClick.AddListener( () => ReplayStart( args[0], args.Length > 2 ? args[2] : ""));
                     buttonTexts[i].text = args[1];
                 } else {
                     buttonTexts[i].text = "？？？？？？？？？？？？？";
@@ -232,7 +232,7 @@ public class SceneReplayRoom : MonoBehaviour
 
                 buttons[i].onClick.RemoveAllListeners();
                 if( bcanplay) {
-                    buttons[i].onClick.AddListener( () => ReplayStart( args[0], args[2]));
+                    buttons[i].onClick.AddListener( () => ReplayStart( args[0], args.Length > 2 ? args[2] : ""));
                     buttonTexts[i].text = args[1];
                 } else {
                     buttonTexts[i].text = "？？？？？？？？？？？？？";
@@ -303,7 +303,7 @@ public class SceneReplayRoom : MonoBehaviour
 
                 buttons[i].onClick.RemoveAllListeners();
                 if( bcanplay) {
-                    buttons[i].onClick.AddListener( () => ReplayStart( args[0], args[2]));
+                    buttons[i].onClick.AddListener( () => ReplayStart( args[0], args.Length > 2 ? args[2] : ""));
                     buttonTexts[i].text = args[1];
                 } else {
                     buttonTexts[i].text = "？？？？？？？？？？？？？";
@@ -361,7 +361,7 @@ public class SceneReplayRoom : MonoBehaviour
 
                 buttons[i].onClick.RemoveAllListeners();
                 if( bcanplay) {
-                    buttons[i].onClick.AddListener( () => ReplayStart( args[0], args[2]));
+                    buttons[i].onClick.AddListener( () => ReplayStart( args[0], args.Length > 2 ? args[2] : ""));
                     buttonTexts[i].text = args[1];
                 } else {
                     buttonTexts[i].text = "？？？？？？？？？？？？？";
