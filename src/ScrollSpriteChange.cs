@@ -177,6 +177,8 @@ public class ScrollSpriteChange : MonoBehaviour,IEndDragHandler, IDragHandler , 
 
 			} else {
 				SpriteChange (add);	
+				changed = false;
+				autoChangeStart = false;
 			}
 		}
 	}
