@@ -464,7 +464,7 @@ public class StoryManager : MonoBehaviour
         if (sceneName == SceneName.Story)
         {
             // 電波分岐
-            if (NBPTMainSystem.scenarioStart.route1RequiredMissionPoint == null || NBPTMainSystem.scenarioStart.route1RequiredMissionPoint != 0)
+            if (NBPTMainSystem.scenarioStart.route1RequiredMissionPoint != null && NBPTMainSystem.scenarioStart.route1RequiredMissionPoint != 0)
             {
                 // 分岐可能
                 changeSceneAsync.SetReturnScene(); // 戻り先の記録
@@ -476,7 +476,7 @@ public class StoryManager : MonoBehaviour
         if (sceneName == SceneName.Story || sceneName == SceneName.StoryMission)
         {
             // 信愛度分岐
-            if (NBPTMainSystem.scenarioStart.route1RequiredStoryPoint == null || NBPTMainSystem.scenarioStart.route1RequiredStoryPoint != 0)
+            if (NBPTMainSystem.scenarioStart.route1RequiredStoryPoint != null && NBPTMainSystem.scenarioStart.route1RequiredStoryPoint != 0)
             {
                 // 分岐可能
                 changeSceneAsync.SetReturnScene(); // 戻り先の記録
