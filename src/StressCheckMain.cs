@@ -67,9 +67,9 @@ public class StressCheckMain : MonoBehaviour
 
     private void TextUpdate()
     {
-        // Showing a question preselects the first choice, so any answer held for it is overwritten
-        // with 1.
-        Answer(0);
+        // Showing a question preselects the first choice unless an answer is already held for it.
+        int[] held = index_category == 0 ? checkFinish_Post.answerA : index_category == 1 ? checkFinish_Post.answerB : index_category == 2 ? checkFinish_Post.answerC : checkFinish_Post.answerD;
+        if (held[index] == 0) Answer(0);
 
         switch (index_category)
         {
