@@ -77,6 +77,7 @@ public class TapEffect : MonoBehaviour
 
 			EffectObj [NowCount].SetActive (true);
 			EffectObj [NowCount].transform.localPosition = new Vector3 (pos.x, pos.y, 0);
+			EffectObj [NowCount].transform.localScale = this.Effect01.transform.localScale;
 			EffectObj [NowCount].GetComponent<TapEffectPut> ().AnimeStart ();
 			EffectObj [NowCount].layer = 31;
 
