@@ -55,12 +55,16 @@ public class TestTransition : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // From here on _tex and _rendertex are the same render texture, so the Blit reads and
-        // writes it.
+        // From here on _tex and _rendertex are the same render texture, so the Blit reads from a
+        // temporary copy of it.
         _tex = _rendertex;
-        _material.SetTexture("_BlendTex", _tex);
+        RenderTexture src = RenderTexture.GetTemporary(_rendertex.descriptor);
+        Graphics.Blit(_rendertex, src);
+        _material.SetTexture("_BlendTex", src);
 
-        Graphics.Blit(_tex, _rendertex, _material);
+        Graphics.Blit(src, _rendertex, _material);
+        _material.SetTexture("_BlendTex", _tex);
+        RenderTexture.ReleaseTemporary(src);
         Mask m = GetComponent<Mask>();
         m.enabled = false;
         m.enabled = true;

@@ -73,6 +73,16 @@ namespace UnityEngine
     public partial class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        public RenderTextureDescriptor descriptor => new RenderTextureDescriptor(width, height);
+        public static RenderTexture GetTemporary(RenderTextureDescriptor desc) => new RenderTexture(desc.width, desc.height, 0);
+        public static void ReleaseTemporary(RenderTexture temp) { }
+    }
+
+    public struct RenderTextureDescriptor
+    {
+        public RenderTextureDescriptor(int width, int height) { this.width = width; this.height = height; }
+        public int width { get; set; }
+        public int height { get; set; }
     }
 
     public partial class Sprite : Object
@@ -145,6 +155,7 @@ namespace UnityEngine
 
     public static class Graphics
     {
+        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
