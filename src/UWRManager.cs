@@ -118,9 +118,26 @@ public static class UWRManager
 
     }
 
+    static MonoBehaviour host;
+
+    class UWRHost : MonoBehaviour
+    {
+    }
+
     static MonoBehaviour GetMonoBehaviour()
     {
-        MonoBehaviour mb = null;
+        if (host == null)
+        {
+            GameObject hostObject = new GameObject("UWRManager");
+            Object.DontDestroyOnLoad(hostObject);
+            host = hostObject.AddComponent<UWRHost>();
+        }
+
+        MonoBehaviour mb = host;
+        if (mb != null)
+        {
+            return mb;
+        }
 
         foreach (GameObject go in Object.FindObjectsOfType(typeof(GameObject)))
         {
