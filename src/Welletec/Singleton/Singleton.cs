@@ -40,7 +40,7 @@ namespace Welletec.Singleton
         {
             T mInstance = null;
 
-            var ctors = typeof(T).GetConstructors();
+            var ctors = typeof(T).GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             var ctor = Array.Find(ctors, c => c.GetParameters().Length == 0);
 
             if (ctor == null)
