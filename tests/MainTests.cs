@@ -236,6 +236,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AMacroNamedInQuotesPlaysItsBody()
+        {
+            File.WriteAllText(Path.Combine(host.DataFolder, "macro.txt"), "[macro name=\"wave\"]\n【Ren】\nBye now.\n[endmacro]\n");
+            File.WriteAllText(Path.Combine(host.DataFolder, ADVManager.scenario), "Hello.\n\n[wave]\n\n");
+            host.Start();
+            host.Tap("AgreeButton");
+            host.Wait(3);
+            Next();
+            Assert.Equal("Ren: Bye now.", Line);
+            NoErrors();
+        }
+
+        [Fact]
         public void NextChoiceJumpInAStoryFromTheDeviceFolderLandsOnTheChoice()
         {
             File.WriteAllText(Path.Combine(host.DataFolder, ADVManager.scenario),
