@@ -133,7 +133,10 @@ public class AutoAngle : MonoBehaviour
     }
     void OnDisable()
     {
-        changeangleend = false;
+        if (!noStartAngle)
+        {
+            changeangleend = false;
+        }
     }
 
     void OnEnable()
