@@ -22,7 +22,7 @@ public class TitleCustomMoveButton : MonoBehaviour
     /// Static, so the last choice outlives scene loads. Start replaces it with firstfocus only when
     /// it is negative.
     /// </summary>
-    public static int focus;
+    public static int focus = -1;
 
     int prev_focus;
     int time;
