@@ -178,6 +178,23 @@ namespace Tests
             Assert.Equal(new Vector3(0.3f, 0.3f, 0.3f), effects[1].localScale);
         }
 
+        [Fact]
+        public void ATapAfterADragWrappedTheEffectPoolShowsItsEffectFullSize()
+        {
+            host.Start();
+            Input.mousePosition = new Vector3(100, 200, 0);
+            host.Press("mouse0");
+            for (int x = 110; x <= 200; x += 10)   // ten trail effects: the pool of ten wraps
+            {
+                Input.mousePosition = new Vector3(x, 200, 0);
+                host.Wait(0.05f);
+            }
+            host.Press("mouse0");
+            Transform effect = host.Find("TapEffect").transform.GetChild(1);
+            Assert.True(effect.gameObject.activeSelf);
+            Assert.Equal(Vector3.one, effect.localScale);
+        }
+
         // ---- ad-hoc multiplayer (NetworkManager's OnGUI test page; the native plug-in is stubs/adhoc) ----
 
         [Fact]

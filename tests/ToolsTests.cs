@@ -87,6 +87,24 @@ namespace Tests
         }
 
         [Fact]
+        public void AChoiceBodyLoadedWhileHiddenKeepsItsLineListOnceShownAgain()
+        {
+            OpenTools();
+            host.Tap("StoryListButton");
+            host.Tap("NewButton");
+            host.Type("dropdown_honbun01Select", "1");
+            host.Type("inputfield_honbun01Select01", "Went.");
+            host.Tap("PushButton");
+            host.Tap("NewButton");
+            host.Type("dropdown_honbun01Select", "1");
+            host.Type("dropdown_honbun01Select", "0");
+            // The saved story fills the hidden choice bodies, then turns its choices on again.
+            host.Type("dropdown", "ScenarioDataRegistration_1.json");
+            host.Type("inputfield_honbun01Select01", "Stayed.");
+            Assert.Equal("Stayed.\n", Ui<InputField>("inputfield_honbun01Select01").text);
+        }
+
+        [Fact]
         public void PreviewsNextChoiceJumpLandsOnTheChoice()
         {
             OpenTools();
