@@ -169,6 +169,23 @@ namespace Tests
             Assert.Equal("StressCheckMain", host.SceneName);
         }
 
+        [Fact]
+        public void StressCheckBackKeepsTheAnswersGiven()
+        {
+            Go("StressCheckTop");
+            host.Tap("CategoryA");
+            host.Tap("StartButton");
+            host.Tap("YesButton");
+            host.Tap("Answer3");
+            host.Tap("NextButton");
+            host.Tap("Answer3");
+            host.Tap("BackButton");
+            Assert.True(Shown("Answer3/Selected") && !Shown("Answer0/Selected"));
+            for (int i = 0; i < 3; i++) host.Tap("NextButton");
+            Assert.Equal("StressCheckResult", host.SceneName);
+            Assert.Equal("A: stress is low.", Player.Checks.Single().Comments["A"]);   // 4 + 4 + 1
+        }
+
         // ---- albums ----
 
         [Fact]
