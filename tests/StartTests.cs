@@ -79,6 +79,22 @@ namespace Tests
             Assert.Equal("PrivacyPolicy", host.SceneName);
         }
 
+        // The server's time carries fractional seconds; a device whose locale writes a decimal comma still reads them.
+        [Fact]
+        public void ADeviceClockAheadIsSentBackOnACommaDecimalLocale()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                host.Server.State.UtcNow = () => DateTime.UtcNow.AddMinutes(-11);
+                host.Start();
+                Assert.Equal("DownloadAssets", host.SceneName);
+                Assert.Contains("Time setting error", host.Screen());
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        }
+
         // Another device: registers and sets a transfer password through the API.
         (string code, string token) OtherDevice(string password)
         {
