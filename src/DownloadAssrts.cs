@@ -528,6 +528,12 @@ public class DownloadAssrts : MonoBehaviour
                 {
                     yield return null;
                 }
+                if (request.isNetworkError || request.isHttpError)
+                {
+                    useUpdateFile = false;
+                    isProcessing = false;
+                    continue;
+                }
                 byte[] data = request.downloadHandler.data;
                 byte[] fileName = Encoding.UTF8.GetBytes(Path.GetFileName(newFileNames[index]));
 				fileName = Encrypt_Decrypt.Encryption(fileName);
@@ -540,8 +546,11 @@ public class DownloadAssrts : MonoBehaviour
                 isProcessing = false;
             }
             
-            File.WriteAllBytes(Application.persistentDataPath + "/Cache/" + Path.GetFileName("GetResourcesCreateTime.dat"), time);
-            File.WriteAllBytes(Application.persistentDataPath + "/Cache/" + Path.GetFileName("GetResourcesDate.dat"), on);
+            if (useUpdateFile)
+            {
+                File.WriteAllBytes(Application.persistentDataPath + "/Cache/" + Path.GetFileName("GetResourcesCreateTime.dat"), time);
+                File.WriteAllBytes(Application.persistentDataPath + "/Cache/" + Path.GetFileName("GetResourcesDate.dat"), on);
+            }
         }
 
         int firstStartup = 0;
