@@ -148,10 +148,19 @@ public class ResourcesUpLoad : MonoBehaviour
                 while (request.downloadProgress < 1)
                     yield return null;
 
+                if (request.isNetworkError || request.isHttpError)
+                {
+                    is_dateLoad = false;
+                    isProcessing = false;
+                    continue;
+                }
                 File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName(dateUpdateList[i]), request.downloadHandler.data);
                 isProcessing = false;
             }
-            File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesDate.dat"), bytes2);
+            if (is_dateLoad)
+                File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesDate.dat"), bytes2);
+            else
+                File.Delete(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesCreateTime.dat"));
 
             filenametext.gameObject.SetActive(false);
             progress.gameObject.SetActive(false);
