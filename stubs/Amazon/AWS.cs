@@ -189,7 +189,7 @@ namespace Amazon.S3.Model
     }
 }
 
-// Namespaces that src/ names in `using` lines (ADVManager.6/.9, SystemMenu_iOSAndroid, DownloadAssrts)
+// Namespaces that src/ names in `using` lines (ADVManager.BackgroundAndCamera/.QuickSaveLoad, SystemMenu_iOSAndroid, DownloadAssrts)
 // but calls nothing from; a namespace exists only through a type, so each holds one empty marker.
 namespace Amazon.Util { internal static class NamespaceMarker { } }
 namespace Amazon.S3.Util { internal static class NamespaceMarker { } }

@@ -1,8 +1,8 @@
-// Members that came into ADVManager.3.cs from another game built on the same engine: they use
+// Members that came into ADVManager.SelectAndBackLog.cs from another game built on the same engine: they use
 // KeyConfigManager, battles, a video player and MessageWindow members this game does not have.
 // Game.csproj keeps this file out of the build. This game's own versions are quickSaveFade,
 // quickLoadFade, selectJumpCoroutine, KihonSousaCoroutine, AiCatchCoroutine and quickSave (the
-// scenario load) in ADVManager.9.cs. Wait and PushSelectButton in ADVManager.3.cs are not the game's
+// scenario load) in ADVManager.QuickSaveLoad.cs. Wait and PushSelectButton in ADVManager.SelectAndBackLog.cs are not the game's
 // own: they were written here to stand in for the other game's ones.
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,7 @@
-// An older MultiReadScript overload (reading a TextReader) that stood in ADVManager.4.cs. It calls
+// An older MultiReadScript overload (reading a TextReader) that stood in ADVManager.StateAndButtons.cs. It calls
 // CheckStr and ReadScriptMode values (Normal2, NormalNoBack, NormalNoRead, NoMessage, Select) that exist
 // nowhere here, so Game.csproj keeps this file out of the build; the game reads scripts with
-// MultiReadScript in ADVManager.10.cs.
+// MultiReadScript in ADVManager.ReadScript.cs.
 using System.Collections;
 using System.IO;
 using UnityEngine;
