@@ -374,7 +374,7 @@ public partial class ADVManager : MonoBehaviour
 	/// </summary>
 	IEnumerator EnvAction(string tmp, string action)
 	{
-		int time = (int)(Application.targetFrameRate * (1000f / 1000f));
+		int time = Application.targetFrameRate;	// the default of 1000 ms in frames
 		int x = 0;
 		int tmpint = 0;
 		int accel = 0;
