@@ -25,7 +25,7 @@ namespace Host
             foreach (var (field, value) in initial)
             {
                 if (value == Keep) continue;
-                object fresh = Fresh(field.FieldType, value);
+                object fresh = value is StaticMethod m ? Delegate.CreateDelegate(field.FieldType, field.DeclaringType.Assembly.GetType(m.type), m.name) : Fresh(field.FieldType, value);
                 if (!field.IsInitOnly) field.SetValue(null, fresh);
                 else if (field.GetValue(null) is IList list && !(list is Array)) list.Clear();
                 else if (field.GetValue(null) is IDictionary dict) dict.Clear();
@@ -62,16 +62,19 @@ namespace Host
         }
 
         // What can be carried across: plain values as they are; an engine object or a filled table stays
-        // as the live one holds it; anything else as its kind, made anew.
+        // as the live one holds it; a delegate of a static method as that method of the live type; anything
+        // else as its kind, made anew.
         static readonly object Keep = new object();
         static object Snapshot(object v) => v == null || v is string || v.GetType().IsPrimitive || v is DateTime || v is decimal ? v
             : v.GetType().IsEnum ? Convert.ToInt64(v)
+            : v is Delegate d && d.Target == null ? new StaticMethod { type = d.Method.DeclaringType.FullName, name = d.Method.Name }
             : v is UnityEngine.Object || Filled(v) ? Keep
             : new Kind { length = v is Array a ? a.Length : 0 };
 
         static bool Filled(object v) => v is IEnumerable e && e.Cast<object>().Any(x => x != null && !(x.GetType().IsValueType && x.Equals(Activator.CreateInstance(x.GetType()))));
 
         sealed class Kind { public int length; }
+        sealed class StaticMethod { public string type, name; }
 
         static object Fresh(Type type, object snap)
         {

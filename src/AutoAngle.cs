@@ -279,9 +279,10 @@ public class AutoAngle : MonoBehaviour
     public void StartAutoAngle(Vector3 vec)
     {
         changeangleend = false;
-        // Sets the rotation to vec, but the steps are still computed from initangle; only the
-        // comparisons below read the new rotation.
+        // Sets the rotation to vec, and the steps below are computed from it, as Awake does from
+        // the rotation it captures.
         this.transform.localEulerAngles = vec;
+        Vector3 initangle = this.transform.localEulerAngles;
         framecount = 0;
         if (this.transform.localEulerAngles.x > endanglex)
         {

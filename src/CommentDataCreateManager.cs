@@ -166,9 +166,12 @@ public class CommentDataCreateManager : MonoBehaviour
         UnityWebRequest req2 = UnityWebRequest.Post(Setting.phpURL + "UpLoadShopRegistration.php", wf);
         yield return req2.Send();
 
-        if (req2.isHttpError == true)
+        if (req2.isHttpError == true || req2.isNetworkError)
         {
             Debug.Log(req2.error);
+            // The editor stays open with what was typed, so it can be sent again.
+            isProcessing = false;
+            yield break;
         }
         else
         {

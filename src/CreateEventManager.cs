@@ -161,9 +161,12 @@ public class CreateEventManager : MonoBehaviour
 
         yield return www.Send();
 
-        if (www.isHttpError)
+        if (www.isHttpError || www.isNetworkError)
         {
             Debug.Log(www.error);
+            // The editor stays open with what was typed, so it can be sent again.
+            isProcessing = false;
+            yield break;
         }
         else
         {
@@ -171,7 +174,6 @@ public class CreateEventManager : MonoBehaviour
             Debug.Log(www.downloadHandler.text);
         }
 
-        // The scene changes even when the upload returned an HTTP error. The error is only logged.
         isProcessing = false;
 
         //イベントリストに戻る

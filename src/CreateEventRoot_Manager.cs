@@ -190,9 +190,12 @@ public class CreateEventRoot_Manager : MonoBehaviour
         www = UnityWebRequest.Post(Setting.phpURL + "UpLoadEventRoute_Registration.php", jsonform);
         yield return www.Send();
 
-        if (www.isHttpError)                                    //通信エラーが発生したかどうか
+        if (www.isHttpError || www.isNetworkError)              //通信エラーが発生したかどうか
         {
             Debug.Log(www.error);
+            // The editor stays open with what was typed, so it can be sent again.
+            isProcessing = false;
+            yield break;
         }
         else
         {
@@ -201,7 +204,6 @@ public class CreateEventRoot_Manager : MonoBehaviour
             Debug.Log(www.downloadHandler.text);
         }
 
-        // The flag is reset and the scene changes whether or not the upload succeeded.
         isProcessing = false;
 
         SceneManager.LoadScene("EventRoute_List");

@@ -398,10 +398,13 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
             form.AddBinaryData("file", bytes, filename, "EventRoute_Scenario_Registration/json");
             request = UnityEngine.Networking.UnityWebRequest.Post(Setting.phpURL + "UpLoadEventRoute_Scenario_Registration.php", form);
             yield return request.Send();
-            if (request.isHttpError)
+            if (request.isHttpError || request.isNetworkError)
             {
                 //失敗
                 Debug.Log(request.error);
+                // The editor stays open with what was typed, so it can be sent again.
+                isProcessing = false;
+                yield break;
             }
             else
             {
@@ -410,8 +413,6 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
                 Debug.Log(request.downloadHandler.text);
             }
 
-            // The flag is cleared and the list scene loads whether the upload succeeded or failed.
-            // Only the log shows the difference.
             isProcessing = false;
 
             SceneManager.LoadScene("EventRoute_Scenario_List");

@@ -186,9 +186,12 @@ public class CreateShopManager : MonoBehaviour
 		form.AddBinaryData("file", bytes, fileName, "ShopRegistration/json");
 		UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "UpLoadShopRegistration.php", form);
 		yield return www.Send();
-		if (www.isHttpError)
+		if (www.isHttpError || www.isNetworkError)
 		{
 			Debug.Log(www.error);
+			// The editor stays open with what was typed, so it can be sent again.
+			isProcessing = false;
+			yield break;
 		}
 		else
 		{
@@ -196,7 +199,6 @@ public class CreateShopManager : MonoBehaviour
 			Debug.Log(www.downloadHandler.text);
 		}
 		isProcessing = false;
-		// Returns to the list whether the upload succeeded or failed.
 		SceneManager.LoadScene("ShopList");
 	}
 

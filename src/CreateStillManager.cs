@@ -130,7 +130,17 @@ public class CreateStillManager : MonoBehaviour
 		UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "GetStillRegistrationData.php", form);
 		yield return www.Send();
 		// When the response parses to null, the rows are still cleared, leaving an empty editor.
-		StillRegistrationData stillRegistrationData = JsonMapper.ToObject<StillRegistrationData>(www.downloadHandler.text);
+		// A response that is not JSON leaves the rows as they are.
+		StillRegistrationData stillRegistrationData;
+		try
+		{
+			stillRegistrationData = JsonMapper.ToObject<StillRegistrationData>(www.downloadHandler.text);
+		}
+		catch (Exception)
+		{
+			isProcessing = false;
+			yield break;
+		}
 		stillRegistrationList.Clear();
 		InitStillRegistration();
 		if (stillRegistrationData != null)

@@ -267,7 +267,7 @@ public class CreateStoryManager : MonoBehaviour
         UnityWebRequest www2 = UnityWebRequest.Post(Setting.phpURL + "GetImageData.php", form);
         yield return www2.Send();
         Debug.Log(www2.downloadHandler.text.Length);
-        if (www2.downloadHandler.data != null)
+        if (www2.downloadHandler.data != null && !www2.isHttpError && !www2.isNetworkError)
         {
 
             // PNG stores the width as a 4-byte big-endian value at byte 16, and the height right
@@ -288,7 +288,7 @@ public class CreateStoryManager : MonoBehaviour
             // LoadImage replaces the size given above with the size decoded from the data.
             tex.LoadImage(www2.downloadHandler.data);
         }
-        // If no data arrived, tex stays as it was, possibly null, and SpriteFromTexture2D then
+        // If no image arrived, tex stays as it was, possibly null, and SpriteFromTexture2D then
         // returns null.
         inputfield_honbun01.GetComponent<Image>().sprite = SpriteFromTexture2D(tex);
         inputfield_honbun01.GetComponent<Image>().SetNativeSize();
@@ -315,6 +315,12 @@ public class CreateStoryManager : MonoBehaviour
         }
         //アップロードする画像をサーバーから取得する
         yield return TestGetImage();
+        if (tex == null)
+        {
+            // No image to send: the guard TestGetImage set is cleared, so later saves still run.
+            isProcessing = false;
+            yield break;
+        }
         isProcessing = true;
         string fileName = @"test.png";
 
@@ -439,16 +445,19 @@ public class CreateStoryManager : MonoBehaviour
         UnityWebRequest www = UnityWebRequest.Post(Setting.phpURL + "upload.php", form);
         yield return www.Send();
 
-        if (www.isHttpError)
+        if (www.isHttpError || www.isNetworkError)
         {
             Debug.Log(www.error);
+            // The editor stays open with what was typed, so the user can send it again.
+            isProcessing = false;
+            yield break;
         }
         else
         {
             Debug.Log(www.responseCode);
             Debug.Log(www.downloadHandler.text);
         }
-        // Cleared before the scene change. The scene loads even when the upload failed.
+        // Cleared before the scene change.
         isProcessing = false;
         SceneManager.LoadScene("StoryList");
     }

@@ -181,9 +181,14 @@ public class ItemManager : MonoBehaviour
 
 		yield return request2.Send();
 
-		if (request2.isHttpError)
+		if (request2.isHttpError || request2.isNetworkError)
 		{
 			Debug.Log(request2.error);
+
+			// The editor stays open with the user's edits, so they can be sent again.
+			isProcessing = false;
+
+			yield break;
 		}
 		else
 		{
@@ -192,8 +197,7 @@ public class ItemManager : MonoBehaviour
 
 		}
 
-		// The scene always changes after the upload, whether or not it failed; the flag is reset
-		// first.
+		// After a successful upload the flag is reset first, then the list scene loads.
 		isProcessing = false;
 
 

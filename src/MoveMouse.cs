@@ -123,10 +123,11 @@ public class MoveMouse : MonoBehaviour {
             // Only the object whose name prefix matches the current speaker moves its mouth, and
             // only while voice channel 0 is playing.
             if (parentname == ADVManager.talkobjname && audiomanager.GetVoiceisPlay (0)) {
-                // The flag is set in the same frame the coroutine starts so Update does not launch
-                // a second one while the first is still loading the track.
-                StartCoroutine (LipSyncStart (AudioManager.voicename));
+                // The flag is set before the coroutine starts so Update does not launch a second
+                // one while the first is still loading the track, and a coroutine that ends at
+                // once can clear it.
                 islipsync = true;
+                StartCoroutine (LipSyncStart (AudioManager.voicename));
             }
         }
         CheckMouseType ();

@@ -91,6 +91,9 @@ public class NetworkManager : MonoBehaviour
     [DllImport ("adhoc")]
     private static extern void RegisterAdhocEventCallback(adhocEventCallbackType callback);
 
+    // Kept in a field so the delegate the plug-in holds is not collected.
+    private static adhocEventCallbackType adhocEventCallback = AdHocPluginEventCallback;
+
     /// <summary>
     /// Native code calls this static method. The attribute lets AOT platforms build a callable
     /// entry point for it.
@@ -121,7 +124,7 @@ public class NetworkManager : MonoBehaviour
     void Start()
     {
         Console.WriteLine("network manager start called");
-        RegisterAdhocEventCallback(AdHocPluginEventCallback);
+        RegisterAdhocEventCallback(adhocEventCallback);
 
         // create gui buttons
         btnX = Screen.width * 0.05f;
@@ -199,6 +202,9 @@ public class NetworkManager : MonoBehaviour
         if (!adHocNetworkingEnabled)
             yield break;
 
+        // Stops the Refresh button from starting a second matching session, also while this one
+        // waits for the init callback.
+        clientStarted = true;
         adhocCallbackCompleted = false;
         Console.WriteLine("starting adhoc init");
         PrxAdhocInit();
@@ -229,8 +235,6 @@ public class NetworkManager : MonoBehaviour
             int threadCpuAffinityMask = 0;
 
             PrxAdhocMatchingStart(id, istatus, threadStackSize, threadCpuAffinityMask);
-            // Stops the Refresh button from starting a second matching session.
-            clientStarted = true;
         }
     }
 

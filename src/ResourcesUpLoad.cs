@@ -38,6 +38,8 @@ public class ResourcesUpLoad : MonoBehaviour
 
         UnityWebRequest request = UnityWebRequest.Get(Setting.phpURL + "GetResourcesCreateTime.php");
         yield return request.Send();
+        // Cached only once every file it stands for has come down.
+        byte[] createTime = request.downloadHandler.data;
 
         if (File.Exists(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesCreateTime.dat")))
         {
@@ -52,7 +54,6 @@ public class ResourcesUpLoad : MonoBehaviour
             if (cache_time != request.downloadHandler.text)
             {
 
-                File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesCreateTime.dat"), request.downloadHandler.data);
                 is_dateLoad = true;
             }
             else
@@ -62,7 +63,6 @@ public class ResourcesUpLoad : MonoBehaviour
         }
         else
         {
-            File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesCreateTime.dat"), request.downloadHandler.data);
             is_dateLoad = true;
         }
 
@@ -158,9 +158,10 @@ public class ResourcesUpLoad : MonoBehaviour
                 isProcessing = false;
             }
             if (is_dateLoad)
+            {
                 File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesDate.dat"), bytes2);
-            else
-                File.Delete(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesCreateTime.dat"));
+                File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesCreateTime.dat"), createTime);
+            }
 
             filenametext.gameObject.SetActive(false);
             progress.gameObject.SetActive(false);

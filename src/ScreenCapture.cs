@@ -34,10 +34,6 @@ public class ScreenCapture : MonoBehaviour {
         if (Time.time - awake_time > wakeUpTime && !saved_screen_capture)
         {
             StartCoroutine(this.Take());
-            if(this.ResultHandler != null)
-            {
-                this.ResultHandler();
-            }
         }
     }
 
@@ -59,6 +55,11 @@ public class ScreenCapture : MonoBehaviour {
 		File.WriteAllBytes(Filename, jpg);
 
         saved_screen_capture = true;
+        // The caller is told once the file is saved.
+        if(this.ResultHandler != null)
+        {
+            this.ResultHandler();
+        }
         Destroy(this);
     }
 }

@@ -147,7 +147,7 @@ namespace Tests
             bool told = false;
             var capture = new GameObject("Capture").AddComponent<ScreenCapture>();
             capture.Filename = file;
-            capture.ResultHandler = () => told = true;
+            capture.ResultHandler = () => told = File.Exists(file);
             host.Wait(0.3f);
             Assert.True(told);
             Assert.True(capture == null);   // removed once saved

@@ -256,10 +256,12 @@ namespace Tests
         public void StoryEditorUploadsTheImageItShows()
         {
             string png = Path.Combine(host.Server.PhpFolder, "Image", "test.png");
-            PutPng(png, 40, 30);
             OpenTools();
             host.Tap("StoryListButton");
             host.Tap("NewButton");
+            host.Tap("UploadImageButton");   // no image on the server yet: nothing is sent, and the editor still takes the next tap
+            Assert.False(File.Exists(png));
+            PutPng(png, 40, 30);
             File.SetLastWriteTimeUtc(png, new System.DateTime(2000, 1, 1));
             host.Tap("UploadImageButton");
             Assert.Equal(new Vector2(40, 30), Ui<Image>("inputfield_honbun01").rectTransform.sizeDelta);
@@ -309,11 +311,34 @@ namespace Tests
             host.Tap("PushButton");
             Assert.Equal("ItemList", host.SceneName);
             Assert.Equal("Tea", Shown("Content/itemListObject_0/text_name"));
+
+            // An edit whose upload fails keeps its id and what was typed; so does a story's.
+            host.Tap("Content/itemListObject_0/button_hensyu");
+            host.Type("inputfield_itemName", "Green tea");
+            Setting.phpURL = host.Server.BaseUrl + "missing/";
+            host.Tap("PushButton");
+            Assert.Equal("ItemManager", host.SceneName);
+            Setting.phpURL = php;
+            host.Tap("PushButton");
+            Assert.Equal("Green tea", Shown("Content/itemListObject_0/text_name"));
+            host.Tap("ReturnButton");
+            host.Tap("StoryListButton");
+            host.Tap("NewButton");
+            host.Type("inputfield_title", "First day");
+            host.Tap("PushButton");
+            host.Tap("Content/storyListObject_0/button_hensyu");
+            Setting.phpURL = host.Server.BaseUrl + "missing/";
+            host.Tap("PushButton");
+            Assert.Equal("StoryManager", host.SceneName);
+            Assert.Equal("First day", Ui<InputField>("inputfield_title").text);
         }
 
         [Fact]
         public void StillRegistrationKeepsTheRowOrderPerFile()
         {
+            // The first file on the server is not JSON: the editor opens empty and still saves over it.
+            Directory.CreateDirectory(Path.Combine(host.Server.PhpFolder, "Still"));
+            File.WriteAllText(Path.Combine(host.Server.PhpFolder, "Still", "StillRegistration_1.json"), "<html>");
             OpenTools();
             host.Tap("StillManagerButton");
             Assert.Null(host.Find("stillRegistration"));
