@@ -292,6 +292,7 @@ public class CreateStoryManager : MonoBehaviour
         // returns null.
         inputfield_honbun01.GetComponent<Image>().sprite = SpriteFromTexture2D(tex);
         inputfield_honbun01.GetComponent<Image>().SetNativeSize();
+        isProcessing = false;
     }
 
     //管理ページへpushボタンをおした
@@ -317,8 +318,7 @@ public class CreateStoryManager : MonoBehaviour
         yield return TestGetImage();
         if (tex == null)
         {
-            // No image to send: the guard TestGetImage set is cleared, so later saves still run.
-            isProcessing = false;
+            // No image to send.
             yield break;
         }
         isProcessing = true;
